@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LobbyController : MonoBehaviour {
+	public void HideScreen() {
+		gameObject.SetActive (false);
+	}
+	public void TransitionComplete() {}
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine.UI;
+using NM = NetworkManager;
+using GM = GameManager;
+using GS = GameSparks;
+using UniRx;
+using UnityEngine;
+
+public class YesNoDialogController : MonoBehaviour
+{
+
+}
