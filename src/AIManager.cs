@@ -80,6 +80,7 @@ public static class AIManager
                     cardToPlay = PickQueensCard(_verified, new List<CardInfo>(GStatus.players[_playerIndex].hand), new List<CardInfo>(GStatus.tableCards), new List<CardInfo>(GStatus.cardsPlayed));
                     break;
             }
+            if (!_verified.Exists(c => c.suit == cardToPlay.suit && c.face == cardToPlay.face)) cardToPlay = _verified[0];
 
             // Maps the chosen value back to the shared card object by suit and face. CardInfo is
             // compared by fields here rather than by reference, because the pickers work on

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using UnityEngine.SocialPlatforms;
 
 public struct MatchInviteEntry {
 	public string controller;

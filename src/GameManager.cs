@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System;
-using Stores;
 using UnityEngine.EventSystems;
 using System.Linq;
 using UniRx;

@@ -5,7 +5,11 @@ public enum GameType
 {
     None, 
     Classic,
-    Blitz
+    Blitz,
+    Kingdoms,
+    QuickKingdoms,
+    Complex,
+    QuickComplex
 }
 
 /// <summary>

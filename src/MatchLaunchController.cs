@@ -2,8 +2,6 @@ using GameSparks.Api.Messages;
 using GameSparks.Api.Responses;
 using System.Collections;
 using System.Collections.Generic;
-using Lorvilio.Lanvevio;
-using UI.Button.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

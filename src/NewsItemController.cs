@@ -1,4 +1,3 @@
-using Lorvilio.Lanvevio;
 using UnityEngine;
 
 /// <summary>

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using NM = NetworkManager;
-using GM = GameManager;
 using Random = UnityEngine.Random;
 using UniRx;
 

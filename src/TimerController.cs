@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GM = GameManager;
 
 public class TimerController : MonoBehaviour
 {
@@ -20,13 +19,13 @@ public class TimerController : MonoBehaviour
     {
         timerCompletedCount = 0;
         GM.OnCloseSession += CloseSession;
-        NetworkManager.OnUnSync += UnSync;
+        NM.OnUnSync += UnSync;
     }
 
     void OnDisable()
     {
         GM.OnCloseSession -= CloseSession;
-        NetworkManager.OnUnSync -= UnSync;
+        NM.OnUnSync -= UnSync;
     }
 
     void UnSync()

@@ -347,9 +347,9 @@ public class TurnManager : MonoBehaviour
 
                     //Trigger table scores to be added to leader and modify local total
                     if (_countPoints) {
-                        if (GStatus.curKingdom.Value == Kingdom.Complex || GStatus.curKingdom.Value == Kingdom.None)
+                        if (GStatus.curKingdom.Value == Kingdom.Complex || GStatus.curKingdom.Value == Kingdom.Collection)
                         {
-                            // Complex and the None case also charge 15 for every trick taken.
+                            // Complex and Collection charge 15 for every trick taken.
                             GStatus.pointTotal -= 15;
                         }
                             
@@ -388,7 +388,7 @@ public class TurnManager : MonoBehaviour
                 } else {
                     IncrementPlayer (_waitType);
                 }
-            }
+            } else IncrementPlayer (_waitType);
         }
 
         if (tExitConditionsMet) {

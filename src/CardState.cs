@@ -1,0 +1,14 @@
+public enum CardState
+{
+    Dealing,
+    Dealt,
+    InHand,
+    Waiting,
+    Playable,
+    NonPlayable,
+    Moving,
+    Playing,
+    Played,
+    Clearing,
+    Cleared
+}

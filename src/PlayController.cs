@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayController : MonoBehaviour {
+    // What the play screen should open with, e.g. "register".
+    public static string startMSG = "";
+}

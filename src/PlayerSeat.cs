@@ -1,0 +1,9 @@
+/// <summary>
+/// One seat of a match configuration.
+/// </summary>
+public class PlayerSeat
+{
+    public void Reset()
+    {
+    }
+}

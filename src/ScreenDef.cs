@@ -1,0 +1,5 @@
+public enum ScreenDef
+{
+    Play,
+    Store
+}

@@ -1,0 +1,58 @@
+// Stand-in for the SimpleEmailSender helper: a plain replacement that hands the mail on to
+// System.Net.Mail.SmtpClient. The SMTP server is a setting (emailSettings.STMPClient / SMTPPort, default
+// "localhost" and 25), so it can point at a listener on this machine.
+using System;
+using System.ComponentModel;
+using System.Net;
+using System.Net.Mail;
+
+public static class SimpleEmailSender
+{
+    public class EmailSettings
+    {
+        public string STMPClient { get; set; } = "localhost";
+        public int SMTPPort { get; set; } = 25;
+        public string UserName { get; set; } = "";
+        public string UserPass { get; set; } = "";
+        public bool EnableSsl { get; set; }
+        // Sender address; the user name is used when this is empty and the user name is an address.
+        public string From { get; set; } = "";
+    }
+
+    public static EmailSettings emailSettings = new EmailSettings();
+
+    // Sends asynchronously; callback gets the outcome (Error set when it could not be sent).
+    public static void Send(string to, string subject, string body, string attachmentPath, SendCompletedEventHandler callback)
+    {
+        string from = emailSettings.From;
+        if (string.IsNullOrEmpty(from)) from = emailSettings.UserName != null && emailSettings.UserName.Contains("@") ? emailSettings.UserName : "noreply@localhost";
+
+        MailMessage message = null;
+        SmtpClient client = null;
+        try
+        {
+            message = new MailMessage(from, to, subject, body);
+            if (!string.IsNullOrEmpty(attachmentPath)) message.Attachments.Add(new Attachment(attachmentPath));
+
+            client = new SmtpClient(emailSettings.STMPClient, emailSettings.SMTPPort);
+            client.EnableSsl = emailSettings.EnableSsl;
+            if (!string.IsNullOrEmpty(emailSettings.UserName))
+                client.Credentials = new NetworkCredential(emailSettings.UserName, emailSettings.UserPass);
+
+            client.SendCompleted += (sender, e) =>
+            {
+                message.Dispose();
+                client.Dispose();
+                if (callback != null) callback(sender, e);
+            };
+            client.SendAsync(message, null);
+        }
+        catch (Exception ex)
+        {
+            // A bad address or setting: reported like a failed send.
+            if (message != null) message.Dispose();
+            if (client != null) client.Dispose();
+            if (callback != null) callback(null, new AsyncCompletedEventArgs(ex, false, null));
+        }
+    }
+}
