@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using GameSparks.Core;
+using GameSparks.RT;
+using UniRx;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -64,39 +69,18 @@ public class Player
     /// </summary>
     public bool Play(float maxSeconds = 36000f)
     {
-        Start();
         GM.OnCardPlayed += CardPlayed;
         GM.OnPass += Passed;
         GM.OnGatherCards += TrickTaken;
         try
         {
-            EngineHost.LoadScene("PreGame");
-
-            // the splash goes on to the Play screen by itself
-            if (!EngineHost.RunUntil(() => { Watch(); return Scenes.PreGame.main.contents.activeInHierarchy; }, 120f, frameSeconds))
-            {
-                Say("The Play screen never showed.");
+            if (!Launch())
                 return false;
-            }
-            Say("Play screen: starting a single-player " + type + " match");
-            EngineHost.RunFor(reactionSeconds, frameSeconds);
-            Tap((type.EndsWith("complex") ? Scenes.PreGame.complexButton : Scenes.PreGame.kingdomsButton).gameObject);
-            EngineHost.RunFor(reactionSeconds, frameSeconds);
-            Tap((type.StartsWith("quick") ? Scenes.PreGame.quickButton : Scenes.PreGame.fullButton).gameObject);
 
-            bool inGame = false;
             backOnPreGame = EngineHost.RunUntil(() =>
             {
-                string scene = SceneManager.GetActiveScene().name;
-                if (scene == "Game" && Scenes.Game != null)
-                {
-                    inGame = true;
-                    Watch();
-                    Act();
-                }
-                else
-                    Watch();
-                return inGame && scene == "PreGame";
+                Frame();
+                return SceneManager.GetActiveScene().name == "PreGame";
             }, maxSeconds, frameSeconds);
 
             if (backOnPreGame)
@@ -116,16 +100,67 @@ public class Player
         }
     }
 
-    // A fresh start of the program: a new engine, the scenes, and the singletons a new process starts without.
-    void Start()
+    /// <summary>
+    /// Starts the program afresh and launches the match from the Play screen's menu; returns whether the Game scene
+    /// came up. From there each Frame() (after a step of the engine) plays on as the player.
+    /// </summary>
+    public bool Launch()
+    {
+        Restart(seed);
+        EngineHost.LoadScene("PreGame");
+
+        // the splash goes on to the Play screen by itself
+        if (!EngineHost.RunUntil(() => { Watch(); return Scenes.PreGame.main.contents.activeInHierarchy; }, 120f, frameSeconds))
+        {
+            Say("The Play screen never showed.");
+            return false;
+        }
+        Say("Play screen: starting a single-player " + type + " match");
+        EngineHost.RunFor(reactionSeconds, frameSeconds);
+        Tap((type.EndsWith("complex") ? Scenes.PreGame.complexButton : Scenes.PreGame.kingdomsButton).gameObject);
+        EngineHost.RunFor(reactionSeconds, frameSeconds);
+        Tap((type.StartsWith("quick") ? Scenes.PreGame.quickButton : Scenes.PreGame.fullButton).gameObject);
+
+        if (EngineHost.RunUntil(() => { Watch(); return InGame(); }, 60f, frameSeconds))
+            return true;
+        Say("The Game scene never came up.");
+        return false;
+    }
+
+    /// <summary>What the player does in a frame: it reads the screen and, in Game, taps what the table offers.</summary>
+    public void Frame()
+    {
+        Watch();
+        if (InGame())
+            Act();
+    }
+
+    static bool InGame() => SceneManager.GetActiveScene().name == "Game" && Scenes.Game != null;
+
+    /// <summary>
+    /// A fresh start of the program, as a new process would have it: a new engine, the scenes, the settings read
+    /// from EngineHost.PlayerPrefsPath, no service, ad, store or realtime session reachable, and none of the
+    /// singletons; the shuffle fixed by the seed when one is given.
+    /// </summary>
+    public static void Restart(int? _seed = null)
     {
         EngineHost.Reset();
         AssetLoaderManager.instance = null;
         VideoAddManager.Instance = null;
         VideoAddManager.showingBanner = false;
+        NM.available = new BoolReactiveProperty(false);
+        NM.authenticated = new BoolReactiveProperty(false);
+        NM.isLoggedIn = new BoolReactiveProperty(false);
+        NM.matchConfig.Reset();
+        GS.RequestHandler = null;
+        GS.Reset();
+        RTHost.Reset();
+        AdsHost.Reset();
+        StoreHost.Reset();
+        BGM.Load();
         Scenes.Register();
-        if (seed.HasValue)
-            UnityEngine.Random.InitState(seed.Value);
+        if (_seed.HasValue)
+            UnityEngine.Random.InitState(_seed.Value);
     }
 
     // ------------------------------------------------------------------ the player's taps
@@ -171,8 +206,8 @@ public class Player
         Tap(target);
     }
 
-    // a tap reaches only what is on screen: a button's onClick when it can be pressed, else the pointer handlers
-    static void Tap(GameObject target)
+    /// <summary>A tap reaches only what is on screen: a button's onClick when it can be pressed, else the pointer handlers.</summary>
+    public static void Tap(GameObject target)
     {
         if (!target.activeInHierarchy)
             return;
@@ -245,11 +280,11 @@ public class Player
         }
         shownTitle = title;
 
-        // the score window opens at the end of each kingdom
         // Lorvilio plays and passes show one by one; a trick shows once it is taken
         if (trick.Count > 0 && GStatus.curKingdom.Value == Kingdom.Lorvilio)
             Flush(g, null);
 
+        // the score window opens at the end of each kingdom
         bool open = g.scoreWindow.transform.localScale.y > 0;
         if (open && !scoresShown && kingdoms.Count > 0)
         {
@@ -270,7 +305,7 @@ public class Player
                 int.TryParse(g.scoreWindow.scores[seat].text, out k.scores[seat]);
                 standing += (standing == "" ? "" : ", ") + g.scoreWindow.names[seat].text + " " + g.scoreWindow.scores[seat].text;
             }
-            Say("   " + k.kingdom + " over. Points taken: " + taken);
+            Say("   " + k.kingdom + (GM.lorvilioRedeal ? " is dealt again" : " over") + ". Points taken: " + taken);
             Say("   Score window: " + standing);
         }
         scoresShown = open;

@@ -50,6 +50,8 @@ public static class Scenes
         public ScoreWindowController scoreWindow;
         public Text remainingKingdoms;
         public RewardsDialogController rewards;
+        // the table's buttons: score window, quick help (and its close), settings with music, sound and leave
+        public Button scoresButton, helpButton, closeHelpButton, settingsButton, musicButton, soundButton, leaveButton;
     }
 
     /// <summary>The latest build of each scene (rebuilt on every load, as the engine does).</summary>
@@ -489,7 +491,7 @@ public static class Scenes
             sw.names[i] = Label("Name", sw.players[i], i == 0 ? "You" : "");
             sw.scores[i] = Label("Score", sw.players[i], "0");
         }
-        Btn("ToggleScores", cv, sw.ToggleScoreWindow);
+        s.scoresButton = Btn("ToggleScores", cv, sw.ToggleScoreWindow);
 
         gm.remainingKingdoms = s.remainingKingdoms = Label("RemainingKingdoms", cv);
 
@@ -512,8 +514,8 @@ public static class Scenes
         gm.kingHeartsHelp = Blank("help_kingofhearts");
         gm.queensHelp = Blank("help_queens");
         gm.lorvilioHelp = Blank("help_lorvilio");
-        Btn("Help", cv, gm.ToggleQuickHelp);
-        Btn("CloseHelp", gm.quickHelpObject.transform, gm.CloseQuickHelp);
+        s.helpButton = Btn("Help", cv, gm.ToggleQuickHelp);
+        s.closeHelpButton = Btn("CloseHelp", gm.quickHelpObject.transform, gm.CloseQuickHelp);
 
         gm.settingsDialog = Node("Settings", cv, false);
         gm.musicImage = Picture("Music", gm.settingsDialog.transform);
@@ -522,10 +524,10 @@ public static class Scenes
         gm.musicOffSprite = Blank("musicOff");
         gm.soundOnSprite = Blank("soundOn");
         gm.soundOffSprite = Blank("soundOff");
-        Btn("SettingsButton", cv, gm.OnSettingsButtonClicked);
-        Btn("ToggleMusic", gm.settingsDialog.transform, gm.ToggleMusic);
-        Btn("ToggleSound", gm.settingsDialog.transform, gm.ToggleSound);
-        Btn("Leave", gm.settingsDialog.transform, () => gm.CloseSessionButton(true));
+        s.settingsButton = Btn("SettingsButton", cv, gm.OnSettingsButtonClicked);
+        s.musicButton = Btn("ToggleMusic", gm.settingsDialog.transform, gm.ToggleMusic);
+        s.soundButton = Btn("ToggleSound", gm.settingsDialog.transform, gm.ToggleSound);
+        s.leaveButton = Btn("Leave", gm.settingsDialog.transform, () => gm.CloseSessionButton(true));
 
         var progGo = Node("Progress", cv);
         ProgressDialogController pd = gm.progressDialog = progGo.AddComponent<ProgressDialogController>();

@@ -110,6 +110,8 @@ public static class GM
     private static List<CardInfo> ddOffers = new List<CardInfo>();
 
     private static int handsDoneDealing = 0;
+    private static int cardPlayedDepth = 0;
+    private static List<Action> pendingEndTurns = new List<Action>();
 
     /// <summary>
     /// The local player's seat.
@@ -170,6 +172,8 @@ public static class GM
         ddDialog = null;
         ddOffers.Clear();
         handsDoneDealing = 0;
+        cardPlayedDepth = 0;
+        pendingEndTurns.Clear();
     }
 
     /// <summary>
@@ -380,8 +384,8 @@ public static class GM
         {
             int teamA = GStatus.players[0].score.Value + GStatus.players[2].score.Value;
             int teamB = GStatus.players[1].score.Value + GStatus.players[3].score.Value;
-            string a = GStatus.players[0].name.Value + " & " + GStatus.players[2].name.Value + ": " + teamA;
-            string b = GStatus.players[1].name.Value + " & " + GStatus.players[3].name.Value + ": " + teamB;
+            string a = StandingName(0) + " & " + StandingName(2) + ": " + teamA;
+            string b = StandingName(1) + " & " + StandingName(3) + ": " + teamB;
             msg += teamA >= teamB ? ("1. " + a + "\n2. " + b) : ("1. " + b + "\n2. " + a);
         }
         else
@@ -403,7 +407,7 @@ public static class GM
 
             for (int i = 0; i < sorted.Count; i++)
             {
-                msg += (i + 1) + ". " + sorted[i].name.Value + ": " + sorted[i].score.Value + (i < sorted.Count - 1 ? "\n" : "");
+                msg += (i + 1) + ". " + StandingName(sorted[i].playerIndex) + ": " + sorted[i].score.Value + (i < sorted.Count - 1 ? "\n" : "");
             }
         }
 
@@ -418,6 +422,12 @@ public static class GM
         {
             LeaveMatch();
         }
+    }
+
+    // the local player reads its own line as "You"
+    static string StandingName(int _playerIndex)
+    {
+        return _playerIndex == 0 ? "You" : GStatus.players[_playerIndex].name.Value;
     }
     #endregion
 
@@ -640,7 +650,26 @@ public static class GM
 
         StopHiddenTimer(seat);
 
-        OnCardPlayed?.Invoke(ci, seat);
+        // a turn ended by a listener ends once every listener has seen the card
+        cardPlayedDepth++;
+        try
+        {
+            OnCardPlayed?.Invoke(ci, seat);
+        }
+        finally
+        {
+            cardPlayedDepth--;
+        }
+
+        if (cardPlayedDepth == 0)
+        {
+            List<Action> ends = new List<Action>(pendingEndTurns);
+            pendingEndTurns.Clear();
+            foreach (Action a in ends)
+            {
+                a();
+            }
+        }
     }
 
     // the card winning the trick so far shows as the high card
@@ -673,6 +702,11 @@ public static class GM
 
     public static void EndTurn(EndTurnWaitType _waitType, int _playerIndex, bool _countPoints)
     {
+        if (cardPlayedDepth > 0)
+        {
+            pendingEndTurns.Add(() => EndTurn(_waitType, _playerIndex, _countPoints));
+            return;
+        }
         OnEndOfTurn?.Invoke(_waitType, _playerIndex, _countPoints);
     }
 

@@ -386,6 +386,8 @@ public class GameManager : MonoBehaviour
 
     public void ToggleMusic(bool _isToggled)
     {
+        isMusicOn = _isToggled;
+        musicImage.sprite = isMusicOn ? musicOnSprite : musicOffSprite;
     }
 
     public void ToggleSound(bool _isToggled)

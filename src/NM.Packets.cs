@@ -156,26 +156,25 @@ public static partial class NM {
             break;
 
         case MsgType.PickKingdom:
-            // a kingdom already chosen here (the forced last pick is sent by everyone) is dropped
             int k = data.GetInt(1) ?? -1;
-            if (GStatus.curKingdom.Value == Kingdom.None && k >= 0 && k < (int)Kingdom.None) {
+            if (k >= 0 && k < (int)Kingdom.None) {
                 GM.receivedKingdom = (Kingdom)k;
             }
             break;
 
         case MsgType.PlayCard:
             CardInfo played = CardOf(data);
-            // a card already waiting or already played in this kingdom (a forced last card is
-            // played on every device and also sent) is dropped
-            if (played.face > 0 && !GM.cardBuffer.Contains(played) && !(GM.kingdomPlaying && GStatus.cardsPlayed.Contains(played))) {
+            // a card played already in this kingdom is dropped: a forced last card is played on
+            // every device and sent as well
+            if (played.face > 0 && !(GM.kingdomPlaying && GStatus.cardsPlayed.Contains(played))) {
                 GM.cardBuffer.Add(played);
             }
             break;
 
         case MsgType.DoubleDownCard:
+            // each device sends the doubles it applies too; GM applies a card once
             CardInfo doubled = CardOf(data);
-            // each device sends the doubles it applies, so most arrive more than once
-            if (doubled.face > 0 && !GM.card(doubled.suit, doubled.face).isDoubled && !GM.doubledCardBuffer.Contains(doubled)) {
+            if (doubled.face > 0) {
                 GM.doubledCardBuffer.Add(doubled);
             }
             break;
@@ -357,7 +356,7 @@ public static partial class NM {
         GM.ddCheckedIn[seat] = true;
         GM.startKingdomCheckedIn[seat] = true;
 
-        //TakeOver();
+        TakeOver();
     }
 
     /// <summary>

@@ -3,8 +3,8 @@
 //
 // No service is reachable. GS keeps a connection object in the scene ("GameSparks", kept across scene loads and made
 // again when gone) that tries to connect in its first frame and then every GS.RetrySeconds of engine time; each
-// attempt without a service raises GS.GameSparksAvailable(false). A request sent while nothing answers is answered
-// at once with an error response: {"error":{"error":"timeout"}}.
+// attempt without a service raises GS.GameSparksAvailable(false). A request is answered in the next frame; one sent
+// while nothing answers gets an error response: {"error":{"error":"timeout"}}.
 //
 // Test hooks (not part of the SDK):
 // - GS.RequestHandler (Func<GSRequestData, GSData>): the service. While it is set, the next connection attempt makes
@@ -218,8 +218,12 @@ namespace GameSparks.Core
         public void Send(Action<TResponse> successCallback, Action<TResponse> errorCallback)
         {
             TResponse resp = (TResponse)BuildResponse(GS.Answer(request));
-            if (resp.HasErrors) { if (errorCallback != null) errorCallback(resp); }
-            else if (successCallback != null) successCallback(resp);
+            // As from the service, the answer arrives in a later frame.
+            GS.GSPlatform.ExecuteOnMainThread(() =>
+            {
+                if (resp.HasErrors) { if (errorCallback != null) errorCallback(resp); }
+                else if (successCallback != null) successCallback(resp);
+            });
         }
     }
 
@@ -230,11 +234,14 @@ namespace GameSparks.Core
         // Runs the action in the next frame on the engine's thread, from whatever thread it was handed over.
         public void ExecuteOnMainThread(Action action) { pending.Enqueue(action); }
 
+        // Runs what was handed over before this frame; what those actions hand over waits for the next one.
         internal void RunPending()
         {
             Action a;
-            while (pending.TryDequeue(out a)) a();
+            for (int n = pending.Count; n > 0 && pending.TryDequeue(out a); n--) a();
         }
+
+        internal void Clear() { pending.Clear(); }
     }
 
     // The SDK's connection object in the scene: drives the connection attempts and the main-thread queue each frame.
@@ -273,6 +280,7 @@ namespace GameSparks.Core
         static void Connection()
         {
             if (connection != null) return;
+            GSPlatform.Clear();
             GameObject go = new GameObject("GameSparks");
             Object.DontDestroyOnLoad(go);
             connection = go.AddComponent<GSConnection>();

@@ -62,7 +62,8 @@ public class FriendsTests : IDisposable
     }
 
     // Taps and the service's messages reach the scripts inside a frame, as the engine's input and the SDK's
-    // main-thread queue do (an object destroyed there stays usable until the frame ends).
+    // main-thread queue do (an object destroyed there stays usable until the frame ends); the service's answers
+    // to what they send, and to the requests those answers lead to, come in the frames after.
     class Finger : MonoBehaviour
     {
         public static readonly Queue<Action> next = new Queue<Action>();
@@ -73,6 +74,7 @@ public class FriendsTests : IDisposable
     {
         Finger.next.Enqueue(a);
         EngineHost.Step();
+        EngineHost.RunFor(0.06f);
     }
 
     static void Raise(GSData message) => Do(() => GS.RaiseMessage(message));
@@ -89,7 +91,11 @@ public class FriendsTests : IDisposable
 
     readonly string prefs = Path.Combine(Path.GetTempPath(), "friends-tests-" + Guid.NewGuid().ToString("N") + ".txt");
 
-    public void Dispose() => File.Delete(prefs);
+    public void Dispose()
+    {
+        EngineHost.RunFor(0.06f); // answers still on their way go to this test's scene, not the next one's
+        File.Delete(prefs);
+    }
 
     // A fresh start of the program for a stored user, with svc as the service, up to the Play screen.
     Scenes.PreGameScene Start(Service svc, string user)
@@ -139,7 +145,7 @@ public class FriendsTests : IDisposable
 
     static void Yes(Scenes.PreGameScene s) => Tap(s.dialog.yesButton);
 
-    static void NoError() => Assert.Null(EngineHost.LastException);
+    static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
 
     static FriendEntryController Friend(string name) => MainController.friends.Single(f => f.friendName == name);
 

@@ -147,7 +147,6 @@ public class PreGameTests : IDisposable
         // the Play screen's TransitionComplete after the splash: the banner ad for a guest
         Assert.True(EngineHost.RunUntil(() => AdsHost.BannerShowing, 10f));
         Assert.True(s.main.contents.activeSelf);
-        Assert.True(AdsHost.BannerShowing);
 
         int started = 0;
         PreGameSceneController.transitionStartedDelegate count = () => started++;
@@ -335,9 +334,9 @@ public class PreGameTests : IDisposable
         AspectRatioImages a = al.curAspectRatioImages;
         Assert.Same(a.splashBG.aspectRatios[0].background, a.splashBGImage.sprite);
 
-        // a 1.5 screen is nearer 4:3 (1.33) than 16:9 (1.78)
+        // the splash redoes it as it starts: a 1.5 screen is nearer 4:3 (1.33) than 16:9 (1.78)
         al.preGameCanvas.sizeDelta = new Vector2(1620, 1080);
-        al.UpdateSplashScreen();
+        EngineHost.Step();
         Assert.Same(a.splashBG.aspectRatios[1].background, a.splashBGImage.sprite);
     }
 
