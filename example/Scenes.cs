@@ -84,7 +84,6 @@ public static class Scenes
 
         Node("EventSystem", null).AddComponent<EventSystem>();
         Sound().clip = new AudioClip { name = "pregame_music" };
-        Network();
 
         RectTransform canvas = Canvas("PreGameCanvas");
 
@@ -92,6 +91,7 @@ public static class Scenes
         var persistent = Node("AssetLoader", null);
         AssetLoaderManager al = persistent.AddComponent<AssetLoaderManager>();
         persistent.AddComponent<VideoAddManager>();
+        Network(persistent.transform); // kept with it, so the realtime session lives on into the Game scene
         al.preGameCanvas = canvas;
         al.sounds = new List<AudioItem>();
         foreach (AudioDef sound in Enum.GetValues(typeof(AudioDef)))
@@ -366,7 +366,6 @@ public static class Scenes
 
         Node("EventSystem", null).AddComponent<EventSystem>();
         Sound();
-        Network();
 
         RectTransform canvas = Canvas("GameCanvas");
         Transform cv = canvas;
@@ -641,9 +640,9 @@ public static class Scenes
         return go.AddComponent<AudioSource>();
     }
 
-    static void Network()
+    static void Network(Transform parent)
     {
-        var go = Node("Network", null);
+        var go = Node("Network", parent);
         go.AddComponent<NetworkManager>();
         go.AddComponent<RTSessionManager>();
     }
