@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using GameSparks.Api.Messages;
 using GameSparks.Core;
 using GameSparks.RT;
 using UniRx;
@@ -80,7 +81,7 @@ public class Player
             backOnPreGame = EngineHost.RunUntil(() =>
             {
                 Frame();
-                return SceneManager.GetActiveScene().name == "PreGame";
+                return OnPreGame();
             }, maxSeconds, frameSeconds);
 
             if (backOnPreGame)
@@ -135,16 +136,21 @@ public class Player
             Act();
     }
 
-    static bool InGame() => SceneManager.GetActiveScene().name == "Game" && Scenes.Game != null;
+    /// <summary>Whether the Game scene is up.</summary>
+    public static bool InGame() => SceneManager.GetActiveScene().name == "Game" && Scenes.Game != null;
+    /// <summary>Whether PreGame is the active scene.</summary>
+    public static bool OnPreGame() => SceneManager.GetActiveScene().name == "PreGame";
 
     /// <summary>
     /// A fresh start of the program, as a new process would have it: a new engine, the scenes, the settings read
-    /// from EngineHost.PlayerPrefsPath, no service, ad, store or realtime session reachable, and none of the
-    /// singletons; the shuffle fixed by the seed when one is given.
+    /// from EngineHost.PlayerPrefsPath (set to _prefs when given), no account, service, ad, store or realtime session
+    /// reachable, no message listener and none of the singletons; the shuffle fixed by the seed when one is given.
     /// </summary>
-    public static void Restart(int? _seed = null)
+    public static void Restart(int? _seed = null, string _prefs = null)
     {
         EngineHost.Reset();
+        if (_prefs != null)
+            EngineHost.PlayerPrefsPath = _prefs;
         AssetLoaderManager.instance = null;
         VideoAddManager.Instance = null;
         VideoAddManager.showingBanner = false;
@@ -152,6 +158,19 @@ public class Player
         NM.authenticated = new BoolReactiveProperty(false);
         NM.isLoggedIn = new BoolReactiveProperty(false);
         NM.matchConfig.Reset();
+        BGM.userID.Value = BGM.displayName.Value = BGM.email.Value = "";
+        BGM.gold.Value = BGM.expPoints.Value = 0;
+        GM.isSinglePlayer = true;
+        GM.isTeam = GM.showFakeNames = false;
+        RTSessionManager.sessionInfo = null;
+        // the network object adds NM's handlers to these as it starts
+        ScriptMessage_FriendInviteMSG.Listener = null;
+        ScriptMessage_FriendInviteResponseMSG.Listener = null;
+        ScriptMessage_FriendUpdateMSG.Listener = null;
+        ScriptMessage_MatchInviteMSG.Listener = null;
+        ScriptMessage_MatchInviteResponseMSG.Listener = null;
+        ScriptMessage_FriendDeletedMSG.Listener = null;
+        ScriptMessage_LaunchFriendMatchMSG.Listener = null;
         GS.RequestHandler = null;
         GS.Reset();
         RTHost.Reset();

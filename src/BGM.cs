@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using UniRx;
 
 /// <summary>
@@ -56,17 +55,21 @@ public class BGM {
     /// </summary>
     static BGM() {
         isLoading = true;
-        username.Subscribe(_ => { if (!isLoading) PersistanceManager.SetUsername(username.Value); });
-        password.Subscribe(_ => { if (!isLoading) PersistanceManager.SetPassword(password.Value); });
-        curCardBack.Subscribe(_ => { if (!isLoading) PersistanceManager.SetCurrentCard(curCardBack.Value); });
-        curTable.Subscribe(_ => { if (!isLoading) PersistanceManager.SetCurrentTable(curTable.Value); });
-        curTheme.Subscribe(_ => { if (!isLoading) PersistanceManager.SetCurrentTheme(curTheme.Value); });
-        musicOn.Subscribe(_ => { if (!isLoading) PersistanceManager.SetPregameMusic(musicOn.Value); });
-        musicOnGame.Subscribe(_ => { if (!isLoading) PersistanceManager.SetGameMusic(musicOnGame.Value); });
-        soundEffectsOn.Subscribe(_ => { if (!isLoading) PersistanceManager.SetSoundsOn(soundEffectsOn.Value); });
+        SaveOnChange(username, PersistanceManager.SetUsername);
+        SaveOnChange(password, PersistanceManager.SetPassword);
+        SaveOnChange(curCardBack, PersistanceManager.SetCurrentCard);
+        SaveOnChange(curTable, PersistanceManager.SetCurrentTable);
+        SaveOnChange(curTheme, PersistanceManager.SetCurrentTheme);
+        SaveOnChange(musicOn, PersistanceManager.SetPregameMusic);
+        SaveOnChange(musicOnGame, PersistanceManager.SetGameMusic);
+        SaveOnChange(soundEffectsOn, PersistanceManager.SetSoundsOn);
         isLoading = false;
 
         Load();
+    }
+
+    static void SaveOnChange<T>(ReactiveProperty<T> _setting, Action<T> _save) {
+        _setting.Subscribe(_ => { if (!isLoading) _save(_setting.Value); });
     }
 
     /// <summary>

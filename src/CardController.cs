@@ -20,7 +20,6 @@ public class CardController : MonoBehaviour, IPointerClickHandler
 
     private Image frontImage;
     private CardManager manager;
-    private BoxCollider2D tableCollider;
     private List<IDisposable> subscriberList = new List<IDisposable>();
     // a move that is no longer the latest stops
     private int moveId = 0;
@@ -45,7 +44,6 @@ public class CardController : MonoBehaviour, IPointerClickHandler
 
         cc.info = c;
         cc.manager = m;
-        cc.tableCollider = table;
         cc.frontImage = go.GetComponent<Image>();
 
         if (cc.frontImage != null)
@@ -174,36 +172,7 @@ public class CardController : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void ClearToPlayer(Vector3 _pos)
     {
-        int id = ++moveId;
-
-        if (!gameObject.activeInHierarchy)
-        {
-            transform.localPosition = _pos;
-            CardManager.instance.OnGathered(info);
-            return;
-        }
-
-        StartCoroutine(Clear(id, _pos));
-    }
-
-    IEnumerator Clear(int _id, Vector3 _pos)
-    {
-        Vector3 startPos = transform.localPosition;
-        float t = 0f;
-
-        while (t < moveTime)
-        {
-            yield return null;
-            if (_id != moveId)
-            {
-                yield break;
-            }
-            t += Time.deltaTime;
-            transform.localPosition = Vector3.Lerp(startPos, _pos, Mathf.Clamp01(t / moveTime));
-        }
-
-        transform.localPosition = _pos;
-        CardManager.instance.OnGathered(info);
+        MoveCard(_pos, transform.localRotation, transform.localScale, c => CardManager.instance.OnGathered(c));
     }
 
     /// <summary>

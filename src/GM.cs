@@ -378,7 +378,6 @@ public static class GM
     static void ShowFinalStandings()
     {
         string msg = "Final standings\n";
-        List<PlayerInfo> order = new List<PlayerInfo>(GStatus.players);
 
         if (isTeam)
         {
@@ -392,7 +391,7 @@ public static class GM
         {
             // highest score first; ties keep seat order
             List<PlayerInfo> sorted = new List<PlayerInfo>();
-            foreach (PlayerInfo p in order)
+            foreach (PlayerInfo p in GStatus.players)
             {
                 int at = sorted.FindIndex(s => s.score.Value < p.score.Value);
                 if (at < 0)
@@ -618,14 +617,14 @@ public static class GM
         }
 
         int seat = _card.playerIndex;
+        CardInfo ci = _card.CI;
         List<CardInfo> hand = GStatus.players[seat].hand;
-        int idx = hand.FindIndex(c => c == _card.CI);
+        int idx = hand.FindIndex(c => c == ci);
         if (idx < 0)
         {
             return;
         }
 
-        CardInfo ci = _card.CI;
         hand.RemoveAt(idx);
         GStatus.cardsPlayed.Add(ci);
 

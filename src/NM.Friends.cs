@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameSparks.Core;
 using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 using GameSparks.Api.Messages;
 
 /// <summary>
@@ -83,27 +82,17 @@ public static partial class NM {
     /// The user names of the players who asked to become friends.
     /// </summary>
     public static void GetFriendInvites(Action<List<string>> _done) {
-        new LogEventRequest_GetFriendInvites().Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not read the friend invites");
-                return;
-            }
+        new LogEventRequest_GetFriendInvites().Send(_response => Answer(_response, "read the friend invites", () => {
             List<string> invites = _response.ScriptData == null ? null : _response.ScriptData.GetStringList("invites");
             _done?.Invoke(invites ?? new List<string>());
-        });
+        }, null));
     }
 
     /// <summary>
     /// Accepts or declines the friend invite of _name; _done follows the server's success.
     /// </summary>
     public static void AcceptFriend(string _name, bool _accept, Action _done) {
-        Action<LogEventResponse> answer = _response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not answer the friend invite of " + _name);
-                return;
-            }
-            _done?.Invoke();
-        };
+        Action<GSTypedResponse> answer = _response => Answer(_response, "answer the friend invite of " + _name, _done, null);
         if (_accept) new LogEventRequest_AcceptFriendRequest().Set_FRIENDSUSERNAME(_name).Send(answer);
         else new LogEventRequest_DeclineFriendRequest().Set_FRIENDSUSERNAME(_name).Send(answer);
     }
@@ -112,25 +101,11 @@ public static partial class NM {
     /// Removes the friend by player id; _done runs only when the server removed it.
     /// </summary>
     public static void DeleteFriend(FriendEntryController _entry, Action _done) {
-        new LogEventRequest_DeleteFriend().Set_FRIENDID(_entry.pID).Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not delete the friend " + _entry.friendName);
-                return;
-            }
-            _done?.Invoke();
-        });
+        new LogEventRequest_DeleteFriend().Set_FRIENDID(_entry.pID).Send(_response => Answer(_response, "delete the friend " + _entry.friendName, _done, null));
     }
 #endregion
 
 #region Friend Matches
-    static void Answer(LogEventResponse _response, string _what, Action _onOk, Action _onFail) {
-        if (_response.HasErrors) {
-            Debug.LogError("Could not " + _what);
-            _onFail?.Invoke();
-        }
-        else _onOk?.Invoke();
-    }
-
     /// <summary>
     /// Invites the picked friends (ONE, TWO, THREE; empty when fewer) with the match details as
     /// DETAILS: quick, kingdoms and team, each 'T' or 'F'.
@@ -165,14 +140,10 @@ public static partial class NM {
     }
 
     public static void GetMatchInvites(Action<List<GSData>> _done) {
-        new LogEventRequest_GetMatchInvites().Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not read the match invites");
-                return;
-            }
+        new LogEventRequest_GetMatchInvites().Send(_response => Answer(_response, "read the match invites", () => {
             List<GSData> invites = _response.ScriptData == null ? null : _response.ScriptData.GetGSDataList("invites");
             _done?.Invoke(invites ?? new List<GSData>());
-        });
+        }, null));
     }
 
     public static void SendMatchAcceptedStatus(string _p1Name, string _p2Name, string _p3Name, string _player) {
@@ -210,12 +181,7 @@ public static partial class NM {
         MatchmakingRequest request = new MatchmakingRequest().SetMatchShortCode(matchConfig.matchShortCode)
             .SetParticipantData(new GSRequestData().AddString("uname", BGM.username.Value));
         if (!string.IsNullOrEmpty(matchConfig.matchGroup)) request.SetMatchGroup(matchConfig.matchGroup);
-        request.Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not join matchmaking for " + matchConfig.matchShortCode);
-                RejectMatch();
-            }
-        });
+        request.Send(_response => Answer(_response, "join matchmaking for " + matchConfig.matchShortCode, null, RejectMatch));
     }
 
     /// <summary>
@@ -224,13 +190,7 @@ public static partial class NM {
     public static void CancelMatchmaking(Action _done) {
         MatchmakingRequest request = new MatchmakingRequest().SetAction("cancel").SetMatchShortCode(matchConfig.matchShortCode);
         if (!string.IsNullOrEmpty(matchConfig.matchGroup)) request.SetMatchGroup(matchConfig.matchGroup);
-        request.Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not cancel matchmaking");
-                return;
-            }
-            _done?.Invoke();
-        });
+        request.Send(_response => Answer(_response, "cancel matchmaking", _done, null));
     }
 
     public static void AcceptMatch(MatchFoundMessage _msg) {

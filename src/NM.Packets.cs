@@ -142,16 +142,10 @@ public static partial class NM {
             break;
 
         case MsgType.ReadyForKingdom:
-            seat = SeatOf(data.GetString(1));
-            if (seat > 0) {
-                GM.startKingdomCheckedIn[seat] = true;
-            }
-            break;
-
         case MsgType.DoubleDownCheckIn:
             seat = SeatOf(data.GetString(1));
             if (seat > 0) {
-                GM.ddCheckedIn[seat] = true;
+                (type == MsgType.ReadyForKingdom ? GM.startKingdomCheckedIn : GM.ddCheckedIn)[seat] = true;
             }
             break;
 

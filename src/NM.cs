@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GameSparks.Core;
 using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 using GameSparks.Api.Messages;
 using UniRx;
 
@@ -51,6 +50,19 @@ public static partial class NM {
     public static event friendDeletedDelegate OnFriendDeleted;
     public delegate void launchFriendMatchDelegate(ScriptMessage_LaunchFriendMatchMSG _msg);
     public static event launchFriendMatchDelegate OnLaunchFriendMatchReceived;
+#endregion
+
+#region Answers
+    /// <summary>
+    /// A failed request is logged ("Could not " + _what) and calls _onFail; a successful one calls _onOk.
+    /// </summary>
+    static void Answer(GSTypedResponse _response, string _what, Action _onOk, Action _onFail) {
+        if (_response.HasErrors) {
+            Debug.LogError("Could not " + _what);
+            _onFail?.Invoke();
+        }
+        else _onOk?.Invoke();
+    }
 #endregion
 
 #region Session
@@ -107,18 +119,14 @@ public static partial class NM {
     /// Gold is the GOLD currency; experience and e-mail come in the script data.
     /// </summary>
     static void GetAccountDetails() {
-        new AccountDetailsRequest().Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not read the account details");
-                return;
-            }
+        new AccountDetailsRequest().Send(_response => Answer(_response, "read the account details", () => {
             if (_response.DisplayName != null) BGM.displayName.Value = _response.DisplayName;
             if (_response.Currencies != null) BGM.gold.Value = (int)(_response.Currencies.GetInt("GOLD") ?? 0);
             if (_response.ScriptData != null) {
                 BGM.expPoints.Value = (int)(_response.ScriptData.GetInt("exp") ?? 0);
                 BGM.email.Value = _response.ScriptData.GetString("email") ?? "";
             }
-        });
+        }, null));
     }
 
     /// <summary>
@@ -166,36 +174,20 @@ public static partial class NM {
 #endregion
 
 #region Account
+    // a refused display name or e-mail address is shown again as it was
     public static void SetNewDisplayName(string _name) {
-        new ChangeUserDetailsRequest().SetDisplayName(_name).Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not change the display name");
-                BGM.displayName.SetValueAndForceNotify(BGM.displayName.Value);
-                return;
-            }
-            BGM.displayName.Value = _name;
-        });
+        new ChangeUserDetailsRequest().SetDisplayName(_name).Send(_response => Answer(_response, "change the display name",
+            () => BGM.displayName.Value = _name, () => BGM.displayName.SetValueAndForceNotify(BGM.displayName.Value)));
     }
 
     public static void SetEmailAddress(string _email) {
-        new LogEventRequest_SetEmailAddress().Set_EMAIL(_email).Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not change the e-mail address");
-                BGM.email.SetValueAndForceNotify(BGM.email.Value);
-                return;
-            }
-            BGM.email.Value = _email;
-        });
+        new LogEventRequest_SetEmailAddress().Set_EMAIL(_email).Send(_response => Answer(_response, "change the e-mail address",
+            () => BGM.email.Value = _email, () => BGM.email.SetValueAndForceNotify(BGM.email.Value)));
     }
 
     public static void SetNewPassword(string _password) {
-        new ChangeUserDetailsRequest().SetOldPassword(BGM.password.Value).SetNewPassword(_password).Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not change the password");
-                return;
-            }
-            BGM.password.Value = _password;
-        });
+        new ChangeUserDetailsRequest().SetOldPassword(BGM.password.Value).SetNewPassword(_password)
+            .Send(_response => Answer(_response, "change the password", () => BGM.password.Value = _password, null));
     }
 
     /// <summary>
@@ -229,23 +221,11 @@ public static partial class NM {
     /// The server credits the gold; the balance is then read back from the account.
     /// </summary>
     public static void AddGold(int _gold) {
-        new LogEventRequest_AddGold().Set_GOLD(_gold).Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not add " + _gold + " gold");
-                return;
-            }
-            GetAccountDetails();
-        });
+        new LogEventRequest_AddGold().Set_GOLD(_gold).Send(_response => Answer(_response, "add " + _gold + " gold", GetAccountDetails, null));
     }
 
     public static void AddExp(int _exp) {
-        new LogEventRequest_AddExp().Set_EXP(_exp).Send(_response => {
-            if (_response.HasErrors) {
-                Debug.LogError("Could not add " + _exp + " experience");
-                return;
-            }
-            GetAccountDetails();
-        });
+        new LogEventRequest_AddExp().Set_EXP(_exp).Send(_response => Answer(_response, "add " + _exp + " experience", GetAccountDetails, null));
     }
 
     /// <summary>
@@ -253,25 +233,16 @@ public static partial class NM {
     /// otherwise it has been paid in the app store and the server grants it.
     /// </summary>
     public static void PurchaseItem(string _itemID, bool _withGold, Action _onOk, Action _onFail) {
-        if (_withGold) {
-            new BuyVirtualGoodsRequest().SetShortCode(_itemID).SetCurrencyShortCode("GOLD").SetQuantity(1).Send(_response => {
-                if (_response.HasErrors) {
-                    _onFail?.Invoke();
-                    return;
-                }
-                GetAccountDetails();
-                _onOk?.Invoke();
-            });
-        }
-        else {
-            new LogEventRequest_PurchaseItem().Set_ITEMID(_itemID).Send(_response => {
-                if (_response.HasErrors) {
-                    _onFail?.Invoke();
-                    return;
-                }
-                _onOk?.Invoke();
-            });
-        }
+        Action<GSTypedResponse> answer = _response => {
+            if (_response.HasErrors) {
+                _onFail?.Invoke();
+                return;
+            }
+            if (_withGold) GetAccountDetails();
+            _onOk?.Invoke();
+        };
+        if (_withGold) new BuyVirtualGoodsRequest().SetShortCode(_itemID).SetCurrencyShortCode("GOLD").SetQuantity(1).Send(answer);
+        else new LogEventRequest_PurchaseItem().Set_ITEMID(_itemID).Send(answer);
     }
 #endregion
 }

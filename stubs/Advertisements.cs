@@ -2,10 +2,9 @@
 // No ad network is reachable: no ad is ready, no banner loads, and Show with options answers ShowResult.Failed.
 //
 // Test hooks (AdsHost, not part of Unity Ads):
-// - AdsHost.SetReady(bool): ads (every placement) and banners are available or not.
-// - AdsHost.NextResult (ShowResult, default Finished): what a shown ad answers to its resultCallback.
+// - AdsHost.SetReady(bool): ads (every placement) and banners are available or not; a shown ad answers Finished.
 // - AdsHost.Shown (List<string>): the placements shown so far ("" for Show()); AdsHost.BannerShowing.
-// - AdsHost.Reset(): nothing ready again, Finished, nothing shown.
+// - AdsHost.Reset(): nothing ready again, nothing shown.
 using System;
 using System.Collections.Generic;
 
@@ -20,11 +19,7 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        static bool initializeCalled;
-
-        public static bool isInitialized { get { return initializeCalled && AdsHost.Ready; } }
-
-        public static void Initialize(string gameId, bool testMode) { initializeCalled = true; }
+        public static void Initialize(string gameId, bool testMode) { }
 
         public static bool IsReady(string placementId) { return AdsHost.Ready; }
 
@@ -36,7 +31,7 @@ namespace UnityEngine.Advertisements
             if (AdsHost.Ready)
             {
                 AdsHost.Shown.Add(placementId);
-                result = AdsHost.NextResult;
+                result = ShowResult.Finished;
             }
             if (options != null && options.resultCallback != null) options.resultCallback(result);
         }
@@ -57,7 +52,6 @@ namespace UnityEngine.Advertisements
     public static class AdsHost
     {
         public static bool Ready { get; private set; }
-        public static ShowResult NextResult = ShowResult.Finished;
         public static List<string> Shown = new List<string>();
         public static bool BannerShowing { get; internal set; }
 
@@ -66,7 +60,6 @@ namespace UnityEngine.Advertisements
         public static void Reset()
         {
             Ready = false;
-            NextResult = ShowResult.Finished;
             Shown = new List<string>();
             BannerShowing = false;
         }

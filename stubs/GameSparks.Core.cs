@@ -84,12 +84,6 @@ namespace GameSparks.Core
             return n.HasValue ? (int)n.Value : (int?)null;
         }
 
-        public float? GetFloat(string key)
-        {
-            double? n = GetNumber(key);
-            return n.HasValue ? (float)n.Value : (float?)null;
-        }
-
         public bool? GetBoolean(string key)
         {
             object v = Get(key);
@@ -132,26 +126,6 @@ namespace GameSparks.Core
             return v;
         }
 
-        // JSON text to dictionaries/lists/long/double/string/bool.
-        internal static object FromJson(JsonElement e)
-        {
-            switch (e.ValueKind)
-            {
-                case JsonValueKind.Object:
-                    Dictionary<string, object> d = new Dictionary<string, object>();
-                    foreach (JsonProperty p in e.EnumerateObject()) d[p.Name] = FromJson(p.Value);
-                    return new GSData(d);
-                case JsonValueKind.Array: return e.EnumerateArray().Select(FromJson).ToList();
-                case JsonValueKind.String: return e.GetString();
-                case JsonValueKind.Number:
-                    long l;
-                    return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-                case JsonValueKind.True: return true;
-                case JsonValueKind.False: return false;
-                default: return null;
-            }
-        }
-
         public override string ToString() { return JSON; }
     }
 
@@ -167,20 +141,12 @@ namespace GameSparks.Core
         public GSRequestData AddObject(string key, GSData value) { data[key] = value; return this; }
         public GSRequestData AddObjectList(string key, List<GSData> value) { data[key] = value; return this; }
         public GSRequestData AddStringList(string key, List<string> value) { data[key] = value; return this; }
-
-        public GSRequestData AddJSONStringAsObject(string key, string json)
-        {
-            using (JsonDocument doc = JsonDocument.Parse(json)) data[key] = FromJson(doc.RootElement);
-            return this;
-        }
     }
 
     public class GSObject : GSRequestData
     {
         public GSObject() { }
         public GSObject(IDictionary<string, object> values) : base(values) { }
-
-        public string Type { get { return GetString("@class"); } }
     }
 
     public class GSTypedResponse
@@ -189,19 +155,8 @@ namespace GameSparks.Core
 
         public GSTypedResponse(GSData data) { response = data ?? new GSData(); }
 
-        public GSData BaseData { get { return response; } }
-        public string JSONString { get { return response.JSON; } }
         public bool HasErrors { get { return response.ContainsKey("error"); } }
         public GSData ScriptData { get { return response.GetGSData("scriptData"); } }
-
-        public GSData Errors
-        {
-            get
-            {
-                if (!HasErrors) return null;
-                return response.GetGSData("error") ?? new GSRequestData().AddString("error", response.GetString("error"));
-            }
-        }
     }
 
     public abstract class GSTypedRequest<TRequest, TResponse> where TResponse : GSTypedResponse
@@ -210,7 +165,8 @@ namespace GameSparks.Core
 
         protected GSTypedRequest(string requestType) { request.AddString("@class", "." + requestType); }
 
-        protected abstract GSTypedResponse BuildResponse(GSObject response);
+        // The answer as a TResponse; a generated request builds its own.
+        protected virtual GSTypedResponse BuildResponse(GSObject response) { return (GSTypedResponse)Activator.CreateInstance(typeof(TResponse), response); }
 
         // The callback gets the response whether it holds errors or not.
         public void Send(Action<TResponse> callback) { Send(callback, callback); }
@@ -261,7 +217,6 @@ namespace GameSparks.Core
         }
 
         public static bool Available { get; private set; }
-        public static bool Authenticated { get; private set; }
         public static GSPlatform GSPlatform { get; } = new GSPlatform();
 
         // Seconds between connection attempts while no service answers.
@@ -301,7 +256,6 @@ namespace GameSparks.Core
             bool up = RequestHandler != null;
             if (up && Available) return;
             Available = up;
-            if (!up) Authenticated = false;
             if (availableHandlers != null) availableHandlers(up);
         }
 
@@ -316,7 +270,6 @@ namespace GameSparks.Core
         public static void Disconnect()
         {
             stopped = true;
-            Authenticated = false;
             if (!Available) return;
             Available = false;
             if (availableHandlers != null) availableHandlers(false);
@@ -329,7 +282,7 @@ namespace GameSparks.Core
             Attempt();
         }
 
-        // Drops the session (and its authentication) and connects again.
+        // Drops the session and connects again.
         public static void Reset()
         {
             Disconnect();
@@ -342,9 +295,6 @@ namespace GameSparks.Core
             GSData answer = Available && RequestHandler != null ? RequestHandler(req) : null;
             if (answer == null)
                 answer = new GSRequestData().AddObject("error", new GSRequestData().AddString("error", "timeout"));
-            string cls = req.GetString("@class");
-            if (!answer.ContainsKey("error") && (cls == ".AuthenticationRequest" || cls == ".DeviceAuthenticationRequest" || cls == ".RegistrationRequest"))
-                Authenticated = true;
             return new GSObject(answer.BaseData);
         }
 
@@ -356,7 +306,6 @@ namespace GameSparks.Core
             if (cls == "ScriptMessage" && message.GetString("extCode") != null) t = MessageType("ScriptMessage_" + message.GetString("extCode"));
             if (t == null) t = MessageType(cls);
             if (t == null) return;
-            if (t == typeof(SessionTerminatedMessage)) Authenticated = false;
             ((GSMessage)Activator.CreateInstance(t, message)).NotifyListeners();
         }
 

@@ -13,8 +13,6 @@ namespace GameSparks.Api.Messages
     {
         protected GSMessage(GSData data) : base(data) { }
 
-        public string MessageId { get { return response.GetString("messageId"); } }
-
         public abstract void NotifyListeners();
     }
 
@@ -24,9 +22,6 @@ namespace GameSparks.Api.Messages
 
         public ScriptMessage(GSData data) : base(data) { }
 
-        public string ExtCode { get { return response.GetString("extCode"); } }
-        public string Title { get { return response.GetString("title"); } }
-        public string Summary { get { return response.GetString("summary"); } }
         public GSData Data { get { return response.GetGSData("data"); } }
 
         public override void NotifyListeners() { if (Listener != null) Listener(this); }
@@ -44,7 +39,6 @@ namespace GameSparks.Api.Messages
         public string Host { get { return response.GetString("host"); } }
         public long? Port { get { return response.GetLong("port"); } }
         public string AccessToken { get { return response.GetString("accessToken"); } }
-        public GSData MatchData { get { return response.GetGSData("matchData"); } }
 
         public List<_Participant> Participants
         {
@@ -66,7 +60,6 @@ namespace GameSparks.Api.Messages
             public string Id { get { return data.GetString("id"); } }
             public string DisplayName { get { return data.GetString("displayName"); } }
             public int? PeerId { get { return data.GetInt("peerId"); } }
-            public bool? Online { get { return data.GetBoolean("online"); } }
             public GSData ParticipantData { get { return data.GetGSData("participantData"); } }
         }
     }
@@ -76,9 +69,6 @@ namespace GameSparks.Api.Messages
         public static Action<MatchNotFoundMessage> Listener;
 
         public MatchNotFoundMessage(GSData data) : base(data) { }
-
-        public string MatchGroup { get { return response.GetString("matchGroup"); } }
-        public string MatchShortCode { get { return response.GetString("matchShortCode"); } }
 
         public override void NotifyListeners() { if (Listener != null) Listener(this); }
     }

@@ -9,7 +9,6 @@
 //   packet SendData sends while connected (targetPlayers empty = everyone).
 // - RTHost.Deliver(int opCode, int senderPeer, RTData data): a packet arrives; raises the onPacket handler given to
 //   Configure. Returns false (and drops it) while no session is connected.
-// - RTHost.ConnectPeer(int peer) / RTHost.DisconnectPeer(int peer): raise onPlayerConnect / onPlayerDisconnect.
 using System;
 using System.Collections.Generic;
 using GameSparks.Api.Responses;
@@ -20,20 +19,17 @@ namespace GameSparks.RT
 {
     public static class GameSparksRT
     {
-        public enum DeliveryIntent { RELIABLE, UNRELIABLE, UNRELIABLE_SEQUENCED }
+        public enum DeliveryIntent { RELIABLE }
     }
 
-    // Indexed fields of a realtime packet. Whole numbers are kept as long, fractions as double.
+    // Indexed fields of a realtime packet.
     public class RTData
     {
         readonly Dictionary<uint, object> values = new Dictionary<uint, object>();
 
         public int Count { get { return values.Count; } }
 
-        public RTData SetInt(uint index, int value) { values[index] = (long)value; return this; }
-        public RTData SetLong(uint index, long value) { values[index] = value; return this; }
-        public RTData SetFloat(uint index, float value) { values[index] = (double)value; return this; }
-        public RTData SetDouble(uint index, double value) { values[index] = value; return this; }
+        public RTData SetInt(uint index, int value) { values[index] = value; return this; }
         public RTData SetString(uint index, string value) { values[index] = value; return this; }
         public RTData SetData(uint index, RTData value) { values[index] = value; return this; }
 
@@ -43,28 +39,23 @@ namespace GameSparks.RT
             return values.TryGetValue(index, out v) ? v : null;
         }
 
-        public long? GetLong(uint index) { object v = Get(index); return v is long ? (long)v : (long?)null; }
-        public int? GetInt(uint index) { long? v = GetLong(index); return v.HasValue ? (int)v.Value : (int?)null; }
-        public double? GetDouble(uint index) { object v = Get(index); return v is double ? (double)v : (double?)null; }
-        public float? GetFloat(uint index) { double? v = GetDouble(index); return v.HasValue ? (float)v.Value : (float?)null; }
+        public int? GetInt(uint index) { object v = Get(index); return v is int ? (int)v : (int?)null; }
         public string GetString(uint index) { return Get(index) as string; }
         public RTData GetData(uint index) { return Get(index) as RTData; }
     }
 
     public class RTPacket
     {
-        public RTPacket(int opCode, int sender, RTData data, int packetSize)
+        public RTPacket(int opCode, int sender, RTData data)
         {
             OpCode = opCode;
             Sender = sender;
             Data = data;
-            PacketSize = packetSize;
         }
 
         public int OpCode { get; private set; }
         public int Sender { get; private set; }
         public RTData Data { get; private set; }
-        public int PacketSize { get; private set; }
     }
 
     public class GameSparksRTUnity : MonoBehaviour
@@ -80,7 +71,6 @@ namespace GameSparks.RT
             }
         }
 
-        internal Action<int> onPlayerConnect, onPlayerDisconnect;
         internal Action<RTPacket> onPacket;
         Action<bool> onReady;
         string accessToken;
@@ -92,8 +82,6 @@ namespace GameSparks.RT
             Action<bool> onReady, Action<RTPacket> onPacket)
         {
             accessToken = response.AccessToken;
-            this.onPlayerConnect = onPlayerConnect;
-            this.onPlayerDisconnect = onPlayerDisconnect;
             this.onReady = onReady;
             this.onPacket = onPacket;
         }
@@ -139,20 +127,8 @@ namespace GameSparks.RT
         {
             GameSparksRTUnity rt = GameSparksRTUnity.Current;
             if (rt == null || !rt.connected || rt.onPacket == null) return false;
-            rt.onPacket(new RTPacket(opCode, senderPeer, data, data == null ? 0 : data.Count));
+            rt.onPacket(new RTPacket(opCode, senderPeer, data));
             return true;
-        }
-
-        public static void ConnectPeer(int peer)
-        {
-            GameSparksRTUnity rt = GameSparksRTUnity.Current;
-            if (rt != null && rt.connected && rt.onPlayerConnect != null) rt.onPlayerConnect(peer);
-        }
-
-        public static void DisconnectPeer(int peer)
-        {
-            GameSparksRTUnity rt = GameSparksRTUnity.Current;
-            if (rt != null && rt.connected && rt.onPlayerDisconnect != null) rt.onPlayerDisconnect(peer);
         }
     }
 }

@@ -14,9 +14,6 @@ public static class SimpleEmailSender
         public int SMTPPort { get; set; } = 25;
         public string UserName { get; set; } = "";
         public string UserPass { get; set; } = "";
-        public bool EnableSsl { get; set; }
-        // Sender address; the user name is used when this is empty and the user name is an address.
-        public string From { get; set; } = "";
     }
 
     public static EmailSettings emailSettings = new EmailSettings();
@@ -24,8 +21,8 @@ public static class SimpleEmailSender
     // Sends asynchronously; callback gets the outcome (Error set when it could not be sent).
     public static void Send(string to, string subject, string body, string attachmentPath, SendCompletedEventHandler callback)
     {
-        string from = emailSettings.From;
-        if (string.IsNullOrEmpty(from)) from = emailSettings.UserName != null && emailSettings.UserName.Contains("@") ? emailSettings.UserName : "noreply@localhost";
+        // The sender is the user name when that is an address.
+        string from = emailSettings.UserName != null && emailSettings.UserName.Contains("@") ? emailSettings.UserName : "noreply@localhost";
 
         MailMessage message = null;
         SmtpClient client = null;
@@ -35,7 +32,6 @@ public static class SimpleEmailSender
             if (!string.IsNullOrEmpty(attachmentPath)) message.Attachments.Add(new Attachment(attachmentPath));
 
             client = new SmtpClient(emailSettings.STMPClient, emailSettings.SMTPPort);
-            client.EnableSsl = emailSettings.EnableSsl;
             if (!string.IsNullOrEmpty(emailSettings.UserName))
                 client.Credentials = new NetworkCredential(emailSettings.UserName, emailSettings.UserPass);
 

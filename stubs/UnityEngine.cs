@@ -61,7 +61,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { Check(); return tr; } }
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
 
@@ -258,8 +257,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
@@ -269,8 +267,8 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum KeyCode { None = 0, Alpha1 = 49, Alpha2 = 50 }
+    public enum LogType { Error, Warning, Log, Exception }
+    public enum KeyCode { Alpha1 = 49, Alpha2 = 50 }
 
     public class MissingReferenceException : Exception
     {
@@ -366,8 +364,6 @@ namespace UnityEngine
         }
 
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
 
         static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
 

@@ -45,7 +45,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static SceneData activeScene, keptScene = new SceneData { name = "DontDestroyOnLoad" };
         static string pendingScene;
-        static bool building, inFrame;
+        static bool building;
         internal static bool inFixed;
         internal static double time, fixedTime;
         internal static float deltaTime;
@@ -81,32 +81,27 @@ namespace UnityEngine
 
         public static void Step(float dt = 0.02f)
         {
-            inFrame = true;
             Frame++;
             deltaTime = dt;
             time += dt;
-            try
+            RunStarts();
+            while (fixedTime + Time.fixedDeltaTime <= time + Eps)
             {
-                RunStarts();
-                while (fixedTime + Time.fixedDeltaTime <= time + Eps)
-                {
-                    fixedTime += Time.fixedDeltaTime;
-                    inFixed = true;
-                    try { Resume(true); } finally { inFixed = false; }
-                }
-                Send("Update");
-                Resume(false);
-                RunInvokes();
-                RunTimers();
-                Send("LateUpdate");
-                while (pendingDestroy.Count > 0)
-                {
-                    var o = pendingDestroy[0];
-                    pendingDestroy.RemoveAt(0);
-                    DestroyNow(o);
-                }
+                fixedTime += Time.fixedDeltaTime;
+                inFixed = true;
+                try { Resume(true); } finally { inFixed = false; }
             }
-            finally { inFrame = false; }
+            Send("Update");
+            Resume(false);
+            RunInvokes();
+            RunTimers();
+            Send("LateUpdate");
+            while (pendingDestroy.Count > 0)
+            {
+                var o = pendingDestroy[0];
+                pendingDestroy.RemoveAt(0);
+                DestroyNow(o);
+            }
             if (pendingScene != null)
             {
                 string s = pendingScene;
@@ -131,7 +126,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            building = inFrame = inFixed = false;
+            building = inFixed = false;
             pendingScene = null;
             for (int i = 0; i < 3 && roots.Count + assets.Count > 0; i++)
             {

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GameSparks.Api.Messages;
 using GameSparks.Core;
 using GameSparks.RT;
-using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -100,33 +98,10 @@ public class FriendsTests : IDisposable
     // A fresh start of the program for a stored user, with svc as the service, up to the Play screen.
     Scenes.PreGameScene Start(Service svc, string user)
     {
-        EngineHost.Reset();
-        EngineHost.PlayerPrefsPath = prefs;
-        BGM.Load();
+        Player.Restart(null, prefs);
         BGM.username.Value = user;
         BGM.password.Value = "pw";
-        NM.available = new BoolReactiveProperty(false);
-        NM.authenticated = new BoolReactiveProperty(false);
-        NM.isLoggedIn = new BoolReactiveProperty(false);
-        NM.matchConfig.Reset();
-        GM.showFakeNames = GM.isTeam = false;
-        AssetLoaderManager.instance = null;
-        VideoAddManager.Instance = null;
-        VideoAddManager.showingBanner = false;
-        RTHost.Reset();
-        RTSessionManager.sessionInfo = null;
-        // NetworkManager adds NM's handlers to these on each start of a scene
-        ScriptMessage_FriendInviteMSG.Listener = null;
-        ScriptMessage_FriendInviteResponseMSG.Listener = null;
-        ScriptMessage_FriendUpdateMSG.Listener = null;
-        ScriptMessage_MatchInviteMSG.Listener = null;
-        ScriptMessage_MatchInviteResponseMSG.Listener = null;
-        ScriptMessage_FriendDeletedMSG.Listener = null;
-        ScriptMessage_LaunchFriendMatchMSG.Listener = null;
-        GS.RequestHandler = null;
-        GS.Reconnect();
         GS.RequestHandler = svc.Answer;
-        Scenes.Register();
         EngineHost.LoadScene("PreGame");
         Finger.next.Clear();
         UnityEngine.Object.DontDestroyOnLoad(new GameObject("Finger").AddComponent<Finger>().gameObject);
@@ -140,7 +115,7 @@ public class FriendsTests : IDisposable
     static void Tap(Button b)
     {
         Assert.True(b.gameObject.activeInHierarchy && b.interactable, b.name + " can't be tapped");
-        Do(b.onClick.Invoke);
+        Do(() => Player.Tap(b.gameObject));
     }
 
     static void Yes(Scenes.PreGameScene s) => Tap(s.dialog.yesButton);
@@ -154,6 +129,17 @@ public class FriendsTests : IDisposable
     static void Check(params string[] names)
     {
         foreach (string n in names) Do(() => Friend(n).checkBox.isOn = true);
+    }
+
+    // The organizer, me, with these friends online: they are checked and invited to play (the game is picked next).
+    (Service, Scenes.PreGameScene) Invite(params string[] friends)
+    {
+        var svc = new Service("me", friends);
+        foreach (string f in friends) svc.states[f] = "online";
+        var s = Start(svc, "me");
+        Check(friends);
+        Tap(s.main.invitePlayButton);
+        return (svc, s);
     }
 
     static string[] Rows(MatchLaunchController ml) => ml.users.Where(u => u.gameObject.activeSelf).Select(u => u.text).ToArray();
@@ -233,12 +219,8 @@ public class FriendsTests : IDisposable
     public void FriendMatch_InvitedAnsweredBootedLaunched_EveryPlayerSearchesWithTheSamePlayers()
     {
         // the organizer invites three online friends to a quick kingdoms match
-        var svc = new Service("me", "ann", "bob", "cid");
-        svc.states["ann"] = svc.states["bob"] = svc.states["cid"] = "online";
-        var s = Start(svc, "me");
+        var (svc, s) = Invite("ann", "bob", "cid");
         MatchLaunchController ml = s.launcher;
-        Check("ann", "bob", "cid");
-        Tap(s.main.invitePlayButton);
         Tap(s.friendsKingdomsButton);
         Tap(s.quickButton);
         GSData friends = svc.Last("InviteFriendsMatch").GetGSData("FRIENDS");
@@ -298,12 +280,8 @@ public class FriendsTests : IDisposable
     [Fact]
     public void TeamFriendMatch_OneDeclineEndsIt_ForTheOrganizerAndOnTheInviteesFeed()
     {
-        var svc = new Service("me", "ann", "bob", "cid");
-        svc.states["ann"] = svc.states["bob"] = svc.states["cid"] = "online";
-        var s = Start(svc, "me");
+        var (svc, s) = Invite("ann", "bob", "cid");
         MatchLaunchController ml = s.launcher;
-        Check("ann", "bob", "cid");
-        Tap(s.main.invitePlayButton);
         Tap(s.main.teamKingdomsButton);
         Assert.True(s.main.partnerSelectPopUp.activeSelf);
         Do(() => s.main.PickTeammate(1));
@@ -335,12 +313,8 @@ public class FriendsTests : IDisposable
     [Fact]
     public void WaitingWindow_UnknownPlayerAnswersForTheFirstRow_CancelDeletesTheMatch()
     {
-        var svc = new Service("me", "ann");
-        svc.states["ann"] = "online";
-        var s = Start(svc, "me");
+        var (svc, s) = Invite("ann");
         MatchLaunchController ml = s.launcher;
-        Check("ann");
-        Tap(s.main.invitePlayButton);
         Tap(s.friendsComplexButton);
         Tap(s.fullButton);
         Assert.Equal(new[] { "ann" }, Rows(ml));
@@ -382,7 +356,7 @@ public class FriendsTests : IDisposable
         Tap(s.onlineComplexButton);
         Tap(s.quickButton);
         Raise(D("@class", ".MatchNotFoundMessage"));
-        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Game" && Scenes.Game != null, 10f));
+        Assert.True(EngineHost.RunUntil(Player.InGame, 10f));
         EngineHost.RunFor(1f);
         Assert.True(GM.isSinglePlayer);
         Assert.Equal(GameType.QuickComplex, GM.gameType);

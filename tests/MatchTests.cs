@@ -45,7 +45,6 @@ public class MatchTests : IDisposable
     public void Dispose()
     {
         foreach (Action u in undo) u();
-        GM.isSinglePlayer = true;
         File.Delete(prefs);
     }
 
@@ -219,7 +218,7 @@ public class MatchTests : IDisposable
     // card (in Lorvilio those that fit).
     void CheckSeatZero()
     {
-        if (G == null || SceneManager.GetActiveScene().name != "Game" || GStatus.curPlayer.Value.playerIndex != 0 ||
+        if (!Player.InGame() || GStatus.curPlayer.Value.playerIndex != 0 ||
             seatZeroChecked == GStatus.cardsPlayed.Count || !G.hands[0].cards.Exists(c => c.state == CardState.Playable))
             return;
         seatZeroChecked = GStatus.cardsPlayed.Count;
@@ -239,6 +238,9 @@ public class MatchTests : IDisposable
         Fault(hand.Contains(other.CI) && GStatus.cardsPlayed.Count == seatZeroChecked, "a card you may not play was played");
     }
 
+    // the scores of the final standings box, top to bottom
+    static int[] Standings(Player _p) => _p.finalStandings.Split('\n').Skip(1).Select(l => int.Parse(l.Substring(l.LastIndexOf(' ') + 1))).ToArray();
+
     void NoFault() => Assert.True(faults.Count == 0, string.Join("\n", faults.Distinct()));
 
     // ------------------------------------------------------------------ issue 3: the start
@@ -250,9 +252,9 @@ public class MatchTests : IDisposable
         Assert.True(player.Play(600));
         Assert.Equal("Back on PreGame.", player.lines.Last());
         Assert.Equal("PreGame", SceneManager.GetActiveScene().name);
-        string[] standings = player.finalStandings.Split('\n').Skip(1).ToArray();
+        int[] standings = Standings(player);
         Assert.Equal(4, standings.Length);
-        Assert.Equal(0, standings.Sum(l => int.Parse(l.Substring(l.LastIndexOf(' ') + 1))));
+        Assert.Equal(0, standings.Sum());
         NoError();
     }
 
@@ -314,7 +316,7 @@ public class MatchTests : IDisposable
 
             // the final standings once, highest first, then back on PreGame (not an early leave)
             Assert.Equal(1, p.lines.Count(l => l == "Final standings"));
-            int[] final = p.finalStandings.Split('\n').Skip(1).Select(l => int.Parse(l.Substring(l.LastIndexOf(' ') + 1))).ToArray();
+            int[] final = Standings(p);
             Assert.Equal(sum.OrderByDescending(x => x), final);
             Assert.Equal(new[] { false }, closes);
             Assert.Equal("PreGame", SceneManager.GetActiveScene().name);
@@ -505,7 +507,7 @@ public class MatchTests : IDisposable
             Tap(G.leaveButton);
             Assert.True(early);
             Assert.Equal(human && ad ? new[] { "rewardedVideo" } : new string[0], AdsHost.Shown);
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "PreGame", 5));
+            Assert.True(EngineHost.RunUntil(Player.OnPreGame, 5));
             GM.isSinglePlayer = true;
             NoError();
         }

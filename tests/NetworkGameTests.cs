@@ -5,12 +5,7 @@ using System.Linq;
 using GameSparks.Api.Messages;
 using GameSparks.Core;
 using GameSparks.RT;
-using UniRx;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -29,39 +24,18 @@ public class NetworkGameTests : IDisposable
 
     public void Dispose()
     {
-        GM.isSinglePlayer = true;
         GM.otherPlayerWaitTimer = 60f;
-        RTHost.Reset();
-        RTSessionManager.sessionInfo = null;
-        BGM.userID.Value = "";
     }
 
     // A fresh program on the device of player _me whose realtime session for the match is up; the Game scene loaded.
     void Start(int _me, GameType _type, int _seed = 1)
     {
-        EngineHost.Reset();
         File.Delete(prefs);
-        EngineHost.PlayerPrefsPath = prefs;
-        BGM.Load();
-        NM.available = new BoolReactiveProperty(false);
-        NM.authenticated = new BoolReactiveProperty(false);
-        NM.isLoggedIn = new BoolReactiveProperty(false);
-        NM.matchConfig.Reset();
-        AssetLoaderManager.instance = null;
-        VideoAddManager.Instance = null;
-        VideoAddManager.showingBanner = false;
-        AdsHost.Reset();
-        StoreHost.Reset();
-        GS.RequestHandler = null;
-        GS.Reconnect();
-        RTHost.Reset();
-        RTSessionManager.sessionInfo = null;
-        GM.isSinglePlayer = GM.isTeam = GM.showFakeNames = false;
+        Player.Restart(_seed, prefs);
+        GM.isSinglePlayer = false;
         GM.gameType = _type;
         GM.otherPlayerWaitTimer = 60f;
         BGM.userID.Value = ids[_me];
-        UnityEngine.Random.InitState(_seed);
-        Scenes.Register();
 
         // the network object the match was found with on PreGame, kept across the change of scene
         RTHost.MakeReady();
@@ -93,16 +67,16 @@ public class NetworkGameTests : IDisposable
     static List<int> HandCodes(int _seat) => GStatus.players[_seat].hand.Select(c => (int)c.suit * 100 + c.face).OrderBy(x => x).ToList();
     List<(MsgType type, RTData data, int[] to)> Sent(MsgType _type) => sent.Where(p => p.type == _type).ToList();
 
-    static void TapCard(Card _c) => _c.controller.OnPointerClick(new PointerEventData(EventSystem.current));
+    static void TapCard(Card _c) => Player.Tap(_c.transform.gameObject);
     static Card FirstPlayable() => CardManager.instance.cardList.FirstOrDefault(c => c.playerIndex == 0 && c.state == CardState.Playable);
 
     // The local player: Yes to an offer, the first kingdom offered, the first playable card on its turn.
     void Me()
     {
         if (g.dialog.content.activeInHierarchy && g.dialog.yesButton.gameObject.activeInHierarchy)
-            g.dialog.yesButton.onClick.Invoke();
+            Player.Tap(g.dialog.yesButton.gameObject);
         else if (g.kingdoms.internalObjects.activeInHierarchy)
-            g.kingdoms.kingdomButtons.First(b => b.activeInHierarchy).GetComponent<Button>().onClick.Invoke();
+            Player.Tap(g.kingdoms.kingdomButtons.First(b => b.activeInHierarchy));
         else if (GStatus.curPlayer.Value.playerIndex == 0 && GM.isSynced && FirstPlayable() != null)
             TapCard(FirstPlayable());
     }
@@ -241,7 +215,7 @@ public class NetworkGameTests : IDisposable
         Deliver(MsgType.PickKingdom, 1, new RTData().SetInt(1, (int)Kingdom.Complex));
         Assert.True(Run(() => g.dialog.yesButton.gameObject.activeInHierarchy, 5));
         Assert.Equal(Kingdom.Complex, GStatus.curKingdom.Value);
-        g.dialog.yesButton.onClick.Invoke();
+        Player.Tap(g.dialog.yesButton.gameObject);
         Assert.True(Run(() => Sent(MsgType.DoubleDownCheckIn).Any(), 5));
         Assert.Equal(112, Code(Sent(MsgType.DoubleDownCard)[0].data));
         Assert.Equal("u-ben", Sent(MsgType.DoubleDownCheckIn).Single().data.GetString(1));

@@ -9,11 +9,9 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GameSparks.Core;
-using UniRx;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -80,40 +78,30 @@ public class NetworkSessionTests : IDisposable
         File.Delete(prefs);
     }
 
-    // A fresh start of the program on a device that stores user/pass, with svc as the service (null: offline).
-    static Scenes.PreGameScene Start(Service svc, string user = "", string pass = "")
+    // A fresh start of the program (the example's) on a device that stores user/pass, with svc as the service (null:
+    // offline), up to the Play screen unless play is false.
+    static Scenes.PreGameScene Start(Service svc, string user = "", string pass = "", bool play = true)
     {
-        EngineHost.Reset();
         File.Delete(prefs);
-        EngineHost.PlayerPrefsPath = prefs;
-        BGM.Load();
+        Player.Restart(null, prefs);
         (BGM.username.Value, BGM.password.Value) = (user, pass);
-        BGM.userID.Value = BGM.displayName.Value = BGM.email.Value = "";
-        BGM.gold.Value = BGM.expPoints.Value = 0;
-        BGM.otherLogin = BGM.returnToPlay = GM.showFakeNames = VideoAddManager.showingBanner = false;
+        BGM.otherLogin = BGM.returnToPlay = false;
         BGM.nextVideoViewTime = DateTime.MinValue;
-        (NM.available, NM.authenticated, NM.isLoggedIn) = (new BoolReactiveProperty(), new BoolReactiveProperty(), new BoolReactiveProperty());
-        NM.matchConfig.Reset();
-        (AssetLoaderManager.instance, VideoAddManager.Instance, AssetLoaderManager.isGame) = (null, null, false);
-        AdsHost.Reset();
-        StoreHost.Reset();
+        AssetLoaderManager.isGame = false;
         MyIAPManager.iapActive.Value = false;
-        GS.RequestHandler = null;
-        GS.Reconnect();
         GS.RequestHandler = svc == null ? null : svc.Answer;
-        Scenes.Register();
         EngineHost.LoadScene("PreGame");
-        return Scenes.PreGame;
+        Scenes.PreGameScene s = Scenes.PreGame;
+        if (play)
+            Assert.True(EngineHost.RunUntil(() => s.main.contents.activeInHierarchy, 10f), "the Play screen never showed");
+        return s;
     }
-
-    static void ToPlay(Scenes.PreGameScene s) =>
-        Assert.True(EngineHost.RunUntil(() => s.main.contents.activeInHierarchy, 10f), "the Play screen never showed");
 
     // The local game that follows when matchmaking finds nobody.
     static Scenes.GameScene ToGame()
     {
         GS.RaiseMessage(D("@class", ".MatchNotFoundMessage"));
-        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Game" && Scenes.Game != null, 10f));
+        Assert.True(EngineHost.RunUntil(Player.InGame, 10f));
         EngineHost.RunFor(0.5f);
         return Scenes.Game;
     }
@@ -121,7 +109,7 @@ public class NetworkSessionTests : IDisposable
     static void Tap(Button b)
     {
         Assert.True(b.gameObject.activeInHierarchy && b.interactable, b.name + " can't be tapped");
-        b.onClick.Invoke();
+        Player.Tap(b.gameObject);
         EngineHost.RunFor(0.06f); // the service answers in later frames
     }
 
@@ -192,8 +180,7 @@ public class NetworkSessionTests : IDisposable
     [Fact]
     public void Offline_SplashGoesOnToPlayAsGuest()
     {
-        var s = Start(null, "bob", "pw1");
-        ToPlay(s);
+        Start(null, "bob", "pw1");
         Assert.Equal((false, false, false, ""), (NM.available.Value, NM.authenticated.Value, NM.isLoggedIn.Value, BGM.userID.Value));
         NoError();
     }
@@ -203,7 +190,6 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         var s = Start(svc, "bob", "pw1");
-        ToPlay(s);
         Assert.True(NM.isLoggedIn.Value);
         Assert.Equal(("u-7", "Bobby", 50, 120, "bob@example.com"), (BGM.userID.Value, BGM.displayName.Value, BGM.gold.Value, BGM.expPoints.Value, BGM.email.Value));
         Assert.Equal(("50", "User: bob"), (s.main.goldText.text, s.main.friendsUserName.text));
@@ -229,14 +215,13 @@ public class NetworkSessionTests : IDisposable
     public void LoginErrors_UserFallsBackToDevice_DeviceRefusedStaysOffline()
     {
         var svc = new Service();
-        var s = Start(svc, "bob", "wrong");
-        ToPlay(s);
+        Start(svc, "bob", "wrong");
         Assert.Equal(new[] { "AuthenticationRequest", "DeviceAuthenticationRequest", "AccountDetailsRequest" }, svc.Keys.Take(3));
         Assert.Equal((true, false, "guest-1"), (NM.authenticated.Value, NM.isLoggedIn.Value, BGM.userID.Value));
 
         svc = new Service();
         svc.on["DeviceAuthenticationRequest"] = r => Error();
-        Start(svc);
+        Start(svc, play: false);
         EngineHost.RunFor(1f);
         Assert.Contains("DeviceAuthenticationRequest", svc.Keys);
         Assert.Equal((false, ""), (NM.authenticated.Value, BGM.userID.Value));
@@ -248,7 +233,6 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         var s = Start(svc, "bob", "pw1");
-        ToPlay(s);
         GS.RaiseMessage(D("@class", ".SessionTerminatedMessage"));
         EngineHost.Step();
         Assert.Equal((true, true, "Another device has logged in with your username"), (BGM.otherLogin, s.dialog.content.activeSelf, s.dialog.msg.text));
@@ -262,12 +246,12 @@ public class NetworkSessionTests : IDisposable
     public void SessionTerminated_InGame_GoesBackToPreGame()
     {
         var svc = new Service();
-        ToPlay(Start(svc, "bob", "pw1"));
+        Start(svc, "bob", "pw1");
         var g = ToGame();
         GS.RaiseMessage(D("@class", ".SessionTerminatedMessage"));
         EngineHost.Step();
         Assert.Equal((true, "Another device has logged in with your username", ""), (BGM.returnToPlay, g.dialog.msg.text, PersistanceManager.GetUsername()));
-        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "PreGame", 10f));
+        Assert.True(EngineHost.RunUntil(Player.OnPreGame, 10f));
         NoError();
     }
 
@@ -277,7 +261,7 @@ public class NetworkSessionTests : IDisposable
     public void AccountSettings_SavesNameEmailAndPassword()
     {
         var svc = new Service();
-        ToPlay(Start(svc, "bob", "pw1"));
+        Start(svc, "bob", "pw1");
         var ac = UnityEngine.Object.FindObjectOfType<AccountSettingsController>();
         Assert.Equal(("Bobby", "bob@example.com"), (ac.displayNameTextActive.text, ac.emailAddressTextActive.text));
 
@@ -309,7 +293,7 @@ public class NetworkSessionTests : IDisposable
     public void AccountSettings_Validation_EmptyUnchangedMismatchedAndMalformed()
     {
         var svc = new Service();
-        ToPlay(Start(svc, "bob", "pw1"));
+        Start(svc, "bob", "pw1");
         var ac = UnityEngine.Object.FindObjectOfType<AccountSettingsController>();
 
         Tap(ac.displayNameEdit);
@@ -342,7 +326,7 @@ public class NetworkSessionTests : IDisposable
     public void AccountSettings_ServiceRefuses_NothingChanges()
     {
         var svc = new Service();
-        ToPlay(Start(svc, "bob", "pw1"));
+        Start(svc, "bob", "pw1");
         svc.on["ValidateEmail"] = svc.on["SetEmailAddress"] = svc.on["ChangeUserDetailsRequest"] = r => Error();
         var ac = UnityEngine.Object.FindObjectOfType<AccountSettingsController>();
 
@@ -382,8 +366,7 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         svc.on["RetrievePassword"] = r => D("scriptData", D("username", "bob", "password", "s3cret"));
-        var s = Start(svc);
-        ToPlay(s);
+        Start(svc);
         Task<string> mail = SmtpServer(out int port);
         var fe = Recovery("bob@example.com", port);
 
@@ -404,7 +387,7 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         svc.on["RetrievePassword"] = r => Error();
-        ToPlay(Start(svc));
+        Start(svc);
         var closed = new TcpListener(IPAddress.Loopback, 0);
         closed.Start();
         int port = ((IPEndPoint)closed.LocalEndpoint).Port;
@@ -426,7 +409,7 @@ public class NetworkSessionTests : IDisposable
     public void Rewards_CreditGoldAndExp_VideoDoublesCoinsAndLeaves()
     {
         var svc = new Service();
-        ToPlay(Start(svc, "bob", "pw1"));
+        Start(svc, "bob", "pw1");
         var g = ToGame();
         g.rewards.ShowDialog(30, 20, 150, 300, null);
         EngineHost.RunFor(0.06f);
@@ -438,7 +421,7 @@ public class NetworkSessionTests : IDisposable
         Tap(g.rewards.videoButton.GetComponent<Button>());
         Assert.Contains("rewardedVideo", AdsHost.Shown);
         Assert.Equal(("Thank you for watching this video, you've been rewarded 40 coins", 220), (g.dialog.msg.text, BGM.gold.Value));
-        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "PreGame", 10f));
+        Assert.True(EngineHost.RunUntil(Player.OnPreGame, 10f));
         NoError();
     }
 
@@ -448,7 +431,6 @@ public class NetworkSessionTests : IDisposable
         var svc = new Service();
         svc.on["AddGold"] = svc.on["AddExp"] = r => Error();
         var s = Start(svc, "bob", "pw1");
-        ToPlay(s);
         AdsHost.SetReady(true);
         Tap(s.main.watchVideoButton.GetComponent<Button>());
         Assert.Equal(("Thank you for watching this video, you've been rewarded 10 coins", 10, 50), (s.dialog.msg.text, svc.Last("AddGold").GetInt("GOLD"), BGM.gold.Value));
@@ -481,7 +463,6 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         var s = Start(svc, "bob", "pw1");
-        ToPlay(s);
         ShopItemController item = StoreItem(s);
         Assert.False(MyIAPManager.iapActive.Value);
         Buy("product");
@@ -503,7 +484,6 @@ public class NetworkSessionTests : IDisposable
         var svc = new Service();
         svc.on["PurchaseItem"] = r => Error();
         var s = Start(svc, "bob", "pw1");
-        ToPlay(s);
         StoreHost.MakePaid();
         ShopItemController item = StoreItem(s);
         Buy(item.androidID = ProductID(2));
@@ -521,13 +501,13 @@ public class NetworkSessionTests : IDisposable
     public void FakeNames_FromServiceOrFixedOnError()
     {
         var svc = new Service();
-        ToPlay(Start(svc));
+        Start(svc);
         var g = ToGame();
         Assert.Equal(new[] { "Ann", "Lea", "Max" }, g.players.Skip(1).Select(p => p.nameLabel.text));
         NoError();
 
         svc.on["RetrieveNickNames"] = r => Error();
-        ToPlay(Start(svc));
+        Start(svc);
         g = ToGame();
         Assert.Contains("RetrieveNickNames", svc.Keys);
         Assert.Equal(new[] { "Bill", "Henry", "Bob" }, g.players.Skip(1).Select(p => p.nameLabel.text));

@@ -4,7 +4,6 @@ using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
-using UniRx;
 using Xunit;
 
 // BGM and the PreGame scene: settings kept on the device, splash, screen switching, messages, options, the main
@@ -15,31 +14,12 @@ public class PreGameTests : IDisposable
 
     public void Dispose()
     {
-        GS.RequestHandler = null;
-        BGM.userID.Value = BGM.displayName.Value = "";
-        BGM.gold.Value = BGM.expPoints.Value = 0;
         File.Delete(prefs);
         File.Delete(prefs + ".empty");
     }
 
-    // A new start of the program on the given PlayerPrefs file: a new engine, the settings read from the file.
-    void Restart(string _prefs = null)
-    {
-        EngineHost.Reset();
-        AssetLoaderManager.instance = null;
-        VideoAddManager.Instance = null;
-        VideoAddManager.showingBanner = false;
-        NM.available = new BoolReactiveProperty(false);
-        NM.authenticated = new BoolReactiveProperty(false);
-        NM.isLoggedIn = new BoolReactiveProperty(false);
-        GameSparks.Api.Messages.ScriptMessage_FriendInviteMSG.Listener = null;
-        GS.RequestHandler = null;
-        GS.Reset();
-        AdsHost.Reset();
-        EngineHost.PlayerPrefsPath = _prefs ?? prefs;
-        BGM.Load();
-        Scenes.Register();
-    }
+    // A new start of the program (the example's) on the given PlayerPrefs file: a new engine, the settings read from the file.
+    void Restart(string _prefs = null) => Player.Restart(null, _prefs ?? prefs);
 
     // Starts the program and waits for the Play screen (the splash goes on by itself).
     Scenes.PreGameScene Open(string _user = null)
@@ -54,8 +34,7 @@ public class PreGameTests : IDisposable
     // a tap on what is on screen (as the example's player taps), then a frame
     static void Tap(UnityEngine.UI.Button _b)
     {
-        if (_b.gameObject.activeInHierarchy && _b.enabled && _b.interactable)
-            _b.onClick.Invoke();
+        Player.Tap(_b.gameObject);
         EngineHost.Step();
     }
 
