@@ -16,7 +16,7 @@ public class CardController : MonoBehaviour, IPointerClickHandler
     public Image backImage;
 
     // seconds a move takes
-    public float moveTime = 0.25f;
+    const float moveTime = 0.25f;
 
     private Image frontImage;
     private CardManager manager;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UniRx;
 using GameSparks.Api.Requests;
@@ -106,7 +107,7 @@ public static class GM
 
     // the card offered to the local player to double down, and the dialog that asks
     public static Card ddOffer = null;
-    public static DialogController ddDialog = null;
+    private static DialogController ddDialog = null;
     private static List<CardInfo> ddOffers = new List<CardInfo>();
 
     private static int handsDoneDealing = 0;
@@ -193,7 +194,7 @@ public static class GM
         {
             return null;
         }
-        return CardManager.instance.cardList.Find(c => c.suit == _suit && c.face == _face);
+        return CardManager.GetCard(new CardInfo(_suit, _face, false));
     }
 
     /// <summary>
@@ -390,19 +391,7 @@ public static class GM
         else
         {
             // highest score first; ties keep seat order
-            List<PlayerInfo> sorted = new List<PlayerInfo>();
-            foreach (PlayerInfo p in GStatus.players)
-            {
-                int at = sorted.FindIndex(s => s.score.Value < p.score.Value);
-                if (at < 0)
-                {
-                    sorted.Add(p);
-                }
-                else
-                {
-                    sorted.Insert(at, p);
-                }
-            }
+            List<PlayerInfo> sorted = GStatus.players.OrderByDescending(p => p.score.Value).ToList();
 
             for (int i = 0; i < sorted.Count; i++)
             {

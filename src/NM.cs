@@ -195,7 +195,7 @@ public static partial class NM {
     /// server whether the address may be used, and shows the matching image.
     /// </summary>
     public static void ValidateEmail(string _email, Image _validImage, Image _invalidImage, bool _allowEmpty, Action _onValid, Action _onInvalid) {
-        if (_email != null && _allowEmpty && _email == "") {
+        if (_allowEmpty && _email == "") {
             EmailChecked(true, _validImage, _invalidImage, _onValid, _onInvalid);
             return;
         }
@@ -233,14 +233,10 @@ public static partial class NM {
     /// otherwise it has been paid in the app store and the server grants it.
     /// </summary>
     public static void PurchaseItem(string _itemID, bool _withGold, Action _onOk, Action _onFail) {
-        Action<GSTypedResponse> answer = _response => {
-            if (_response.HasErrors) {
-                _onFail?.Invoke();
-                return;
-            }
+        Action<GSTypedResponse> answer = _response => Answer(_response, "buy " + _itemID, () => {
             if (_withGold) GetAccountDetails();
             _onOk?.Invoke();
-        };
+        }, _onFail);
         if (_withGold) new BuyVirtualGoodsRequest().SetShortCode(_itemID).SetCurrencyShortCode("GOLD").SetQuantity(1).Send(answer);
         else new LogEventRequest_PurchaseItem().Set_ITEMID(_itemID).Send(answer);
     }

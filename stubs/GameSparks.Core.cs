@@ -2,7 +2,7 @@
 // a plain replacement so the game's scripts run without the GameSparks service.
 //
 // No service is reachable. GS keeps a connection object in the scene ("GameSparks", kept across scene loads and made
-// again when gone) that tries to connect in its first frame and then every GS.RetrySeconds of engine time; each
+// again when gone) that tries to connect in its first frame and then every 5 s of engine time; each
 // attempt without a service raises GS.GameSparksAvailable(false). A request is answered in the next frame; one sent
 // while nothing answers gets an error response: {"error":{"error":"timeout"}}.
 //
@@ -21,7 +21,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Json;
 using GameSparks.Api.Messages;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -39,11 +38,9 @@ namespace GameSparks.Core
             data = values as Dictionary<string, object> ?? new Dictionary<string, object>(values ?? new Dictionary<string, object>());
         }
 
-        public IDictionary<string, object> BaseData { get { return data; } }
+        internal IDictionary<string, object> BaseData { get { return data; } }
 
-        public string JSON { get { return JsonSerializer.Serialize(Plain(data)); } }
-
-        public bool ContainsKey(string key) { return data.ContainsKey(key); }
+        internal bool ContainsKey(string key) { return data.ContainsKey(key); }
 
         object Get(string key)
         {
@@ -64,7 +61,7 @@ namespace GameSparks.Core
             return IsNumber(v) || v is bool ? Convert.ToString(v, CultureInfo.InvariantCulture) : null;
         }
 
-        public double? GetNumber(string key)
+        double? GetNumber(string key)
         {
             object v = Get(key);
             return IsNumber(v) ? Convert.ToDouble(v, CultureInfo.InvariantCulture) : (double?)null;
@@ -115,18 +112,6 @@ namespace GameSparks.Core
             IDictionary<string, object> d = v as IDictionary<string, object>;
             return d == null ? null : new GSData(d);
         }
-
-        // Values as plain dictionaries/lists, for JSON.
-        static object Plain(object v)
-        {
-            if (v is GSData) return Plain(((GSData)v).data);
-            if (v is IDictionary<string, object>)
-                return ((IDictionary<string, object>)v).ToDictionary(p => p.Key, p => Plain(p.Value));
-            if (!(v is string) && v is IEnumerable) return ((IEnumerable)v).Cast<object>().Select(Plain).ToList();
-            return v;
-        }
-
-        public override string ToString() { return JSON; }
     }
 
     public class GSRequestData : GSData
@@ -216,11 +201,11 @@ namespace GameSparks.Core
             remove { availableHandlers -= value; }
         }
 
-        public static bool Available { get; private set; }
+        static bool Available { get; set; }
         public static GSPlatform GSPlatform { get; } = new GSPlatform();
 
         // Seconds between connection attempts while no service answers.
-        public static float RetrySeconds = 5f;
+        const float RetrySeconds = 5f;
 
         // Test hook: the service (see the file header).
         public static Func<GSRequestData, GSData> RequestHandler;

@@ -4,9 +4,8 @@
 //
 // Test hooks (StoreHost, not part of Unity IAP):
 // - StoreHost.MakePaid(): from then on Initialize calls OnInitialized with the builder's products, and
-//   InitiatePurchase calls ProcessPurchase with the product bought.
-// - StoreHost.Prices (Dictionary<string, decimal>): product id -> price shown in its metadata (0 when absent).
-// - StoreHost.Reset(): unpaid again, no prices.
+//   InitiatePurchase calls ProcessPurchase with the product bought; every product's price is 0.
+// - StoreHost.Reset(): unpaid again.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -110,9 +109,7 @@ namespace UnityEngine.Purchasing
         {
             if (!StoreHost.Paid) { listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable); return; }
             if (builder.products.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
-            decimal price;
-            ProductCollection products = new ProductCollection(builder.products.Select(d =>
-                new Product(d, new ProductMetadata(StoreHost.Prices.TryGetValue(d.id, out price) ? price : 0m))));
+            ProductCollection products = new ProductCollection(builder.products.Select(d => new Product(d, new ProductMetadata(0m))));
             listener.OnInitialized(new StoreController(listener, products), new ExtensionProvider());
         }
 
@@ -144,14 +141,9 @@ namespace UnityEngine.Purchasing
     public static class StoreHost
     {
         public static bool Paid { get; private set; }
-        public static Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
 
         public static void MakePaid() { Paid = true; }
 
-        public static void Reset()
-        {
-            Paid = false;
-            Prices = new Dictionary<string, decimal>();
-        }
+        public static void Reset() { Paid = false; }
     }
 }
