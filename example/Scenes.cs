@@ -36,6 +36,13 @@ public static class Scenes
         // options: sound and music toggles, privacy link, quit, logout
         public OptionsController options;
         public Button soundButton, musicButton, privacyButton, quitButton, logoutButton;
+        // the Play screen's account box (a guest's Register opens it): its login box's "Forgot password", the recovery
+        // box's send
+        public PlayController account;
+        public Button forgotPasswordButton, sendPasswordButton;
+        // the account settings panel (the Play screen's UpdateAccount button opens it) and its close
+        public AccountSettingsController accountSettings;
+        public Button closeAccountSettingsButton;
     }
 
     /// <summary>What a player of the Game scene touches or looks at.</summary>
@@ -271,8 +278,8 @@ public static class Scenes
         s.logoutButton = Btn("Logout", optGo.transform, oc.Logout);
 
         // account settings
-        var accGo = Node("AccountSettings", canvas);
-        AccountSettingsController ac = accGo.AddComponent<AccountSettingsController>();
+        var accGo = Node("AccountSettings", canvas, false);
+        AccountSettingsController ac = s.accountSettings = accGo.AddComponent<AccountSettingsController>();
         Transform a = accGo.transform;
         ac.displayNameInput = Node("DisplayNameInput", a).AddComponent<InputField>();
         ac.emailInput = Node("EmailInput", a).AddComponent<InputField>();
@@ -293,12 +300,32 @@ public static class Scenes
         ac.emailInput.onValueChanged.AddListener(_ => ac.ValidifyEmail());
         ac.passwordInput.onValueChanged.AddListener(_ => ac.ValidifyPassword());
         ac.verifyPasswordInput.onValueChanged.AddListener(_ => ac.ValidifyPasswordReentry());
+        // nothing to save or re-enter yet (the Validify methods set these as the fields change)
+        ac.displayNameSave.interactable = ac.emailAddressSave.interactable = ac.changePasswordSave.interactable = false;
+        ac.verifyPasswordInput.interactable = false;
+        ac.nonValidPasswordImage.gameObject.SetActive(false);
+        ac.nonValidEmailImage.enabled = false;
+        mc.updateAccountOb.GetComponent<Button>().onClick.AddListener(() => accGo.SetActive(true));
+        s.closeAccountSettingsButton = Btn("Close", a, () => accGo.SetActive(false));
 
-        // password recovery (mail goes to this machine)
-        var forgotGo = Node("ForgotEmail", canvas);
-        ForgotEmailController fe = forgotGo.AddComponent<ForgotEmailController>();
-        fe.LoginBox = Node("LoginBox", forgotGo.transform);
-        fe.RecoveryBox = Node("RecoveryBox", forgotGo.transform, false);
+        // the Play screen's account box: log in or register while the user name and password hold something, or the
+        // password recovery box (mail goes to this machine)
+        var accountGo = Node("Account", c);
+        PlayController pc = s.account = accountGo.AddComponent<PlayController>();
+        pc.accountBox = Node("Box", accountGo.transform, false);
+        pc.LoginBox = Node("LoginBox", pc.accountBox.transform);
+        pc.RecoveryBox = Node("RecoveryBox", pc.accountBox.transform, false);
+        pc.usernameInput = Node("UserName", pc.LoginBox.transform).AddComponent<InputField>();
+        pc.passwordInput = Node("Password", pc.LoginBox.transform).AddComponent<InputField>();
+        pc.usernameInput.onValueChanged.AddListener(_ => pc.ValidifyLogin());
+        pc.passwordInput.onValueChanged.AddListener(_ => pc.ValidifyLogin());
+        pc.loginButton = Btn("Login", pc.LoginBox.transform, pc.Login);
+        pc.registerButton = Btn("Register", pc.LoginBox.transform, pc.Register);
+        pc.loginButton.interactable = pc.registerButton.interactable = false;
+        s.forgotPasswordButton = Btn("ForgotPassword", pc.LoginBox.transform, pc.ForgotPassword);
+        ForgotEmailController fe = accountGo.AddComponent<ForgotEmailController>();
+        fe.LoginBox = pc.LoginBox;
+        fe.RecoveryBox = pc.RecoveryBox;
         fe.To = Node("To", fe.RecoveryBox.transform).AddComponent<InputField>();
         fe.SMTPClient = "localhost";
         fe.SMTPPort = 25;
@@ -306,7 +333,7 @@ public static class Scenes
         fe.UserPass = "";
         fe.Subject = "Your password";
         fe.Body = "";
-        Btn("Send", fe.RecoveryBox.transform, fe.sendEmail);
+        s.sendPasswordButton = Btn("Send", fe.RecoveryBox.transform, fe.sendEmail);
 
         var initGo = Node("GameInitialization", canvas);
         initGo.AddComponent<GameInitializationController>().blackOut = Node("BlackOut", initGo.transform, false);

@@ -98,6 +98,9 @@ public static partial class NM {
         new AuthenticationRequest().SetUserName(BGM.username.Value).SetPassword(BGM.password.Value).Send(_response => {
             if (_response.HasErrors) {
                 Debug.LogError("User login failed for " + BGM.username.Value);
+                // a refused user name and password are not kept
+                BGM.username.Value = "";
+                BGM.password.Value = "";
                 if (_onFail != null) _onFail();
                 else authenticated.SetValueAndForceNotify(false);
                 return;

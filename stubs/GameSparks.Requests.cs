@@ -14,6 +14,16 @@ namespace GameSparks.Api.Requests
         public AuthenticationRequest SetPassword(string password) { request.AddString("password", password); return this; }
     }
 
+    // A new user account.
+    public class RegistrationRequest : GSTypedRequest<RegistrationRequest, RegistrationResponse>
+    {
+        public RegistrationRequest() : base("RegistrationRequest") { }
+
+        public RegistrationRequest SetUserName(string userName) { request.AddString("userName", userName); return this; }
+        public RegistrationRequest SetPassword(string password) { request.AddString("password", password); return this; }
+        public RegistrationRequest SetDisplayName(string displayName) { request.AddString("displayName", displayName); return this; }
+    }
+
     public class DeviceAuthenticationRequest : GSTypedRequest<DeviceAuthenticationRequest, AuthenticationResponse>
     {
         public DeviceAuthenticationRequest() : base("DeviceAuthenticationRequest") { }

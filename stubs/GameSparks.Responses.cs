@@ -23,6 +23,11 @@ namespace GameSparks.Api.Responses
         public string UserId { get { return response.GetString("userId"); } }
     }
 
+    public class RegistrationResponse : GSTypedResponse
+    {
+        public RegistrationResponse(GSData data) : base(data) { }
+    }
+
     public class AccountDetailsResponse : GSTypedResponse
     {
         public AccountDetailsResponse(GSData data) : base(data) { }

@@ -1,6 +1,7 @@
 // Stand-in for the SimpleEmailSender helper: a plain replacement that hands the mail on to
 // System.Net.Mail.SmtpClient. The SMTP server is a setting (emailSettings.STMPClient / SMTPPort, default
-// "localhost" and 25), so it can point at a listener on this machine.
+// "localhost" and 25), so it can point at a listener on this machine. As the engine's own SmtpClient does, the outcome
+// comes through the synchronization context of the thread that sent (the engine's main thread runs it in a frame).
 using System;
 using System.ComponentModel;
 using System.Net;
@@ -35,11 +36,12 @@ public static class SimpleEmailSender
             if (!string.IsNullOrEmpty(emailSettings.UserName))
                 client.Credentials = new NetworkCredential(emailSettings.UserName, emailSettings.UserPass);
 
+            AsyncOperation op = AsyncOperationManager.CreateOperation(null);
             client.SendCompleted += (sender, e) =>
             {
                 message.Dispose();
                 client.Dispose();
-                if (callback != null) callback(sender, e);
+                op.PostOperationCompleted(_ => { if (callback != null) callback(sender, e); }, null);
             };
             client.SendAsync(message, null);
         }

@@ -1,11 +1,14 @@
 // Stand-in for the Unity engine's player loop: the host (example program, tests) registers scene builders and
 // prefabs and steps frames on its own clock; EngineHost calls the scripts' messages, coroutines, Invoke timers,
-// UniRx timers and scene loads in the order the engine does. A plain replacement so the game runs without Unity.
+// UniRx timers, scene loads and what other threads post to the main thread's synchronization context in the order
+// the engine does. A plain replacement so the game runs without Unity.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -32,6 +35,14 @@ namespace UnityEngine
             internal bool dead;
         }
 
+        // The engine's synchronization context of the main thread (the one that steps the frames): what is posted to
+        // it, e.g. the completion of SmtpClient.SendAsync, runs in the frame loop after the coroutines of Update.
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            internal readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+        }
+
         const double Eps = 1e-5;
         const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -44,6 +55,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static SceneData activeScene, keptScene = new SceneData { name = "DontDestroyOnLoad" };
+        static MainThreadContext context = new MainThreadContext();
         static string pendingScene;
         static bool building;
         internal static bool inFixed;
@@ -81,6 +93,7 @@ namespace UnityEngine
 
         public static void Step(float dt = 0.02f)
         {
+            if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
             Frame++;
             deltaTime = dt;
             time += dt;
@@ -93,6 +106,7 @@ namespace UnityEngine
             }
             Send("Update");
             Resume(false);
+            RunPosted();
             RunInvokes();
             RunTimers();
             Send("LateUpdate");
@@ -140,6 +154,7 @@ namespace UnityEngine
             Frame = 0;
             activeScene = null;
             keptScene = new SceneData { name = "DontDestroyOnLoad" };
+            context = new MainThreadContext();
             LastException = null;
             LastOpenedURL = null;
             QuitRequested = false;
@@ -652,6 +667,16 @@ namespace UnityEngine
                 if (co.done || fixedStep != co.wait is WaitForFixedUpdate) continue;
                 if (!fixedStep && (co.frame >= Frame || co.wait is WaitForSeconds && time < co.resumeAt - Eps || co.wait is Coroutine c && !c.done)) continue;
                 Advance(co);
+            }
+        }
+
+        // What was posted before this point of the frame; what those callbacks post waits for the next one.
+        static void RunPosted()
+        {
+            for (int n = context.posted.Count; n > 0 && context.posted.TryDequeue(out var p); n--)
+            {
+                try { p.Item1(p.Item2); }
+                catch (Exception e) { Report(e); }
             }
         }
 

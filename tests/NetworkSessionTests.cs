@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -121,21 +122,22 @@ public class NetworkSessionTests : IDisposable
 
     static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
 
-    // What BGM.ShowMSG shows after act, once the service's answer has come in the next frame (the message may then
-    // come from another thread).
+    // What BGM.ShowMSG shows after act, once the answer (the service's, or the mail's from another thread) has come
+    // in a frame: on the thread of the frames.
     static string Shown(Action act)
     {
         string shown = null;
-        var done = new ManualResetEventSlim();
-        BGM.ShowMSGDelegate h = (m, d, a) => { shown = m; done.Set(); };
+        int thread = 0;
+        BGM.ShowMSGDelegate h = (m, d, a) => { thread = Environment.CurrentManagedThreadId; shown = m; };
         BGM.OnShowMSG += h;
         try
         {
             act();
-            EngineHost.Step();
-            Assert.True(done.Wait(15000), "no message shown");
+            for (var t = Stopwatch.StartNew(); shown == null && t.ElapsedMilliseconds < 15000; Thread.Sleep(1))
+                EngineHost.Step();
         }
         finally { BGM.OnShowMSG -= h; }
+        Assert.Equal(Environment.CurrentManagedThreadId, thread);
         return shown;
     }
 
@@ -215,9 +217,10 @@ public class NetworkSessionTests : IDisposable
     public void LoginErrors_UserFallsBackToDevice_DeviceRefusedStaysOffline()
     {
         var svc = new Service();
-        Start(svc, "bob", "wrong");
+        var s = Start(svc, "bob", "wrong");
         Assert.Equal(new[] { "AuthenticationRequest", "DeviceAuthenticationRequest", "AccountDetailsRequest" }, svc.Keys.Take(3));
         Assert.Equal((true, false, "guest-1"), (NM.authenticated.Value, NM.isLoggedIn.Value, BGM.userID.Value));
+        Assert.Equal(("", "Guest Account"), (PersistanceManager.GetUsername(), s.main.friendsUserName.text));
 
         svc = new Service();
         svc.on["DeviceAuthenticationRequest"] = r => Error();
@@ -255,14 +258,70 @@ public class NetworkSessionTests : IDisposable
         NoError();
     }
 
+    // ------------------------------------------------------------------ the account box
+
+    // A guest's Register opens it; Login and Register wait for both fields.
+    static PlayController AccountBox(Scenes.PreGameScene s, string user, string pass)
+    {
+        Tap(s.main.guestRegister.GetComponent<Button>());
+        PlayController pc = s.account;
+        Type(pc.usernameInput, user);
+        Assert.False(pc.loginButton.interactable || pc.registerButton.interactable);
+        Type(pc.passwordInput, pass);
+        return pc;
+    }
+
+    [Fact]
+    public void AccountBox_LogsIn_RefusedBackToGuest()
+    {
+        var svc = new Service();
+        var s = Start(svc);
+        PlayController pc = AccountBox(s, "bob", "pw1");
+        Tap(pc.loginButton);
+        Assert.Equal((true, false, "User: bob", "50", "bob"), (NM.isLoggedIn.Value, pc.accountBox.activeSelf, s.main.friendsUserName.text, s.main.goldText.text, PersistanceManager.GetUsername()));
+
+        s = Start(svc);
+        Tap(AccountBox(s, "bob", "wrong").loginButton);
+        Assert.Equal("The user name or password is not right, please try again", s.dialog.msg.text);
+        Assert.Equal(new[] { "AuthenticationRequest", "DeviceAuthenticationRequest", "AccountDetailsRequest" }, svc.Keys.Skip(svc.Keys.Count - 3));
+        Assert.Equal(("", "", "Guest Account", false), (PersistanceManager.GetUsername(), PersistanceManager.GetPassword(), s.main.friendsUserName.text, s.main.multiplayerButton.interactable));
+        NoError();
+    }
+
+    [Fact]
+    public void AccountBox_Registers_NameTakenRefused()
+    {
+        var svc = new Service();
+        svc.on["RegistrationRequest"] = r => r.GetString("userName") == "bob" ? D() : Error();
+        var s = Start(svc);
+        PlayController pc = AccountBox(s, "carol", "pw1");
+        Tap(pc.registerButton);
+        Assert.Equal(("That user name is already taken, please choose another one", "Guest Account"), (s.dialog.msg.text, s.main.friendsUserName.text));
+        Assert.DoesNotContain("AuthenticationRequest", svc.Keys);
+
+        Type(pc.usernameInput, "bob");
+        Tap(pc.registerButton);
+        GSRequestData r = svc.Last("RegistrationRequest");
+        Assert.Equal(("bob", "pw1", "bob"), (r.GetString("userName"), r.GetString("password"), r.GetString("displayName")));
+        Assert.Equal((true, false, "User: bob"), (NM.isLoggedIn.Value, pc.accountBox.activeSelf, s.main.friendsUserName.text));
+        NoError();
+    }
+
     // ------------------------------------------------------------------ account settings
+
+    // The panel, from the Play screen's button.
+    static AccountSettingsController Settings(Scenes.PreGameScene s)
+    {
+        Tap(s.main.updateAccountOb.GetComponent<Button>());
+        return s.accountSettings;
+    }
 
     [Fact]
     public void AccountSettings_SavesNameEmailAndPassword()
     {
         var svc = new Service();
-        Start(svc, "bob", "pw1");
-        var ac = UnityEngine.Object.FindObjectOfType<AccountSettingsController>();
+        var s = Start(svc, "bob", "pw1");
+        var ac = Settings(s);
         Assert.Equal(("Bobby", "bob@example.com"), (ac.displayNameTextActive.text, ac.emailAddressTextActive.text));
 
         Tap(ac.displayNameEdit);
@@ -286,6 +345,8 @@ public class NetworkSessionTests : IDisposable
         GSRequestData change = svc.Last("ChangeUserDetailsRequest");
         Assert.Equal(("pw1", "pw2"), (change.GetString("oldPassword"), change.GetString("newPassword")));
         Assert.Equal(("pw2", "pw2", ""), (BGM.password.Value, PersistanceManager.GetPassword(), ac.passwordInput.text));
+        Tap(s.closeAccountSettingsButton);
+        Assert.False(ac.gameObject.activeSelf);
         NoError();
     }
 
@@ -293,8 +354,10 @@ public class NetworkSessionTests : IDisposable
     public void AccountSettings_Validation_EmptyUnchangedMismatchedAndMalformed()
     {
         var svc = new Service();
-        Start(svc, "bob", "pw1");
-        var ac = UnityEngine.Object.FindObjectOfType<AccountSettingsController>();
+        var s = Start(svc, "bob", "pw1");
+        var ac = Settings(s);
+        Assert.DoesNotContain(true, new[] { ac.displayNameSave.interactable, ac.emailAddressSave.interactable, ac.changePasswordSave.interactable,
+            ac.verifyPasswordInput.interactable, ac.nonValidEmailImage.enabled, ac.nonValidPasswordImage.gameObject.activeSelf });
 
         Tap(ac.displayNameEdit);
         Assert.False(ac.displayNameSave.interactable);
@@ -326,9 +389,9 @@ public class NetworkSessionTests : IDisposable
     public void AccountSettings_ServiceRefuses_NothingChanges()
     {
         var svc = new Service();
-        Start(svc, "bob", "pw1");
+        var s = Start(svc, "bob", "pw1");
         svc.on["ValidateEmail"] = svc.on["SetEmailAddress"] = svc.on["ChangeUserDetailsRequest"] = r => Error();
-        var ac = UnityEngine.Object.FindObjectOfType<AccountSettingsController>();
+        var ac = Settings(s);
 
         Type(ac.emailInput, "taken@example.com");
         Assert.Equal((true, false), (ac.nonValidEmailImage.enabled, ac.emailAddressSave.interactable));
@@ -350,13 +413,14 @@ public class NetworkSessionTests : IDisposable
 
     // ------------------------------------------------------------------ password recovery
 
-    static ForgotEmailController Recovery(string to, int port)
+    // The recovery box, from a guest's Register and the login box's "Forgot password", with the mail's port.
+    static ForgotEmailController Recovery(Scenes.PreGameScene s, string to, int port)
     {
+        Tap(s.main.guestRegister.GetComponent<Button>());
+        Tap(s.forgotPasswordButton);
         var fe = UnityEngine.Object.FindObjectOfType<ForgotEmailController>();
-        fe.SMTPClient = "127.0.0.1";
+        Assert.Equal((false, true), (fe.LoginBox.activeSelf, fe.RecoveryBox.activeSelf));
         fe.SMTPPort = port;
-        fe.LoginBox.SetActive(false);
-        fe.RecoveryBox.SetActive(true);
         fe.To.text = to;
         return fe;
     }
@@ -366,11 +430,11 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         svc.on["RetrievePassword"] = r => D("scriptData", D("username", "bob", "password", "s3cret"));
-        Start(svc);
+        var s = Start(svc);
         Task<string> mail = SmtpServer(out int port);
-        var fe = Recovery("bob@example.com", port);
+        var fe = Recovery(s, "bob@example.com", port);
 
-        string msg = Shown(() => fe.sendEmail());
+        string msg = Shown(() => Player.Tap(s.sendPasswordButton.gameObject));
         Assert.Equal("bob@example.com", svc.Last("RetrievePassword").GetString("EMAIL"));
         Assert.StartsWith("Your password has been sent", msg);
         Assert.True(mail.Wait(10000));
@@ -387,12 +451,12 @@ public class NetworkSessionTests : IDisposable
     {
         var svc = new Service();
         svc.on["RetrievePassword"] = r => Error();
-        Start(svc);
+        var s = Start(svc);
         var closed = new TcpListener(IPAddress.Loopback, 0);
         closed.Start();
         int port = ((IPEndPoint)closed.LocalEndpoint).Port;
         closed.Stop();
-        var fe = Recovery("nobody@example.com", port);
+        var fe = Recovery(s, "nobody@example.com", port);
         Assert.Equal("There was an error sending you your password, please try again later (ERROR)", Shown(() => fe.sendEmail()));
 
         svc.on["RetrievePassword"] = r => D("scriptData", D("username", "bob", "password", "s3cret"));

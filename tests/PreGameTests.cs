@@ -134,7 +134,7 @@ public class PreGameTests : IDisposable
         {
             // a guest's register button opens the Play screen on its register form
             Tap(s.main.guestRegister.GetComponent<UnityEngine.UI.Button>());
-            Assert.Equal("register", PlayController.startMSG);
+            Assert.True(s.account.accountBox.activeSelf);
             Assert.Equal(1, started);
             Assert.True(s.main.contents.activeSelf);
 
