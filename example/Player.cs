@@ -176,6 +176,7 @@ public class Player
         RTHost.Reset();
         AdsHost.Reset();
         StoreHost.Reset();
+        MyIAPManager.iapActive.Value = false;
         BGM.Load();
         Scenes.Register();
         if (_seed.HasValue)

@@ -36,6 +36,9 @@ public static class Scenes
         // options: sound and music toggles, privacy link, quit, logout
         public OptionsController options;
         public Button soundButton, musicButton, privacyButton, quitButton, logoutButton;
+        // the store screen: each item's Buy button (in StoreController.allItems order) and Back to Play
+        public Button[] buyButtons;
+        public Button storeBackButton;
     }
 
     /// <summary>What a player of the Game scene touches or looks at.</summary>
@@ -243,10 +246,22 @@ public static class Scenes
         mc.teamKingdomsButton.onClick.AddListener(() => online(true, true, true));
         mc.teamComplexButton.onClick.AddListener(() => online(true, true, false));
 
-        // store screen
+        // store screen: a few items of the app store's products, each with its price and Buy button
         var storeGo = Node("Store", canvas, false);
         storeGo.AddComponent<LobbyController>();
-        storeGo.AddComponent<StoreController>().allItems = new List<ShopItemController>();
+        StoreController sc = storeGo.AddComponent<StoreController>();
+        sc.allItems = new List<ShopItemController>();
+        s.buyButtons = new Button[3];
+        for (int i = 0; i < 3; i++)
+        {
+            ShopItemController item = Node("Item" + (i + 1), storeGo.transform).AddComponent<ShopItemController>();
+            item.itemID.Value = "vip_" + (i + 1);
+            item.androidID = "com.braterio.trexvip." + (i + 1);
+            item.priceField = Label("Price", item.transform);
+            s.buyButtons[i] = Btn("Buy", item.transform, item.OnBuyButton);
+            sc.allItems.Add(item);
+        }
+        s.storeBackButton = Btn("Back", storeGo.transform, () => BGM.SwitchScreen(ScreenDef.Play));
 
         var screensGo = Node("Screens", canvas);
         s.screens = screensGo.AddComponent<PreGameSceneController>();
@@ -549,7 +564,7 @@ public static class Scenes
         var rwGo = Node("Rewards", cv);
         RewardsDialogController rw = s.rewards = rwGo.AddComponent<RewardsDialogController>();
         rw.contents = Node("Contents", rwGo.transform, false);
-        rw.okButton = Btn("Ok", rw.contents.transform, null).gameObject;
+        rw.okButton = Btn("Ok", rw.contents.transform, rw.LeaveMatch).gameObject;
         rw.videoButton = Btn("Video", rw.contents.transform, null).gameObject;
         rw.crownImage = Picture("Crown", rw.contents.transform);
         rw.addedExpText = Label("AddedExp", rw.contents.transform);

@@ -379,6 +379,8 @@ public static class GM
     static void ShowFinalStandings()
     {
         string msg = "Final standings\n";
+        // the local player's line (a team match: its team's)
+        int place;
 
         if (isTeam)
         {
@@ -387,11 +389,13 @@ public static class GM
             string a = StandingName(0) + " & " + StandingName(2) + ": " + teamA;
             string b = StandingName(1) + " & " + StandingName(3) + ": " + teamB;
             msg += teamA >= teamB ? ("1. " + a + "\n2. " + b) : ("1. " + b + "\n2. " + a);
+            place = teamA >= teamB ? 1 : 2;
         }
         else
         {
             // highest score first; ties keep seat order
             List<PlayerInfo> sorted = GStatus.players.OrderByDescending(p => p.score.Value).ToList();
+            place = sorted.IndexOf(me) + 1;
 
             for (int i = 0; i < sorted.Count; i++)
             {
@@ -404,12 +408,35 @@ public static class GM
         if (gMan != null && gMan.okDialog != null)
         {
             gMan.okDialog.gameObject.SetActive(true);
-            gMan.okDialog.ShowMessage(msg, 5, LeaveMatch);
+            gMan.okDialog.ShowMessage(msg, 5, () => ShowRewards(place));
         }
         else
         {
             LeaveMatch();
         }
+    }
+
+    /// <summary>
+    /// After the standings a logged-in user gets the match's rewards once, 10 x (5 - place) coins
+    /// and as much experience, and leaves from the rewards dialog; a guest leaves.
+    /// </summary>
+    static void ShowRewards(int _place)
+    {
+        // the match was left while the standings showed
+        if (sessionClosed || gMan == null)
+        {
+            return;
+        }
+
+        if (BGM.username.Value == "")
+        {
+            LeaveMatch();
+            return;
+        }
+
+        RewardsDialogController rewards = UnityEngine.Object.FindObjectOfType<RewardsDialogController>();
+        int added = 10 * (5 - _place);
+        rewards.ShowDialog(added, added, BGM.expPoints.Value + added, BGM.maxExp, rewards.crownImage.sprite);
     }
 
     // the local player reads its own line as "You"

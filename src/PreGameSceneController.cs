@@ -15,6 +15,16 @@ public class PreGameSceneController : MonoBehaviour {
     bool splashShowing = true;
     ScreenDef curScreen = ScreenDef.Play;
 
+    void Start() {
+        // the backgrounds of the pre-game screens, as GameManager does for the game table
+        AssetLoaderManager.isPreGame = true;
+        AssetLoaderManager.UpdateAspectRatio("pregame");
+    }
+
+    void OnDisable() {
+        AssetLoaderManager.isPreGame = false;
+    }
+
     public void SwitchScreen(ScreenDef _screen) {
         if (OnTransitionStarted != null)
             OnTransitionStarted();

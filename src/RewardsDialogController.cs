@@ -64,6 +64,7 @@ public class RewardsDialogController : MonoBehaviour
 
     public void LeaveMatch()
     {
-
+        contents.SetActive(false);
+        GM.LeaveMatch();
     }
 }

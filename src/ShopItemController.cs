@@ -9,4 +9,8 @@ public class ShopItemController : MonoBehaviour {
     public bool syncedWithStore = false;
     public ReactiveProperty<float> price = new ReactiveProperty<float>(0f);
     public Text priceField;
+
+    public void OnBuyButton() {
+        MyIAPManager.Instance.BuyProductID(androidID);
+    }
 }

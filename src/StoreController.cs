@@ -1,13 +1,33 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UniRx;
 
 public class StoreController : MonoBehaviour {
     public static StoreController Instance;
 
     public List<ShopItemController> allItems;
 
+    IDisposable iapSubscription;
+
     void Awake() {
         Instance = this;
+    }
+
+    /// <summary>
+    /// The store opens: the app store is asked for its products, and the prices show once it has
+    /// answered.
+    /// </summary>
+    void OnEnable() {
+        MyIAPManager.Instance.InitializeNow();
+        iapSubscription = MyIAPManager.iapActive.Subscribe(_ => {
+            if (MyIAPManager.iapActive.Value)
+                MyIAPManager.Instance.UpdatePrices();
+        });
+    }
+
+    void OnDisable() {
+        iapSubscription.Dispose();
     }
 
     void OnDestroy() {

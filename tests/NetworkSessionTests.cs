@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -406,22 +405,39 @@ public class NetworkSessionTests : IDisposable
     // ------------------------------------------------------------------ economy
 
     [Fact]
-    public void Rewards_CreditGoldAndExp_VideoDoublesCoinsAndLeaves()
+    public void Rewards_AtMatchEnd_LoggedInUserGetsThemOnceThenOkOrVideoLeaves_GuestNone()
     {
-        var svc = new Service();
-        Start(svc, "bob", "pw1");
-        var g = ToGame();
-        g.rewards.ShowDialog(30, 20, 150, 300, null);
-        EngineHost.RunFor(0.06f);
-        Assert.Equal(new[] { 20L, 30L }, new[] { (long)svc.Last("AddGold").GetInt("GOLD"), (long)svc.Last("AddExp").GetInt("EXP") });
-        Assert.Equal((70, 150), (BGM.gold.Value, BGM.expPoints.Value));
-
-        svc.gold = 200; // spent elsewhere meanwhile: the balance shown is the service's
-        AdsHost.SetReady(true);
-        Tap(g.rewards.videoButton.GetComponent<Button>());
-        Assert.Contains("rewardedVideo", AdsHost.Shown);
-        Assert.Equal(("Thank you for watching this video, you've been rewarded 40 coins", 220), (g.dialog.msg.text, BGM.gold.Value));
-        Assert.True(EngineHost.RunUntil(Player.OnPreGame, 10f));
+        foreach (var (user, video) in new[] { ("", false), ("bob", false), ("bob", true) })
+        {
+            var svc = new Service();
+            var s = Start(svc, user, "pw1");
+            Tap(s.complexButton);
+            Tap(s.quickButton);
+            var p = new Player("quick-complex");
+            Assert.True(EngineHost.RunUntil(() => { p.Frame(); return p.finalStandings != null && (Player.OnPreGame() || Scenes.Game.rewards.contents.activeSelf); }, 600));
+            if (user == "")
+            {
+                Assert.True(Player.OnPreGame());
+                Assert.DoesNotContain("AddExp", svc.Keys);
+                continue;
+            }
+            // the local player's line in the standings
+            int added = 10 * (5 - p.finalStandings.Split('\n').ToList().FindIndex(l => l.Contains("You")));
+            RewardsDialogController rw = Scenes.Game.rewards;
+            EngineHost.RunFor(0.06f);
+            Assert.Equal(("+" + added, "+" + added, (120 + added) + "/300"), (rw.addedExpText.text, rw.addedCoinsText.text, rw.expText.text));
+            Assert.Equal((added, added, 50 + added), ((int)svc.Last("AddGold").GetInt("GOLD"), (int)svc.Last("AddExp").GetInt("EXP"), BGM.gold.Value));
+            if (video)
+            {
+                AdsHost.SetReady(true);
+                Tap(rw.videoButton.GetComponent<Button>());
+                Assert.Equal(("Thank you for watching this video, you've been rewarded " + 2 * added + " coins", 50 + 2 * added), (Scenes.Game.dialog.msg.text, BGM.gold.Value));
+            }
+            else
+                Tap(rw.okButton.GetComponent<Button>());
+            Assert.True(EngineHost.RunUntil(Player.OnPreGame, 10f));
+            Assert.Equal(1, svc.Keys.Count(k => k == "AddExp"));
+        }
         NoError();
     }
 
@@ -437,61 +453,29 @@ public class NetworkSessionTests : IDisposable
         NoError();
     }
 
-    static string ProductID(int i) => ((List<Product>)typeof(ProductCollection).GetField("list", BindingFlags.NonPublic | BindingFlags.Instance)
-        .GetValue(MyIAPManager.Instance.controller.products))[i].definition.id;
-
-    // The store screen with an item on sale, and the IAP manager started.
-    static ShopItemController StoreItem(Scenes.PreGameScene s)
-    {
-        Tap(s.main.shopButton);
-        var item = new GameObject("Item").AddComponent<ShopItemController>();
-        item.itemID.Value = "vip_3";
-        item.priceField = item.gameObject.AddComponent<Text>();
-        StoreController.Instance.allItems.Add(item);
-        MyIAPManager.Instance.InitializeNow();
-        return item;
-    }
-
-    static void Buy(string id)
-    {
-        MyIAPManager.Instance.BuyProductID(id);
-        EngineHost.Step();
-    }
-
     [Fact]
-    public void Store_UnpaidRefuses_PaidPurchaseMarksItemOwned()
+    public void Store_OpensFromShop_UnpaidBuysNothing_PaidBuysIntoTheCollection()
     {
         var svc = new Service();
         var s = Start(svc, "bob", "pw1");
-        ShopItemController item = StoreItem(s);
-        Assert.False(MyIAPManager.iapActive.Value);
-        Buy("product");
+        Tap(s.main.shopButton);
+        ShopItemController item = StoreController.Instance.allItems[1];
+        Tap(s.buyButtons[1]);
+        Assert.Equal((false, "", false), (MyIAPManager.iapActive.Value, item.priceField.text, item.inCollection.Value));
         Assert.DoesNotContain("PurchaseItem", svc.Keys);
+        Tap(s.storeBackButton);
 
         StoreHost.MakePaid();
-        MyIAPManager.Instance.InitializeNow();
-        Assert.True(MyIAPManager.iapActive.Value);
-        Buy(item.androidID = ProductID(2));
-        Assert.Equal("vip_3", svc.Last("PurchaseItem").GetString("ITEMID"));
+        svc.on["PurchaseItem"] = r => Error();
+        Tap(s.main.shopButton);
+        Assert.Equal("0.00", item.priceField.text);
+        Tap(s.buyButtons[1]);
+        Assert.False(item.inCollection.Value); // the service refused it
+        svc.on.Remove("PurchaseItem");
+        Tap(s.buyButtons[1]);
+        Assert.Equal("vip_2", svc.Last("PurchaseItem").GetString("ITEMID"));
         Assert.True(item.inCollection.Value);
         Assert.Equal("Thank you for your purchase, the item has been added to your collection", s.dialog.msg.text);
-        NoError();
-    }
-
-    [Fact]
-    public void Store_ErrorAnswerOrUnknownItem_NotOwned()
-    {
-        var svc = new Service();
-        svc.on["PurchaseItem"] = r => Error();
-        var s = Start(svc, "bob", "pw1");
-        StoreHost.MakePaid();
-        ShopItemController item = StoreItem(s);
-        Buy(item.androidID = ProductID(2));
-        Assert.Contains("PurchaseItem", svc.Keys);
-        Assert.False(item.inCollection.Value);
-
-        Buy(ProductID(0));
-        Assert.Equal("The purchase could not be completed", s.dialog.msg.text);
         NoError();
     }
 

@@ -301,6 +301,7 @@ public class PreGameTests : IDisposable
         // the table's picture closest to the 16:9 screen
         Assert.Same(al.tables[1].aspectRatios[0].background, gm._backgroundImage.sprite);
         Assert.Same(al.cards[1].cardBack, CardManager.instance.cardBack);
+        Assert.False(AssetLoaderManager.isPreGame);
         Assert.Null(EngineHost.LastException);
     }
 
@@ -313,10 +314,13 @@ public class PreGameTests : IDisposable
         AspectRatioImages a = al.curAspectRatioImages;
         Assert.Same(a.splashBG.aspectRatios[0].background, a.splashBGImage.sprite);
 
-        // the splash redoes it as it starts: a 1.5 screen is nearer 4:3 (1.33) than 16:9 (1.78)
+        // the splash redoes it as it starts, and the screens get theirs: a 1.5 screen is nearer 4:3 (1.33) than 16:9 (1.78)
         al.preGameCanvas.sizeDelta = new Vector2(1620, 1080);
         EngineHost.Step();
         Assert.Same(a.splashBG.aspectRatios[1].background, a.splashBGImage.sprite);
+        Assert.Same(a.mainBG.aspectRatios[1].background, a.MainBGImage.sprite);
+        Assert.Same(a.playBG.aspectRatios[1].background, a.playBGImage.sprite);
+        Assert.Same(a.shopBG.aspectRatios[1].background, a.shopBGImage.sprite);
     }
 
     [Fact]
