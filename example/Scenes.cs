@@ -25,12 +25,14 @@ public static class Scenes
         public Button complexButton;
         public Button quickButton;
         public Button fullButton;
-        // networked (a named user): matchmaking, or a friend match with the checked friends; then quick or full
-        // (the team buttons, MainController's, pick a partner first)
+        // networked (a named user): matchmaking, or a friend match with the checked friends (in the choice InvitePlay
+        // opens); then quick or full (the team buttons, MainController's, pick a partner first)
         public Button onlineKingdomsButton;
         public Button onlineComplexButton;
         public Button friendsKingdomsButton;
         public Button friendsComplexButton;
+        // the friends tab (the feed tab's button is MainController's)
+        public Button friendsButton;
         // the friend match waiting window's cancel (the loading box's is MatchLaunchController.closeButton)
         public Button cancelFriendMatchButton;
         // options: sound and music toggles, privacy link, quit, logout
@@ -190,7 +192,9 @@ public static class Scenes
         mc.addFriendsOb = Node("AddFriends", c);
         mc.updateAccountOb = Btn("UpdateAccount", c, null).gameObject;
         mc.numOnlineFriendsOb = Node("NumOnlineFriends", c);
-        mc.feedButton = Btn("Feed", c, null);
+        Action<bool> tab = feed => { mc.feedTab.SetActive(feed); mc.friendsTab.SetActive(!feed); (feed ? mc.feedNotification : mc.friendsNotification).SetActive(false); };
+        mc.feedButton = Btn("Feed", c, () => tab(true));
+        s.friendsButton = Btn("Friends", c, () => tab(false));
         mc.numOnlineFriendsText1 = Label("NumOnline1", c, "0");
         mc.numOnlineFriendsText2 = Label("NumOnline2", c, "0");
         mc.feedTab = Node("FeedTab", c);
@@ -213,9 +217,12 @@ public static class Scenes
         mc.addFriendButton = Btn("AddFriend", c, null);
         mc.removeFriendButton = Btn("RemoveFriends", c, mc.OnDeleteFriendsButtonClicked);
         mc.inviteFriendsFB = Btn("InviteFriendsFB", c, null);
-        mc.invitePlayButton = Btn("InvitePlay", c, mc.ClearCheckedFriends);
-        mc.teamComplexButton = Btn("TeamComplex", c, null);
-        mc.teamKingdomsButton = Btn("TeamKingdoms", c, null);
+        // the friend-match choice: plain or team, kingdoms or complex
+        GameObject friendMatch = Node("FriendMatchSelect", c, false);
+        mc.invitePlayButton = Btn("InvitePlay", c, () => { mc.ClearCheckedFriends(); friendMatch.SetActive(true); });
+        mc.removeFriendButton.interactable = mc.invitePlayButton.interactable = false;
+        mc.teamComplexButton = Btn("TeamComplex", friendMatch.transform, null);
+        mc.teamKingdomsButton = Btn("TeamKingdoms", friendMatch.transform, null);
         mc.partnerSelectPopUp = Node("PartnerSelect", c, false);
         mc.teamChoice = new Text[3];
         for (int i = 0; i < 3; i++)
@@ -234,12 +241,13 @@ public static class Scenes
         s.fullButton = Btn("Full", popup.transform, () => { popup.SetActive(false); ml.SetIsQuick(false); });
         Action<bool, bool, bool> online = (friends, team, kingdoms) => {
             ml.SetNetworked(true); ml.SetIsFriends(friends); ml.SetIsTeam(team); ml.SetIsKingdoms(kingdoms);
+            friendMatch.SetActive(false);
             if (team) mc.SelectPartner(); else popup.SetActive(true);
         };
         s.onlineKingdomsButton = Btn("OnlineKingdoms", c, () => online(false, false, true));
         s.onlineComplexButton = Btn("OnlineComplex", c, () => online(false, false, false));
-        s.friendsKingdomsButton = Btn("FriendsKingdoms", c, () => online(true, false, true));
-        s.friendsComplexButton = Btn("FriendsComplex", c, () => online(true, false, false));
+        s.friendsKingdomsButton = Btn("FriendsKingdoms", friendMatch.transform, () => online(true, false, true));
+        s.friendsComplexButton = Btn("FriendsComplex", friendMatch.transform, () => online(true, false, false));
         mc.teamKingdomsButton.onClick.AddListener(() => online(true, true, true));
         mc.teamComplexButton.onClick.AddListener(() => online(true, true, false));
 

@@ -52,7 +52,7 @@ public class GameInviteController : MonoBehaviour {
 		data = new MatchInviteEntry (_entry.controller, _entry.isQuick, _entry.isKingdoms, _entry.isTeam);
 		data.players = _entry.players;
 
-		UpdateDetails ();
+		setType (_entry.isKingdoms, _entry.isQuick, _entry.isTeam);
 	}
 
 	public void SyncData (string _controller, bool _isQuick, bool _isKingdoms, bool _isTeam) {
@@ -62,7 +62,7 @@ public class GameInviteController : MonoBehaviour {
 	}
 
 	void UpdateDetails() {
-		details.text = data.controller + " has challenged you and others to a " + matchType + " match!";
+		details.text = data.controller + " has challenged you and others to a" + matchType + " match!";
 	}
 
 	public void OnAcceptMatch () {

@@ -165,15 +165,21 @@ public class FriendsTests : IDisposable
         Assert.Equal("online", Friend("ann").state);
         Assert.Equal("2", mc.numOnlineFriendsText2.text);
 
-        // dan's invite came with the login, eve's as a message
+        // dan's invite came with the login, eve's as a message while the friends tab shows
+        Tap(s.friendsButton);
         Message("FriendInviteMSG", D("username", "eve"));
-        Assert.True(mc.feedNotification.activeSelf || mc.feedTab.activeSelf);
+        Assert.True(mc.feedNotification.activeSelf);
         var invites = MainController.friendInviteObjects.Select(g => g.GetComponent<FriendInviteController>()).ToList();
         Assert.Equal(new[] { "dan", "eve" }, invites.Select(i => i._name));
 
         Do(invites[0].OnAccept);
         Assert.Equal("dan", svc.Last("AcceptFriendRequest").GetString("FRIENDSUSERNAME"));
+        Tap(mc.feedButton);
+        Assert.Equal((true, false, false), (mc.feedTab.activeSelf, mc.friendsTab.activeSelf, mc.feedNotification.activeSelf));
         Message("FriendInviteResponseMSG", D("accepted", true, "userName", "dan", "userID", "id-dan"));
+        Assert.True(mc.friendsNotification.activeSelf);
+        Tap(s.friendsButton);
+        Assert.Equal((false, true, false), (mc.feedTab.activeSelf, mc.friendsTab.activeSelf, mc.friendsNotification.activeSelf));
         Assert.Equal("id-dan", Friend("dan").pID);
         Assert.Equal("offline", Friend("dan").state);
 
@@ -303,6 +309,8 @@ public class FriendsTests : IDisposable
         s = Start(new Service("ann", "me"), "ann");
         Message("MatchInviteMSG", D("info", D("ORGANIZER", "me", "DETAILS", "FTT", "ONE", "ann", "TWO", "bob", "THREE", "cid")));
         Message("MatchInviteMSG", D("info", D("ORGANIZER", "zed", "DETAILS", "FFF", "ONE", "ann", "TWO", "cid", "THREE", "")));
+        Assert.Equal(new[] { "me has challenged you and others to a kingdoms team match!", "zed has challenged you and others to a complex match!" },
+            MainController.matchInviteObjects.Select(g => g.details.text));
         Response("zed", "cid", false);
         Response("me", "cid", false);
         Assert.Equal(new[] { "zed" }, s.main.matchInvites.Select(m => m.controller));
