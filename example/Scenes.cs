@@ -675,8 +675,7 @@ public static class Scenes
 
     static Sprite Blank(string name)
     {
-        var tex = new Texture2D(4, 4) { name = name };
-        return Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        return new Sprite { name = name };
     }
 
     static GameObject Node(string name, Transform parent, bool active = true)

@@ -33,9 +33,4 @@ public struct CardInfo
     {
         return (int)suit * 100 + face;
     }
-
-    public override string ToString()
-    {
-        return face + " of " + suit + (isDoubled ? " (doubled)" : "");
-    }
 }

@@ -111,8 +111,6 @@ public static class GM
     private static List<CardInfo> ddOffers = new List<CardInfo>();
 
     private static int handsDoneDealing = 0;
-    private static int cardPlayedDepth = 0;
-    private static List<Action> pendingEndTurns = new List<Action>();
 
     /// <summary>
     /// The local player's seat.
@@ -173,8 +171,6 @@ public static class GM
         ddDialog = null;
         ddOffers.Clear();
         handsDoneDealing = 0;
-        cardPlayedDepth = 0;
-        pendingEndTurns.Clear();
     }
 
     /// <summary>
@@ -190,10 +186,6 @@ public static class GM
     #region Cards
     static Card FindCard(Suit _suit, int _face)
     {
-        if (CardManager.instance == null)
-        {
-            return null;
-        }
         return CardManager.GetCard(new CardInfo(_suit, _face, false));
     }
 
@@ -202,18 +194,12 @@ public static class GM
     /// </summary>
     public static CardInfo card(Suit _suit, int _face)
     {
-        Card c = FindCard(_suit, _face);
-        return c != null ? c.CI : new CardInfo(_suit, _face, false);
+        return FindCard(_suit, _face).CI;
     }
 
     public static void HighlightCard(Suit _suit, int _face, bool _highlight, bool _refresh = true)
     {
         Card c = FindCard(_suit, _face);
-        if (c == null)
-        {
-            return;
-        }
-
         c.isHighlighted.SetValueAndForceNotify(_highlight);
 
         if (_refresh && c.playerIndex >= 0)
@@ -233,11 +219,6 @@ public static class GM
     public static void VerifyCard(CardInfo _card, bool _playable, bool _show)
     {
         Card c = FindCard(_card.suit, _card.face);
-        if (c == null)
-        {
-            return;
-        }
-
         c.state = _playable ? CardState.Playable : CardState.NonPlayable;
         c.isWaiting.SetValueAndForceNotify(!_show);
     }
@@ -401,15 +382,8 @@ public static class GM
 
         Debug.Log(msg);
 
-        if (gMan != null && gMan.okDialog != null)
-        {
-            gMan.okDialog.gameObject.SetActive(true);
-            gMan.okDialog.ShowMessage(msg, 5, LeaveMatch);
-        }
-        else
-        {
-            LeaveMatch();
-        }
+        gMan.okDialog.gameObject.SetActive(true);
+        gMan.okDialog.ShowMessage(msg, 5, LeaveMatch);
     }
 
     // the local player reads its own line as "You"
@@ -534,16 +508,7 @@ public static class GM
     {
         waitingState = PlayState.DoublingDown;
 
-        if (gMan != null)
-        {
-            gMan.StartCoroutine(WaitForDDCheckIns());
-        }
-        else
-        {
-            ApplyDoubledCards();
-            waitingState = PlayState.None;
-            StartTurn();
-        }
+        gMan.StartCoroutine(WaitForDDCheckIns());
     }
 
     static IEnumerator WaitForDDCheckIns()
@@ -565,7 +530,7 @@ public static class GM
         foreach (CardInfo ci in new List<CardInfo>(doubledCardBuffer))
         {
             Card c = FindCard(ci.suit, ci.face);
-            if (c != null && !c.isDoubled.Value)
+            if (!c.isDoubled.Value)
             {
                 DoubleCard(c);
             }
@@ -600,7 +565,7 @@ public static class GM
     /// </summary>
     public static void PlayCard(Card _card)
     {
-        if (_card == null || sessionClosed || _card.playerIndex < 0)
+        if (sessionClosed)
         {
             return;
         }
@@ -608,25 +573,16 @@ public static class GM
         int seat = _card.playerIndex;
         CardInfo ci = _card.CI;
         List<CardInfo> hand = GStatus.players[seat].hand;
-        int idx = hand.FindIndex(c => c == ci);
-        if (idx < 0)
-        {
-            return;
-        }
-
-        hand.RemoveAt(idx);
+        hand.Remove(ci);
         GStatus.cardsPlayed.Add(ci);
 
         _card.state = CardState.Playing;
         _card.expandRaise = false;
 
         // the rest of the hand waits for its next turn
-        if (CardManager.instance != null)
+        foreach (Card c in CardManager.instance.cardList.FindAll(ca => ca.playerIndex == seat && hand.Exists(h => h == ca.CI)))
         {
-            foreach (Card c in CardManager.instance.cardList.FindAll(ca => ca.playerIndex == seat && hand.Exists(h => h == ca.CI)))
-            {
-                c.state = CardState.Waiting;
-            }
+            c.state = CardState.Waiting;
         }
 
         if (GStatus.curKingdom.Value != Kingdom.Lorvilio)
@@ -638,26 +594,7 @@ public static class GM
 
         StopHiddenTimer(seat);
 
-        // a turn ended by a listener ends once every listener has seen the card
-        cardPlayedDepth++;
-        try
-        {
-            OnCardPlayed?.Invoke(ci, seat);
-        }
-        finally
-        {
-            cardPlayedDepth--;
-        }
-
-        if (cardPlayedDepth == 0)
-        {
-            List<Action> ends = new List<Action>(pendingEndTurns);
-            pendingEndTurns.Clear();
-            foreach (Action a in ends)
-            {
-                a();
-            }
-        }
+        OnCardPlayed?.Invoke(ci, seat);
     }
 
     // the card winning the trick so far shows as the high card
@@ -681,7 +618,7 @@ public static class GM
         foreach (CardInfo c in GStatus.tableCards)
         {
             Card live = FindCard(c.suit, c.face);
-            if (live != null && live.isHighCard.Value != (c == high))
+            if (live.isHighCard.Value != (c == high))
             {
                 live.isHighCard.SetValueAndForceNotify(c == high);
             }
@@ -690,11 +627,6 @@ public static class GM
 
     public static void EndTurn(EndTurnWaitType _waitType, int _playerIndex, bool _countPoints)
     {
-        if (cardPlayedDepth > 0)
-        {
-            pendingEndTurns.Add(() => EndTurn(_waitType, _playerIndex, _countPoints));
-            return;
-        }
         OnEndOfTurn?.Invoke(_waitType, _playerIndex, _countPoints);
     }
 

@@ -387,7 +387,14 @@ public class GameManager : MonoBehaviour
     public void ToggleMusic(bool _isToggled)
     {
         isMusicOn = _isToggled;
-        musicImage.sprite = isMusicOn ? musicOnSprite : musicOffSprite;
+        if (isMusicOn)
+        {
+            musicImage.sprite = musicOnSprite;
+        }
+        else
+        {
+            musicImage.sprite = musicOffSprite;
+        }
     }
 
     public void ToggleSound(bool _isToggled)

@@ -91,15 +91,13 @@ public static partial class NM {
     }
 
     /// <summary>
-    /// Login with the stored user name and password. Without _onFail a failure is reported as no
-    /// connection.
+    /// Login with the stored user name and password.
     /// </summary>
     public static void LoginUser(Action _onOk, Action _onFail) {
         new AuthenticationRequest().SetUserName(BGM.username.Value).SetPassword(BGM.password.Value).Send(_response => {
             if (_response.HasErrors) {
                 Debug.LogError("User login failed for " + BGM.username.Value);
-                if (_onFail != null) _onFail();
-                else authenticated.SetValueAndForceNotify(false);
+                _onFail();
                 return;
             }
             LoggedIn(_response.UserId, _response.DisplayName);
@@ -191,28 +189,23 @@ public static partial class NM {
     }
 
     /// <summary>
-    /// Checks the form of an e-mail address (an empty one passes when _allowEmpty), then asks the
-    /// server whether the address may be used, and shows the matching image.
+    /// Checks the form of an e-mail address, then asks the server whether the address may be used,
+    /// and shows the invalid image when not.
     /// </summary>
     public static void ValidateEmail(string _email, Image _validImage, Image _invalidImage, bool _allowEmpty, Action _onValid, Action _onInvalid) {
-        if (_allowEmpty && _email == "") {
-            EmailChecked(true, _validImage, _invalidImage, _onValid, _onInvalid);
-            return;
-        }
-        if (_email == null || !Regex.IsMatch(_email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) {
-            EmailChecked(false, _validImage, _invalidImage, _onValid, _onInvalid);
+        if (!Regex.IsMatch(_email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) {
+            EmailChecked(false, _invalidImage, _onValid, _onInvalid);
             return;
         }
         new LogEventRequest_ValidateEmail().Set_EMAIL(_email).Send(_response => {
-            EmailChecked(!_response.HasErrors, _validImage, _invalidImage, _onValid, _onInvalid);
+            EmailChecked(!_response.HasErrors, _invalidImage, _onValid, _onInvalid);
         });
     }
 
-    static void EmailChecked(bool _valid, Image _validImage, Image _invalidImage, Action _onValid, Action _onInvalid) {
-        if (_validImage != null) _validImage.enabled = _valid;
-        if (_invalidImage != null) _invalidImage.enabled = !_valid;
-        if (_valid) _onValid?.Invoke();
-        else _onInvalid?.Invoke();
+    static void EmailChecked(bool _valid, Image _invalidImage, Action _onValid, Action _onInvalid) {
+        _invalidImage.enabled = !_valid;
+        if (_valid) _onValid();
+        else _onInvalid();
     }
 #endregion
 
@@ -229,16 +222,10 @@ public static partial class NM {
     }
 
     /// <summary>
-    /// With _withGold the item is bought with the GOLD currency and the gold is read back;
-    /// otherwise it has been paid in the app store and the server grants it.
+    /// The item has been paid in the app store: the server grants it.
     /// </summary>
     public static void PurchaseItem(string _itemID, bool _withGold, Action _onOk, Action _onFail) {
-        Action<GSTypedResponse> answer = _response => Answer(_response, "buy " + _itemID, () => {
-            if (_withGold) GetAccountDetails();
-            _onOk?.Invoke();
-        }, _onFail);
-        if (_withGold) new BuyVirtualGoodsRequest().SetShortCode(_itemID).SetCurrencyShortCode("GOLD").SetQuantity(1).Send(answer);
-        else new LogEventRequest_PurchaseItem().Set_ITEMID(_itemID).Send(answer);
+        new LogEventRequest_PurchaseItem().Set_ITEMID(_itemID).Send(_response => Answer(_response, "buy " + _itemID, _onOk, _onFail));
     }
 #endregion
 }

@@ -122,10 +122,7 @@ namespace GameSparks.Core
         public GSRequestData AddString(string key, string value) { data[key] = value; return this; }
         public GSRequestData AddNumber(string key, long value) { data[key] = value; return this; }
         public GSRequestData AddNumber(string key, double value) { data[key] = value; return this; }
-        public GSRequestData AddBoolean(string key, bool value) { data[key] = value; return this; }
         public GSRequestData AddObject(string key, GSData value) { data[key] = value; return this; }
-        public GSRequestData AddObjectList(string key, List<GSData> value) { data[key] = value; return this; }
-        public GSRequestData AddStringList(string key, List<string> value) { data[key] = value; return this; }
     }
 
     public class GSObject : GSRequestData

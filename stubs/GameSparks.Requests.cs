@@ -50,14 +50,4 @@ namespace GameSparks.Api.Requests
 
         public MatchDetailsRequest SetMatchId(string matchId) { request.AddString("matchId", matchId); return this; }
     }
-
-    // Buys a virtual good with a currency of the account.
-    public class BuyVirtualGoodsRequest : GSTypedRequest<BuyVirtualGoodsRequest, BuyVirtualGoodResponse>
-    {
-        public BuyVirtualGoodsRequest() : base("BuyVirtualGoodsRequest") { }
-
-        public BuyVirtualGoodsRequest SetShortCode(string shortCode) { request.AddString("shortCode", shortCode); return this; }
-        public BuyVirtualGoodsRequest SetCurrencyShortCode(string currencyShortCode) { request.AddString("currencyShortCode", currencyShortCode); return this; }
-        public BuyVirtualGoodsRequest SetQuantity(long quantity) { request.AddNumber("quantity", quantity); return this; }
-    }
 }

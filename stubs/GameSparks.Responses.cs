@@ -54,9 +54,4 @@ namespace GameSparks.Api.Responses
 
         public string AccessToken { get { return response.GetString("accessToken"); } }
     }
-
-    public class BuyVirtualGoodResponse : GSTypedResponse
-    {
-        public BuyVirtualGoodResponse(GSData data) : base(data) { }
-    }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a plain replacement so the game's scripts run without Unity.
 // No store is reachable, so it answers "unpaid": UnityPurchasing.Initialize calls OnInitializeFailed
-// (PurchasingUnavailable, or NoProductsAvailable when the builder holds none) and nothing can be bought.
+// (PurchasingUnavailable) and nothing can be bought.
 //
 // Test hooks (StoreHost, not part of Unity IAP):
 // - StoreHost.MakePaid(): from then on Initialize calls OnInitialized with the builder's products, and
@@ -15,7 +15,7 @@ namespace UnityEngine.Purchasing
     public enum AppStore { GooglePlay }
     public enum ProductType { NonConsumable }
     public enum PurchaseProcessingResult { Complete }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum InitializationFailureReason { PurchasingUnavailable }
     public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable }
 
     public interface IPurchasingModule { }
@@ -108,7 +108,6 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             if (!StoreHost.Paid) { listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable); return; }
-            if (builder.products.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
             ProductCollection products = new ProductCollection(builder.products.Select(d => new Product(d, new ProductMetadata(0m))));
             listener.OnInitialized(new StoreController(listener, products), new ExtensionProvider());
         }
@@ -130,7 +129,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 if (!StoreHost.Paid) listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
-                else if (product == null || products.WithID(product.definition.id) == null || !product.availableToPurchase)
+                else if (product == null || products.WithID(product.definition.id) == null)
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
                 else listener.ProcessPurchase(new PurchaseEventArgs(product));
             }

@@ -206,7 +206,7 @@ namespace UnityEngine
     }
 
     // Every object's transform is one of these; GetComponent<RectTransform>() finds it only on objects that
-    // asked for one (AddComponent<RectTransform>, or a UI component that requires it).
+    // asked for one (AddComponent<RectTransform>).
     public sealed class RectTransform : Transform
     {
         internal RectTransform() { }
@@ -258,13 +258,6 @@ namespace UnityEngine
     public class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
     public enum LogType { Error, Warning, Log, Exception }
@@ -386,17 +379,7 @@ namespace UnityEngine
 
     // ---- assets and plain components ----
 
-    public class Texture2D : Object
-    {
-        public Texture2D(int width, int height) { }
-    }
-
-    public class Sprite : Object
-    {
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
-    }
+    public class Sprite : Object { }
 
     public class AudioClip : Object { }
 

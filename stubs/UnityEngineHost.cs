@@ -95,7 +95,6 @@ namespace UnityEngine
             Resume(false);
             RunInvokes();
             RunTimers();
-            Send("LateUpdate");
             while (pendingDestroy.Count > 0)
             {
                 var o = pendingDestroy[0];
@@ -234,8 +233,6 @@ namespace UnityEngine
                 if (type == typeof(RectTransform)) g.tr.isRect = true;
                 return g.tr;
             }
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (g.GetComponent(r.m_Type0) == null) AddComponent(g, r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = g;
             g.comps.Add(c);

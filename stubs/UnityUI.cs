@@ -73,21 +73,17 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
 
-        public void SetNativeSize()
-        {
-            if (sprite != null) rectTransform.sizeDelta = sprite.rect.size;
-        }
+        // nothing is laid out
+        public void SetNativeSize() { }
     }
 
     public class Text : Graphic
@@ -148,7 +144,6 @@ namespace UnityEngine.UI
         }
     }
 
-    [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
@@ -157,7 +152,6 @@ namespace UnityEngine.UI
     public class HorizontalLayoutGroup : LayoutGroup { }
     public class VerticalLayoutGroup : LayoutGroup { }
 
-    [RequireComponent(typeof(RectTransform))]
     public class AspectRatioFitter : UIBehaviour
     {
         public float aspectRatio = 1f;

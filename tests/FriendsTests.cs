@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHelpers;
 
 /// <summary>
 /// Friends, friend matches and matchmaking on the PreGame scene, with the GameSparks stand-in answering as the service
@@ -40,25 +41,6 @@ public class FriendsTests : IDisposable
         public GSRequestData Last(string key) => asked.LastOrDefault(r => Key(r) == key);
     }
 
-    static GSData D(params object[] kv)
-    {
-        var d = new GSRequestData();
-        for (int i = 0; i < kv.Length; i += 2)
-        {
-            string k = (string)kv[i];
-            switch (kv[i + 1])
-            {
-                case int n: d.AddNumber(k, n); break;
-                case bool b: d.AddBoolean(k, b); break;
-                case GSData g: d.AddObject(k, g); break;
-                case List<GSData> l: d.AddObjectList(k, l); break;
-                case string[] l: d.AddStringList(k, l.ToList()); break;
-                default: d.AddString(k, (string)kv[i + 1]); break;
-            }
-        }
-        return d;
-    }
-
     // Taps and the service's messages reach the scripts inside a frame, as the engine's input and the SDK's
     // main-thread queue do (an object destroyed there stays usable until the frame ends); the service's answers
     // to what they send, and to the requests those answers lead to, come in the frames after.
@@ -79,13 +61,8 @@ public class FriendsTests : IDisposable
 
     static void Message(string extCode, GSData data) => Raise(D("@class", ".ScriptMessage", "extCode", extCode, "data", data));
 
-    static void Response(string organizer, string player, bool? accepted, bool delete = false)
-    {
-        var d = (GSRequestData)D("organizer", organizer, "player", player);
-        if (accepted.HasValue) d.AddBoolean("accepted", accepted.Value);
-        if (delete) d.AddBoolean("delete", true);
-        Message("MatchInviteResponseMSG", d);
-    }
+    static void Response(string organizer, string player, bool? accepted, bool delete = false) =>
+        Message("MatchInviteResponseMSG", D("organizer", organizer, "player", player, "accepted", accepted, "delete", delete ? true : null));
 
     readonly string prefs = Path.Combine(Path.GetTempPath(), "friends-tests-" + Guid.NewGuid().ToString("N") + ".txt");
 
@@ -112,15 +89,7 @@ public class FriendsTests : IDisposable
         return s;
     }
 
-    static void Tap(Button b)
-    {
-        Assert.True(b.gameObject.activeInHierarchy && b.interactable, b.name + " can't be tapped");
-        Do(() => Player.Tap(b.gameObject));
-    }
-
     static void Yes(Scenes.PreGameScene s) => Tap(s.dialog.yesButton);
-
-    static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
 
     static FriendEntryController Friend(string name) => MainController.friends.Single(f => f.friendName == name);
 

@@ -8,6 +8,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestHelpers;
 
 // The game flow of single-player matches (GM and the Game scene), played by the example's player from the Play
 // screen. Every card, pass and contract end is checked against the rules as the table plays it; a test may set up
@@ -47,8 +48,6 @@ public class MatchTests : IDisposable
         foreach (Action u in undo) u();
         File.Delete(prefs);
     }
-
-    static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
 
     static CardInfo C(string _s)
     {
@@ -161,7 +160,7 @@ public class MatchTests : IDisposable
             {
                 LorvilioStackController st = UnityEngine.Object.FindObjectOfType<TableController>().stacks[(int)c.suit];
                 Fault(st.minFace == low[(int)c.suit] && st.maxFace == high[(int)c.suit], "stack " + c.suit + " is not as played");
-                Fault(Fits(c) && (c.face != 11 || low[(int)c.suit] == 0), seat + " played " + c + " off its stack");
+                Fault(Fits(c) && (c.face != 11 || low[(int)c.suit] == 0), seat + " played " + Player.CardName(c) + " off its stack");
                 low[(int)c.suit] = low[(int)c.suit] == 0 ? 11 : Math.Min(low[(int)c.suit], c.face);
                 high[(int)c.suit] = Math.Max(high[(int)c.suit], c.face);
                 if (hand.Count == 0) k.emptied.Add(seat);
@@ -174,7 +173,7 @@ public class MatchTests : IDisposable
             else
             {
                 Fault(seat == (t.Last().seat + 1) % 4, seat + " played out of turn");
-                Fault(c.suit == t[0].card.suit || !hand.Exists(h => h.suit == t[0].card.suit), seat + " did not follow suit with " + c);
+                Fault(c.suit == t[0].card.suit || !hand.Exists(h => h.suit == t[0].card.suit), seat + " did not follow suit with " + Player.CardName(c));
             }
             t.Add((seat, c));
             if (t.Count == 4 && t.Any(x => x.card.suit != t[0].card.suit && x.card.face > t.First(w => w.seat == Winner(t)).card.face))
@@ -243,22 +242,14 @@ public class MatchTests : IDisposable
 
     void NoFault() => Assert.True(faults.Count == 0, string.Join("\n", faults.Distinct()));
 
-    // ------------------------------------------------------------------ issue 3: the start
-
-    [Fact]
-    public void StartCommandsPlayerPlaysAMatchBackToPreGameWithScoresSummingToZero()
+    // Player.Play runs the frames of a whole match: the local player's cards are checked in each
+    class EachFrame : MonoBehaviour
     {
-        var player = new Player("quick-complex", 1, new StringWriter());
-        Assert.True(player.Play(600));
-        Assert.Equal("Back on PreGame.", player.lines.Last());
-        Assert.Equal("PreGame", SceneManager.GetActiveScene().name);
-        int[] standings = Standings(player);
-        Assert.Equal(4, standings.Length);
-        Assert.Equal(0, standings.Sum());
-        NoError();
+        public Action check;
+        void Update() => check();
     }
 
-    // ------------------------------------------------------------------ issue 4: the jobs
+    // ------------------------------------------------------------------ issues 3 and 4: the start and the jobs
 
     [Fact]
     public void MatchesOfEveryTypePlayFromTheDealToTheEndOfTheMatch()
@@ -269,6 +260,7 @@ public class MatchTests : IDisposable
         {
             if (firstChooser >= 0) return;
             firstChooser = GStatus.kingdomChooser.Value.playerIndex;
+            new GameObject("Checks").AddComponent<EachFrame>().check = CheckSeatZero;
             Fault(GStatus.players[firstChooser].hand.Contains(C("7H")), "the first chooser does not hold the seven of hearts");
         };
         // the last contract's end comes again while the final standings show (it must not end the match twice)
@@ -286,8 +278,10 @@ public class MatchTests : IDisposable
             played.Clear(); closes.Clear();
             deals = 0;
             firstChooser = -1;
-            p = new Player(type, 4);
+            // (seed 10: a computer seat picks a card it may not play, which AIManager.PlayCard replaces)
+            p = new Player(type, 10);
             Assert.True(p.Play(3000), type);
+            Assert.Equal("Back on PreGame.", p.lines.Last());
 
             int perChooser = type.EndsWith("complex") ? 2 : 5, count = type.StartsWith("quick") ? perChooser : 4 * perChooser;
             List<Contract> contracts = played.Where(k => !k.redealt).ToList();
@@ -301,6 +295,10 @@ public class MatchTests : IDisposable
             foreach (var block in contracts.GroupBy(k => k.chooser))
                 Assert.Equal(perChooser, block.Select(k => k.kingdom).Distinct().Count());
             Assert.Equal(names[firstChooser], p.kingdoms[0].chooser);
+            // each contract's table points as its tricks give them; Collection plays all 13 tricks
+            foreach (Contract k in contracts.Where(k => k.kingdom != Kingdom.Lorvilio))
+                Assert.Equal(Expected(k), k.table);
+            Assert.All(contracts.Where(k => k.kingdom == Kingdom.Collection), k => Assert.Equal(13, k.tricks.Count));
             // the local player was offered the buttons whenever it had more than one kingdom left
             Assert.Equal(contracts.Count(k => k.chooser == 0) / perChooser * (perChooser - 1), p.lines.Count(l => l.StartsWith("Pick a kingdom")));
 
@@ -322,6 +320,8 @@ public class MatchTests : IDisposable
             Assert.Equal("PreGame", SceneManager.GetActiveScene().name);
             NoError();
         }
+        // the cases met on the way: a higher card off the led suit, the local player following suit and free
+        Assert.True(offSuitHigher > 0 && seatZeroFollowing > 0 && seatZeroFree > 0);
         NoFault();
     }
 
@@ -511,30 +511,5 @@ public class MatchTests : IDisposable
             GM.isSinglePlayer = true;
             NoError();
         }
-    }
-
-    static void Tap(Button _b)
-    {
-        Player.Tap(_b.gameObject);
-        EngineHost.Step();
-    }
-
-    // ------------------------------------------------------------------ the rules the jobs rest on
-
-    [Fact]
-    public void TricksFollowSuitGoToTheHighestCardOfTheLedSuitAndScoreEachContract()
-    {
-        Launch("quick-kingdoms", 6, (0, "7H"));
-        Assert.True(Drive(() => played.Count == 5 && played[4].over, 600));
-
-        Assert.Equal(new[] { Kingdom.KingOfHearts, Kingdom.Queens, Kingdom.Diamonds, Kingdom.Collection, Kingdom.Lorvilio }, played.Select(k => k.kingdom));
-        foreach (Contract k in played.Take(4))
-            Assert.Equal(Expected(k), k.table);
-        Assert.Equal(13, played[3].tricks.Count);
-        // the cases met on the way: a higher card off the led suit, the local player following suit and free
-        Assert.True(offSuitHigher > 0);
-        Assert.True(seatZeroFollowing > 0 && seatZeroFree > 0);
-        NoFault();
-        NoError();
     }
 }

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameSparks.Api.Messages;
-using GameSparks.Core;
 using GameSparks.RT;
 using UnityEngine;
 using Xunit;
+using static TestHelpers;
 
 /// <summary>
 /// The networked match on one device of four. The test stands in for the other devices: it delivers what they send
@@ -44,10 +44,8 @@ public class NetworkGameTests : IDisposable
         UnityEngine.Object.DontDestroyOnLoad(session);
         session.AddComponent<NetworkManager>();
         session.AddComponent<RTSessionManager>();
-        var players = Enumerable.Range(0, 3).Select(i => (GSData)new GSRequestData().AddString("id", ids[i]).AddString("displayName", names[i])
-            .AddNumber("peerId", i + 1).AddObject("participantData", new GSRequestData().AddString("uname", names[i]))).ToList();
-        NM.AcceptMatch(new MatchFoundMessage(new GSRequestData().AddString("matchId", "m-1").AddString("host", "localhost")
-            .AddNumber("port", 5000).AddString("accessToken", "tok").AddObjectList("participants", players)));
+        var players = Enumerable.Range(0, 3).Select(i => D("id", ids[i], "displayName", names[i], "peerId", i + 1, "participantData", D("uname", names[i]))).ToList();
+        NM.AcceptMatch(new MatchFoundMessage(D("matchId", "m-1", "host", "localhost", "port", 5000, "accessToken", "tok", "participants", players)));
         EngineHost.Step();
 
         EngineHost.LoadScene("Game");
@@ -56,7 +54,6 @@ public class NetworkGameTests : IDisposable
         NoError();
     }
 
-    static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
     static bool Run(Func<bool> done, float seconds) => EngineHost.RunUntil(done, seconds);
 
     static void Deliver(MsgType _type, int _peer, RTData _data = null) => Assert.True(RTHost.Deliver((int)_type, _peer, _data ?? new RTData()), _type + " not delivered");

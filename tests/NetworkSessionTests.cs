@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,6 +13,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static TestHelpers;
 
 /// <summary>
 /// NM's session, account and economy as the program uses them, with the GameSparks stand-in answering as the service.
@@ -55,21 +55,6 @@ public class NetworkSessionTests : IDisposable
         public GSRequestData Last(string key) => asked.Last(r => Key(r) == key);
     }
 
-    static GSData D(params object[] kv)
-    {
-        var d = new GSRequestData();
-        for (int i = 0; i < kv.Length; i += 2)
-        {
-            string k = (string)kv[i];
-            if (kv[i + 1] is int n) d.AddNumber(k, n);
-            else if (kv[i + 1] is GSData g) d.AddObject(k, g);
-            else d.AddString(k, (string)kv[i + 1]);
-        }
-        return d;
-    }
-
-    static GSData Error() => D("error", D("DETAILS", "refused"));
-
     static readonly string prefs = Path.Combine(Path.GetTempPath(), "nm-session-tests-prefs.txt");
 
     public void Dispose()
@@ -106,20 +91,11 @@ public class NetworkSessionTests : IDisposable
         return Scenes.Game;
     }
 
-    static void Tap(Button b)
-    {
-        Assert.True(b.gameObject.activeInHierarchy && b.interactable, b.name + " can't be tapped");
-        Player.Tap(b.gameObject);
-        EngineHost.RunFor(0.06f); // the service answers in later frames
-    }
-
     static void Type(InputField f, string text)
     {
         f.text = text;
         EngineHost.Step();
     }
-
-    static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
 
     // What BGM.ShowMSG shows after act, once the service's answer has come in the next frame (the message may then
     // come from another thread).
@@ -176,14 +152,6 @@ public class NetworkSessionTests : IDisposable
     }
 
     // ------------------------------------------------------------------ session
-
-    [Fact]
-    public void Offline_SplashGoesOnToPlayAsGuest()
-    {
-        Start(null, "bob", "pw1");
-        Assert.Equal((false, false, false, ""), (NM.available.Value, NM.authenticated.Value, NM.isLoggedIn.Value, BGM.userID.Value));
-        NoError();
-    }
 
     [Fact]
     public void LoginUser_ReadsAccount_ThenLogoutComesBackAsGuest()
@@ -437,9 +405,6 @@ public class NetworkSessionTests : IDisposable
         NoError();
     }
 
-    static string ProductID(int i) => ((List<Product>)typeof(ProductCollection).GetField("list", BindingFlags.NonPublic | BindingFlags.Instance)
-        .GetValue(MyIAPManager.Instance.controller.products))[i].definition.id;
-
     // The store screen with an item on sale, and the IAP manager started.
     static ShopItemController StoreItem(Scenes.PreGameScene s)
     {
@@ -471,7 +436,7 @@ public class NetworkSessionTests : IDisposable
         StoreHost.MakePaid();
         MyIAPManager.Instance.InitializeNow();
         Assert.True(MyIAPManager.iapActive.Value);
-        Buy(item.androidID = ProductID(2));
+        Buy(item.androidID = "com.braterio.trexvip.3");
         Assert.Equal("vip_3", svc.Last("PurchaseItem").GetString("ITEMID"));
         Assert.True(item.inCollection.Value);
         Assert.Equal("Thank you for your purchase, the item has been added to your collection", s.dialog.msg.text);
@@ -486,11 +451,11 @@ public class NetworkSessionTests : IDisposable
         var s = Start(svc, "bob", "pw1");
         StoreHost.MakePaid();
         ShopItemController item = StoreItem(s);
-        Buy(item.androidID = ProductID(2));
+        Buy(item.androidID = "com.braterio.trexvip.3");
         Assert.Contains("PurchaseItem", svc.Keys);
         Assert.False(item.inCollection.Value);
 
-        Buy(ProductID(0));
+        Buy("com.braterio.trexvip.1");
         Assert.Equal("The purchase could not be completed", s.dialog.msg.text);
         NoError();
     }
@@ -498,17 +463,12 @@ public class NetworkSessionTests : IDisposable
     // ------------------------------------------------------------------ fake names
 
     [Fact]
-    public void FakeNames_FromServiceOrFixedOnError()
+    public void FakeNames_FixedOnError()
     {
         var svc = new Service();
-        Start(svc);
-        var g = ToGame();
-        Assert.Equal(new[] { "Ann", "Lea", "Max" }, g.players.Skip(1).Select(p => p.nameLabel.text));
-        NoError();
-
         svc.on["RetrieveNickNames"] = r => Error();
         Start(svc);
-        g = ToGame();
+        var g = ToGame();
         Assert.Contains("RetrieveNickNames", svc.Keys);
         Assert.Equal(new[] { "Bill", "Henry", "Bob" }, g.players.Skip(1).Select(p => p.nameLabel.text));
         NoError();

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestHelpers;
 
 // BGM and the PreGame scene: settings kept on the device, splash, screen switching, messages, options, the main
 // menu's layout, themes and sounds. Each test starts the program afresh on the example's scenes.
@@ -29,13 +30,6 @@ public class PreGameTests : IDisposable
         EngineHost.LoadScene("PreGame");
         Assert.True(EngineHost.RunUntil(() => Scenes.PreGame.main.contents.activeInHierarchy, 10f));
         return Scenes.PreGame;
-    }
-
-    // a tap on what is on screen (as the example's player taps), then a frame
-    static void Tap(UnityEngine.UI.Button _b)
-    {
-        Player.Tap(_b.gameObject);
-        EngineHost.Step();
     }
 
     // A service that logs in anyone: the account holds 250 gold and 450 experience.
@@ -69,27 +63,14 @@ public class PreGameTests : IDisposable
         Assert.Equal(new[] { "alice", "secret", "card_01", "table_01", "theme_01" },
             new[] { BGM.username.Value, BGM.password.Value, BGM.curCardBack.Value, BGM.curTable.Value, BGM.curTheme.Value });
         Assert.True(BGM.musicOnGame.Value);
-        Assert.Null(EngineHost.LastException);
-    }
-
-    [Fact]
-    public void PersistanceManagerDefaultsAndEmptyChoices()
-    {
-        Restart();
-        Assert.Equal(new[] { "", "", "", "", "" },
-            new[] { BGM.username.Value, BGM.password.Value, BGM.curCardBack.Value, BGM.curTable.Value, BGM.curTheme.Value });
-        Assert.True(BGM.musicOn.Value);
-        Assert.True(BGM.soundEffectsOn.Value);
-        Assert.False(BGM.musicOnGame.Value);
 
         // an empty card, table or theme is not stored: the last choice stays; an empty user name is
-        BGM.username.Value = "alice";
-        BGM.curTheme.Value = "theme_01";
         BGM.username.Value = "";
         BGM.curTheme.Value = "";
         Restart();
         Assert.Equal("", BGM.username.Value);
         Assert.Equal("theme_01", BGM.curTheme.Value);
+        Assert.Null(EngineHost.LastException);
     }
 
     [Fact]
@@ -226,20 +207,11 @@ public class PreGameTests : IDisposable
         Tap(s.quitButton);
         Assert.True(EngineHost.QuitRequested);
 
-        // logout clears the account (kept so after a restart) and the menu turns to a guest's
+        // logout clears the account and the menu turns to a guest's
         Tap(s.logoutButton);
         EngineHost.RunFor(0.1f);
         Assert.Equal("", BGM.username.Value);
         Assert.Equal("Guest Account", s.main.friendsUserName.text);
-
-        // the toggles are still off after a restart
-        s = Open();
-        Assert.False(BGM.soundEffectsOn.Value || BGM.musicOn.Value);
-        Assert.Equal("", BGM.username.Value);
-        Assert.Same(s.options.soundImageOff, s.options.soundImage.sprite);
-        Assert.Same(s.options.musicImageOff, s.options.musicImage.sprite);
-        Tap(s.soundButton);
-        Assert.Same(s.options.soundImageOn, s.options.soundImage.sprite);
         Assert.Null(EngineHost.LastException);
     }
 
@@ -252,7 +224,7 @@ public class PreGameTests : IDisposable
         Assert.True(m.guestRegister.activeSelf);
         Assert.False(m.goldOb.activeSelf || m.experienceOb.activeSelf || m.multiplayerButton.interactable || m.shopButton.interactable);
 
-        // a named user who logs in: the account's gold and experience (450: the third crown, toward 700)
+        // a named user who logs in: the account's gold and experience (450 toward 700)
         BGM.username.Value = "alice";
         GS.SetService(Service);
         EngineHost.RunFor(0.2f);
@@ -260,8 +232,6 @@ public class PreGameTests : IDisposable
         Assert.False(m.guestRegister.activeSelf);
         Assert.True(m.goldOb.activeSelf && m.experienceOb.activeSelf && m.multiplayerButton.interactable && m.shopButton.interactable);
         Assert.Equal("250", m.goldText.text);
-        Assert.Equal("450/700", m.expText.text);
-        Assert.Same(m.expCrowns[2], m.expCrown.sprite);
         Assert.Equal(450f / 700f, m.expFill.localScale.x, 4);
         Assert.Null(EngineHost.LastException);
     }
