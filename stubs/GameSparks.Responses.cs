@@ -59,9 +59,4 @@ namespace GameSparks.Api.Responses
 
         public string AccessToken { get { return response.GetString("accessToken"); } }
     }
-
-    public class BuyVirtualGoodResponse : GSTypedResponse
-    {
-        public BuyVirtualGoodResponse(GSData data) : base(data) { }
-    }
 }

@@ -109,7 +109,6 @@ namespace UnityEngine
             RunPosted();
             RunInvokes();
             RunTimers();
-            Send("LateUpdate");
             while (pendingDestroy.Count > 0)
             {
                 var o = pendingDestroy[0];
@@ -249,8 +248,6 @@ namespace UnityEngine
                 if (type == typeof(RectTransform)) g.tr.isRect = true;
                 return g.tr;
             }
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (g.GetComponent(r.m_Type0) == null) AddComponent(g, r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = g;
             g.comps.Add(c);

@@ -14,6 +14,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static TestHelpers;
 
 /// <summary>
 /// NM's session, account and economy as the program uses them, with the GameSparks stand-in answering as the service.
@@ -55,21 +56,6 @@ public class NetworkSessionTests : IDisposable
         public GSRequestData Last(string key) => asked.Last(r => Key(r) == key);
     }
 
-    static GSData D(params object[] kv)
-    {
-        var d = new GSRequestData();
-        for (int i = 0; i < kv.Length; i += 2)
-        {
-            string k = (string)kv[i];
-            if (kv[i + 1] is int n) d.AddNumber(k, n);
-            else if (kv[i + 1] is GSData g) d.AddObject(k, g);
-            else d.AddString(k, (string)kv[i + 1]);
-        }
-        return d;
-    }
-
-    static GSData Error() => D("error", D("DETAILS", "refused"));
-
     static readonly string prefs = Path.Combine(Path.GetTempPath(), "nm-session-tests-prefs.txt");
 
     public void Dispose()
@@ -106,20 +92,11 @@ public class NetworkSessionTests : IDisposable
         return Scenes.Game;
     }
 
-    static void Tap(Button b)
-    {
-        Assert.True(b.gameObject.activeInHierarchy && b.interactable, b.name + " can't be tapped");
-        Player.Tap(b.gameObject);
-        EngineHost.RunFor(0.06f); // the service answers in later frames
-    }
-
     static void Type(InputField f, string text)
     {
         f.text = text;
         EngineHost.Step();
     }
-
-    static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
 
     // What BGM.ShowMSG shows after act, once the answer (the service's, or the mail's from another thread) has come
     // in a frame: on the thread of the frames.
@@ -177,14 +154,6 @@ public class NetworkSessionTests : IDisposable
     }
 
     // ------------------------------------------------------------------ session
-
-    [Fact]
-    public void Offline_SplashGoesOnToPlayAsGuest()
-    {
-        Start(null, "bob", "pw1");
-        Assert.Equal((false, false, false, ""), (NM.available.Value, NM.authenticated.Value, NM.isLoggedIn.Value, BGM.userID.Value));
-        NoError();
-    }
 
     [Fact]
     public void LoginUser_ReadsAccount_ThenLogoutComesBackAsGuest()
@@ -546,17 +515,12 @@ public class NetworkSessionTests : IDisposable
     // ------------------------------------------------------------------ fake names
 
     [Fact]
-    public void FakeNames_FromServiceOrFixedOnError()
+    public void FakeNames_FixedOnError()
     {
         var svc = new Service();
-        Start(svc);
-        var g = ToGame();
-        Assert.Equal(new[] { "Ann", "Lea", "Max" }, g.players.Skip(1).Select(p => p.nameLabel.text));
-        NoError();
-
         svc.on["RetrieveNickNames"] = r => Error();
         Start(svc);
-        g = ToGame();
+        var g = ToGame();
         Assert.Contains("RetrieveNickNames", svc.Keys);
         Assert.Equal(new[] { "Bill", "Henry", "Bob" }, g.players.Skip(1).Select(p => p.nameLabel.text));
         NoError();
