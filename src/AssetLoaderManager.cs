@@ -230,10 +230,11 @@ public class AssetLoaderManager : MonoBehaviour {
             // A "theme_00" entry is needed here; if it is missing, the theme is null and later
             // updates fail.
             curTheme.UpdateTheme(themes.Find(_entry => _entry.name == "theme_00"));
-            // Only the first instance is kept across scene loads. Later copies stay alive but are
-            // never made the instance.
+            // Only the first instance is kept across scene loads. A later copy is destroyed at once,
+            // before the other components of its object and the network object under it wake.
             DontDestroyOnLoad(gameObject);
         }
+        else DestroyImmediate(gameObject);
     }
 
     void OnEnable()

@@ -288,6 +288,7 @@ public class KingdomController : MonoBehaviour
 	/// </summary>
 	public void SelectKingdom(string _kingdom)
 	{
+		StopAllCoroutines();
 		internalObjects.SetActive(false);
 
 		GM.isPickingKingdom = false;

@@ -44,21 +44,14 @@ public class NetworkManager : MonoBehaviour {
             else if (!NM.available.Value) NM.IsNetworkInitializedAndConnected(false);
         });
 
-        ScriptMessage_FriendInviteMSG.Listener -= NM.FriendInviteMSGreceived;
         ScriptMessage_FriendInviteMSG.Listener += NM.FriendInviteMSGreceived;
-        ScriptMessage_FriendInviteResponseMSG.Listener -= NM.FriendInviteResponseMSGreceived;
         ScriptMessage_FriendInviteResponseMSG.Listener += NM.FriendInviteResponseMSGreceived;
-        ScriptMessage_FriendUpdateMSG.Listener -= NM.FriendUpdateMSGreceived;
         ScriptMessage_FriendUpdateMSG.Listener += NM.FriendUpdateMSGreceived;
 
-        ScriptMessage_MatchInviteMSG.Listener -= NM.MatchInviteMSGreceived;
         ScriptMessage_MatchInviteMSG.Listener += NM.MatchInviteMSGreceived;
-        ScriptMessage_MatchInviteResponseMSG.Listener -= NM.MatchInviteResponseMSGreceived;
         ScriptMessage_MatchInviteResponseMSG.Listener += NM.MatchInviteResponseMSGreceived;
 
-        ScriptMessage_FriendDeletedMSG.Listener -= NM.NotifyDeletedFriend;
         ScriptMessage_FriendDeletedMSG.Listener += NM.NotifyDeletedFriend;
-        ScriptMessage_LaunchFriendMatchMSG.Listener -= NM.ReceivedFriendLaunchMatch;
         ScriptMessage_LaunchFriendMatchMSG.Listener += NM.ReceivedFriendLaunchMatch;
 
         if (NM.isLoggedIn.Value) GS.Reset();

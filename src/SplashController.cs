@@ -19,6 +19,8 @@ public class SplashController : MonoBehaviour {
 
         Invoke("GoToPlayScene", initialWaitTime);
         isListeningToNetwork = true;
+        // back from a match, the network object kept across scenes is connected already
+        goToPlayScene = NM.authenticated.Value;
     }
 
     void OnEnable() {

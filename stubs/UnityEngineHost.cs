@@ -355,7 +355,7 @@ namespace UnityEngine
             if (RefIndex(pendingDestroy, o) < 0) pendingDestroy.Add(o);
         }
 
-        static void DestroyNow(Object o)
+        internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
             if (o is GameObject g)

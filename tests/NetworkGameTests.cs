@@ -44,16 +44,22 @@ public class NetworkGameTests : IDisposable
         UnityEngine.Object.DontDestroyOnLoad(session);
         session.AddComponent<NetworkManager>();
         session.AddComponent<RTSessionManager>();
-        var players = Enumerable.Range(0, 3).Select(i => (GSData)new GSRequestData().AddString("id", ids[i]).AddString("displayName", names[i])
-            .AddNumber("peerId", i + 1).AddObject("participantData", new GSRequestData().AddString("uname", names[i]))).ToList();
-        NM.AcceptMatch(new MatchFoundMessage(new GSRequestData().AddString("matchId", "m-1").AddString("host", "localhost")
-            .AddNumber("port", 5000).AddString("accessToken", "tok").AddObjectList("participants", players)));
+        NM.AcceptMatch(new MatchFoundMessage(Found()));
         EngineHost.Step();
 
         EngineHost.LoadScene("Game");
         g = Scenes.Game;
         EngineHost.Step();
         NoError();
+    }
+
+    // The match that matchmaking finds: Ann, Ben and Cat.
+    static GSRequestData Found()
+    {
+        var players = Enumerable.Range(0, 3).Select(i => (GSData)new GSRequestData().AddString("id", ids[i]).AddString("displayName", names[i])
+            .AddNumber("peerId", i + 1).AddObject("participantData", new GSRequestData().AddString("uname", names[i]))).ToList();
+        return new GSRequestData().AddString("matchId", "m-1").AddString("host", "localhost")
+            .AddNumber("port", 5000).AddString("accessToken", "tok").AddObjectList("participants", players);
     }
 
     static void NoError() => Assert.True(EngineHost.LastException == null, EngineHost.LastException?.ToString());
@@ -341,6 +347,64 @@ public class NetworkGameTests : IDisposable
         Assert.Equal("CardPosition3", two.transform.parent.name);
         TapCard(FirstPlayable());
         Assert.Equal(102, Code(Sent(MsgType.PlayCard).Single().data));
+        NoError();
+    }
+
+    [Fact]
+    public void OneNetworkObjectLivesOnThroughASinglePlayerMatchAndTwoNetworkedOnes()
+    {
+        // a match alone, as the example plays it, back to PreGame; then the service comes up for Ben
+        File.Delete(prefs);
+        EngineHost.PlayerPrefsPath = prefs;
+        Assert.True(new Player("quick-kingdoms", 1).Play());
+        var asked = new List<string>();
+        (BGM.username.Value, BGM.password.Value) = (names[1], "pw");
+        GS.SetService(r => { asked.Add(r.GetString("@class")); return new GSRequestData().AddString("userId", ids[1]); });
+        RTHost.Sink = (op, intent, data, to) => sent.Add(((MsgType)op, data, to));
+        for (int m = 0; ; m++)
+        {
+            // on the Play screen again: a reconnect logs in once, a sound plays once
+            Assert.True(Run(() => Scenes.PreGame.main.contents.activeInHierarchy && NM.isLoggedIn.Value, 20));
+            asked.Clear();
+            GS.Reset();
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(1, asked.Count(c => c == ".AuthenticationRequest"));
+            Assert.Single(SoundManager.OnPlaySound.GetInvocationList());
+            if (m == 2) break;
+
+            // matchmaking finds Ann and Cat: Game opens and asks Ann for the match over the realtime session
+            Player.Tap(Scenes.PreGame.onlineKingdomsButton.gameObject);
+            Player.Tap(Scenes.PreGame.quickButton.gameObject);
+            RTHost.MakeReady();
+            GS.RaiseMessage(Found().AddString("@class", ".MatchFoundMessage"));
+            Assert.True(Run(() => Player.InGame() && Sent(MsgType.QueryInit).Count > m, 10));
+            EngineHost.RunFor(1f); // the fade ends
+            Player.Tap(Scenes.Game.settingsButton.gameObject);
+            Player.Tap(Scenes.Game.leaveButton.gameObject);
+            Assert.True(Run(Player.OnPreGame, 10));
+        }
+        NoError();
+    }
+
+    [Fact]
+    public void APickThatComesWhileThisDeviceDealsWaitsUntilItHasDealt()
+    {
+        // Ann holds the seven of hearts and picks Complex with a button
+        Start(0, GameType.Complex);
+        void Ready() { Deliver(MsgType.ReadyForKingdom, 2, Str("u-ben")); Deliver(MsgType.ReadyForKingdom, 3, Str("u-cat")); }
+        Ready();
+        Assert.True(Run(() => g.kingdoms.internalObjects.activeInHierarchy, 10));
+        Player.Tap(g.kingdoms.kingdomButtons[(int)Kingdom.Complex]);
+        Assert.True(Drive(() => GM.waitingState == PlayState.DoublingDown, 10));
+        Deliver(MsgType.DoubleDownCheckIn, 2, Str("u-ben"));
+        Deliver(MsgType.DoubleDownCheckIn, 3, Str("u-cat"));
+        Assert.True(Drive(() => GStatus.remainingKingdoms.Value == 7 && GM.waitingState == PlayState.StartingKingdom, 300));
+
+        // the next deal: Ben's device, done first, sends the Lorvilio left to Ann while this one still deals
+        Ready();
+        Deliver(MsgType.PickKingdom, 2, new RTData().SetInt(1, (int)Kingdom.Lorvilio));
+        Assert.True(Run(() => GStatus.curKingdom.Value == Kingdom.Lorvilio, 20));
+        Assert.All(GStatus.players, p => Assert.Equal(13, p.hand.Count));
         NoError();
     }
 }
