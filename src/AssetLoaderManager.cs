@@ -234,7 +234,13 @@ public class AssetLoaderManager : MonoBehaviour {
             // before the other components of its object and the network object under it wake.
             DontDestroyOnLoad(gameObject);
         }
-        else DestroyImmediate(gameObject);
+        else
+        {
+            // The scene loaded again hands its own canvas and backgrounds to the kept instance.
+            instance.preGameCanvas = preGameCanvas;
+            instance.curAspectRatioImages = curAspectRatioImages;
+            DestroyImmediate(gameObject);
+        }
     }
 
     void OnEnable()

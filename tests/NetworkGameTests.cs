@@ -365,6 +365,8 @@ public class NetworkGameTests : IDisposable
             EngineHost.RunFor(0.5f);
             Assert.Equal(1, asked.Count(c => c == ".AuthenticationRequest"));
             Assert.Single(SoundManager.OnPlaySound.GetInvocationList());
+            UnityEngine.UI.Image bg = AssetLoaderManager.instance.curAspectRatioImages.MainBGImage;
+            Assert.True(bg && bg.sprite != null); // this scene's background
             if (m == 2) break;
 
             // matchmaking finds Ann and Cat: Game opens and asks Ann for the match over the realtime session
