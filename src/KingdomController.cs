@@ -118,6 +118,7 @@ public class KingdomController : MonoBehaviour
 				// a manual choice.
 				timer.StartTimer(delegate
 				{
+					StopAllCoroutines();
 					internalObjects.SetActive(false);
 					GM.isPickingKingdom = false;
 					Kingdom _k = AutoPickKingdom(new List<Kingdom>(GStatus.availableKingdoms));

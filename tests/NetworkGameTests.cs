@@ -386,22 +386,26 @@ public class NetworkGameTests : IDisposable
     [Fact]
     public void APickThatComesWhileThisDeviceDealsWaitsUntilItHasDealt()
     {
-        // Ann holds the seven of hearts and picks Complex with a button
-        Start(0, GameType.Complex);
-        void Ready() { Deliver(MsgType.ReadyForKingdom, 2, Str("u-ben")); Deliver(MsgType.ReadyForKingdom, 3, Str("u-cat")); }
-        Ready();
-        Assert.True(Run(() => g.kingdoms.internalObjects.activeInHierarchy, 10));
-        Player.Tap(g.kingdoms.kingdomButtons[(int)Kingdom.Complex]);
-        Assert.True(Drive(() => GM.waitingState == PlayState.DoublingDown, 10));
-        Deliver(MsgType.DoubleDownCheckIn, 2, Str("u-ben"));
-        Deliver(MsgType.DoubleDownCheckIn, 3, Str("u-cat"));
-        Assert.True(Drive(() => GStatus.remainingKingdoms.Value == 7 && GM.waitingState == PlayState.StartingKingdom, 300));
+        // Ann holds the seven of hearts and picks Complex with a button, or lets the timer pick (the first kingdom, Complex)
+        foreach (bool button in new[] { true, false })
+        {
+            Start(0, GameType.Complex);
+            void Ready() { Deliver(MsgType.ReadyForKingdom, 2, Str("u-ben")); Deliver(MsgType.ReadyForKingdom, 3, Str("u-cat")); }
+            Ready();
+            Assert.True(Run(() => g.kingdoms.internalObjects.activeInHierarchy, 10));
+            if (button) Player.Tap(g.kingdoms.kingdomButtons[(int)Kingdom.Complex]);
+            else Assert.True(Run(() => GStatus.curKingdom.Value == Kingdom.Complex, 30));
+            Assert.True(Drive(() => GM.waitingState == PlayState.DoublingDown, 10));
+            Deliver(MsgType.DoubleDownCheckIn, 2, Str("u-ben"));
+            Deliver(MsgType.DoubleDownCheckIn, 3, Str("u-cat"));
+            Assert.True(Drive(() => GStatus.remainingKingdoms.Value == 7 && GM.waitingState == PlayState.StartingKingdom, 300));
 
-        // the next deal: Ben's device, done first, sends the Lorvilio left to Ann while this one still deals
-        Ready();
-        Deliver(MsgType.PickKingdom, 2, new RTData().SetInt(1, (int)Kingdom.Lorvilio));
-        Assert.True(Run(() => GStatus.curKingdom.Value == Kingdom.Lorvilio, 20));
-        Assert.All(GStatus.players, p => Assert.Equal(13, p.hand.Count));
-        NoError();
+            // the next deal: Ben's device, done first, sends the Lorvilio left to Ann while this one still deals
+            Ready();
+            Deliver(MsgType.PickKingdom, 2, new RTData().SetInt(1, (int)Kingdom.Lorvilio));
+            Assert.True(Run(() => GStatus.curKingdom.Value == Kingdom.Lorvilio, 20));
+            Assert.All(GStatus.players, p => Assert.Equal(13, p.hand.Count));
+            NoError();
+        }
     }
 }
