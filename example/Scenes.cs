@@ -239,7 +239,7 @@ public static class Scenes
         {
             int x = i;
             mc.teamChoice[i] = Label("TeamChoice" + i, mc.partnerSelectPopUp.transform);
-            Btn("Pick" + i, mc.partnerSelectPopUp.transform, () => mc.PickTeammate(x));
+            Btn("Pick" + i, mc.partnerSelectPopUp.transform, () => { mc.partnerSelectPopUp.SetActive(false); mc.PickTeammate(x); });
         }
 
         // single-player: pick the contract set, then quick or full (which launches)
