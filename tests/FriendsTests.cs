@@ -41,7 +41,7 @@ public class FriendsTests : IDisposable
         public GSRequestData Last(string key) => asked.LastOrDefault(r => Key(r) == key);
     }
 
-    // Taps and the service's messages reach the scripts inside a frame, as the engine's input and the SDK's
+    // Handler calls and the service's messages reach the scripts inside a frame, as the engine's input and the SDK's
     // main-thread queue do (an object destroyed there stays usable until the frame ends); the service's answers
     // to what they send, and to the requests those answers lead to, come in the frames after.
     class Finger : MonoBehaviour
@@ -61,8 +61,8 @@ public class FriendsTests : IDisposable
 
     static void Message(string extCode, GSData data) => Raise(D("@class", ".ScriptMessage", "extCode", extCode, "data", data));
 
-    static void Response(string organizer, string player, bool? accepted, bool delete = false) =>
-        Message("MatchInviteResponseMSG", D("organizer", organizer, "player", player, "accepted", accepted, "delete", delete ? true : null));
+    static void Response(string organizer, string player, bool? accepted) =>
+        Message("MatchInviteResponseMSG", D("organizer", organizer, "player", player, "accepted", accepted));
 
     readonly string prefs = Path.Combine(Path.GetTempPath(), "friends-tests-" + Guid.NewGuid().ToString("N") + ".txt");
 
