@@ -25,8 +25,8 @@ public static class Scenes
         public Button complexButton;
         public Button quickButton;
         public Button fullButton;
-        // networked (a named user): matchmaking, or a friend match with the checked friends (in the choice InvitePlay
-        // opens); then quick or full (the team buttons, MainController's, pick a partner first)
+        // networked (a named user): matchmaking (in the choice Multiplayer opens), or a friend match with the checked
+        // friends (in the choice InvitePlay opens); then quick or full (the team buttons, MainController's, pick a partner first)
         public Button onlineKingdomsButton;
         public Button onlineComplexButton;
         public Button friendsKingdomsButton;
@@ -223,7 +223,9 @@ public static class Scenes
         mc.expCrowns = new Sprite[5];
         for (int i = 0; i < 5; i++) mc.expCrowns[i] = Blank("crown" + i);
         mc.expCrown = Picture("Crown", c);
-        mc.multiplayerButton = Btn("Multiplayer", c, null);
+        // the online-match choice: matchmaking for kingdoms or complex
+        GameObject onlineMatch = Node("OnlineMatchSelect", c, false);
+        mc.multiplayerButton = Btn("Multiplayer", c, () => onlineMatch.SetActive(true));
         mc.addFriendButton = Btn("AddFriend", c, null);
         mc.removeFriendButton = Btn("RemoveFriends", c, mc.OnDeleteFriendsButtonClicked);
         mc.inviteFriendsFB = Btn("InviteFriendsFB", c, null);
@@ -251,11 +253,11 @@ public static class Scenes
         s.fullButton = Btn("Full", popup.transform, () => { popup.SetActive(false); ml.SetIsQuick(false); });
         Action<bool, bool, bool> online = (friends, team, kingdoms) => {
             ml.SetNetworked(true); ml.SetIsFriends(friends); ml.SetIsTeam(team); ml.SetIsKingdoms(kingdoms);
-            friendMatch.SetActive(false);
+            friendMatch.SetActive(false); onlineMatch.SetActive(false);
             if (team) mc.SelectPartner(); else popup.SetActive(true);
         };
-        s.onlineKingdomsButton = Btn("OnlineKingdoms", c, () => online(false, false, true));
-        s.onlineComplexButton = Btn("OnlineComplex", c, () => online(false, false, false));
+        s.onlineKingdomsButton = Btn("OnlineKingdoms", onlineMatch.transform, () => online(false, false, true));
+        s.onlineComplexButton = Btn("OnlineComplex", onlineMatch.transform, () => online(false, false, false));
         s.friendsKingdomsButton = Btn("FriendsKingdoms", friendMatch.transform, () => online(true, false, true));
         s.friendsComplexButton = Btn("FriendsComplex", friendMatch.transform, () => online(true, false, false));
         mc.teamKingdomsButton.onClick.AddListener(() => online(true, true, true));

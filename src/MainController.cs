@@ -664,13 +664,7 @@ public class MainController : MonoBehaviour
             FriendEntryController fr = friends.Find(f => f.friendName == _msg.Data.GetString("user"));
             fr.SetState(_msg.Data.GetString("state"));
             UpdateFriendListStatus();
-            if (fr.state == "online" && fr.isChecked) {
-                if (!friends.Exists(fri => fri.isChecked && fri.state != "online")) {
-                    invitePlayButton.interactable = true;
-                    return;
-                }
-            }
-            invitePlayButton.interactable = false;
+            OnFriendChecked();
         }
     }
 

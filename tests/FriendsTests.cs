@@ -185,6 +185,15 @@ public class FriendsTests : IDisposable
         Message("FriendUpdateMSG", D("user", "ann", "state", "online"));
         Assert.Equal(new[] { "ann", "bob", "dan", "cid", "eve" }, FriendOrder());
         Assert.Equal("3", s.main.numOnlineFriendsText1.text);
+
+        // a status update keeps InvitePlay to the rule of the checked friends: one to three, all online
+        Check("bob");
+        Message("FriendUpdateMSG", D("user", "cid", "state", "offline"));
+        Assert.True(s.main.invitePlayButton.interactable);
+        Message("FriendUpdateMSG", D("user", "eve", "state", "online"));
+        Check("ann", "dan", "eve");
+        Message("FriendUpdateMSG", D("user", "ann", "state", "online"));
+        Assert.False(s.main.invitePlayButton.interactable);
         NoError();
     }
 
@@ -318,6 +327,7 @@ public class FriendsTests : IDisposable
         var s = Start(svc, "me");
         MatchLaunchController ml = s.launcher;
 
+        Tap(s.main.multiplayerButton);
         Tap(s.onlineKingdomsButton);
         Tap(s.fullButton);
         GSRequestData search = svc.Last("MatchmakingRequest");
@@ -330,6 +340,7 @@ public class FriendsTests : IDisposable
         Assert.False(ml.box.activeSelf);
         Assert.False(NM.matchConfig.isNetworked);
 
+        Tap(s.main.multiplayerButton);
         Tap(s.onlineComplexButton);
         Tap(s.quickButton);
         Raise(D("@class", ".MatchNotFoundMessage"));
@@ -342,6 +353,7 @@ public class FriendsTests : IDisposable
 
         // found: the realtime session is configured from the message, and once it is up the match details open Game
         s = Start(svc, "me");
+        Tap(s.main.multiplayerButton);
         Tap(s.onlineKingdomsButton);
         Tap(s.quickButton);
         RTHost.MakeReady();

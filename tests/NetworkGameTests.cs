@@ -370,6 +370,7 @@ public class NetworkGameTests : IDisposable
             if (m == 2) break;
 
             // matchmaking finds Ann and Cat: Game opens and asks Ann for the match over the realtime session
+            Player.Tap(Scenes.PreGame.main.multiplayerButton.gameObject);
             Player.Tap(Scenes.PreGame.onlineKingdomsButton.gameObject);
             Player.Tap(Scenes.PreGame.quickButton.gameObject);
             RTHost.MakeReady();
