@@ -911,7 +911,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
 
@@ -1038,7 +1038,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
 
@@ -1225,7 +1225,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
 
         CardInfo cardToPlay = verified[0];
@@ -1396,7 +1396,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
 

@@ -429,6 +429,34 @@ public class MatchTests : IDisposable
         NoError();
     }
 
+    // The computer seats duck under the trick's highest card of the led suit; each case sets up the first deal, picks
+    // its contract and leads the first trick from seat 0.
+    [Fact]
+    public void ComputerSeatsDuckUnderTheTrickWinner()
+    {
+        var cases = new (string type, Kingdom k, string lead, int trick, int seat, string card, (int, string)[] deal)[] {
+            ("quick-kingdoms", Kingdom.KingOfHearts, "AH", 0, 3, "QH", new[] { (1, "KH"), (2, "3H"), (3, "QH 2H") }),
+            ("quick-kingdoms", Kingdom.Queens, "AH", 0, 2, "KH", new[] { (1, "QH"), (2, "KH 3H") }),
+            ("quick-kingdoms", Kingdom.Diamonds, "AD", 0, 3, "KD", new[] { (1, "2D 3D"), (2, "4D"), (3, "KD 5D") }) };
+        foreach (var c in cases)
+        {
+            played.Clear();
+            Launch(c.type, 1, c.deal.Prepend((0, "7H " + c.lead)).ToArray());
+            Card lead = CardManager.GetCard(C(c.lead));
+            Assert.True(Drive(() => played.Count > 0 && played[0].tricks.Count > c.trick && played[0].tricks[c.trick].Any(t => t.seat == c.seat), 120, () =>
+            {
+                if (G.kingdoms.internalObjects.activeSelf) Player.Tap(G.kingdoms.kingdomButtons[(int)c.k]);
+                else if (lead.state == CardState.Playable) Player.Tap(lead.transform.gameObject);
+                else return false;
+                return true;
+            }));
+            Assert.Equal(c.k, played[0].kingdom);
+            Assert.Equal(c.card, Player.CardName(played[0].tricks[c.trick].First(t => t.seat == c.seat).card));
+        }
+        NoFault();
+        NoError();
+    }
+
     [Fact]
     public void InGameButtonsShowHelpToggleSettingsMusicSoundAndScores()
     {
