@@ -931,12 +931,12 @@ public static class AIManager
 
         bool canDuck = verified.Exists(c => c.suit == curSuit);
         bool isEnd = (played.Count == 3);
-        // This array has three entries, in the order Clubs, Hearts, Spades, but minindex values
-        // are compared with (int)c.suit.
+        // One entry per suit in suit order, so minindex values compare with (int)c.suit.
         int[] suitC = {
-            verified.FindAll(c => c.suit == Suit.Clubs).Count,
             verified.FindAll(c => c.suit == Suit.Hearts).Count,
-            verified.FindAll(c => c.suit == Suit.Spades).Count
+            verified.FindAll(c => c.suit == Suit.Spades).Count,
+            verified.FindAll(c => c.suit == Suit.Diamonds).Count,
+            verified.FindAll(c => c.suit == Suit.Clubs).Count
         };
 
         // A diamond of face 4 or lower is played first while the diamond count on the table and in

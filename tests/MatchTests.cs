@@ -278,7 +278,6 @@ public class MatchTests : IDisposable
             played.Clear(); closes.Clear();
             deals = 0;
             firstChooser = -1;
-            // (seed 10: a computer seat picks a card it may not play, which AIManager.PlayCard replaces)
             p = new Player(type, 10);
             Assert.True(p.Play(3000), type);
             Assert.Equal("Back on PreGame.", p.lines.Last());
@@ -429,15 +428,17 @@ public class MatchTests : IDisposable
         NoError();
     }
 
-    // The computer seats duck under the trick's highest card of the led suit; each case sets up the first deal, picks
-    // its contract and leads the first trick from seat 0.
+    // The computer seats duck under the trick's highest card of the led suit and choose their leads; each case sets up
+    // the first deal, picks its contract and leads the first trick from seat 0.
     [Fact]
-    public void ComputerSeatsDuckUnderTheTrickWinner()
+    public void ComputerSeatsDuckUnderTheTrickWinnerAndChooseTheirLeads()
     {
         var cases = new (string type, Kingdom k, string lead, int trick, int seat, string card, (int, string)[] deal)[] {
             ("quick-kingdoms", Kingdom.KingOfHearts, "AH", 0, 3, "QH", new[] { (1, "KH"), (2, "3H"), (3, "QH 2H") }),
             ("quick-kingdoms", Kingdom.Queens, "AH", 0, 2, "KH", new[] { (1, "QH"), (2, "KH 3H") }),
-            ("quick-kingdoms", Kingdom.Diamonds, "AD", 0, 3, "KD", new[] { (1, "2D 3D"), (2, "4D"), (3, "KD 5D") }) };
+            ("quick-kingdoms", Kingdom.Diamonds, "AD", 0, 3, "KD", new[] { (1, "2D 3D"), (2, "4D"), (3, "KD 5D") }),
+            // seat 1 takes the first trick, then leads its shortest suit but diamonds (its one spade)
+            ("quick-kingdoms", Kingdom.Diamonds, "2C", 1, 1, "KS", new[] { (1, "AC KC 5C KS AH KH QH JH 10H 9H 8H 6H AD") }) };
         foreach (var c in cases)
         {
             played.Clear();
