@@ -406,7 +406,7 @@ public static class AIManager
             suitCountsQueen[i] = suitCounts[i];
             // Exactly 12 cards of a suit accounted for, with no ace anywhere, means the ace is the
             // one card left out. Example: 5 held plus 7 seen.
-            if (verified.FindAll(c => (int)c.suit == i).Count + cardsPlayed.FindAll(c => (int)c.suit == i).Count == 12 && !verified.Exists(c => (int)c.suit == i && c.face > 12) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face > 12))
+            if (verified.FindAll(c => (int)c.suit == i).Count + cardsPlayed.FindAll(c => (int)c.suit == i).Count == 12 && !verified.Exists(c => (int)c.suit == i && c.face == 14) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face == 14))
             {
                 followingClubs = true;
                 if (!desperateCardFound)

@@ -438,7 +438,9 @@ public class MatchTests : IDisposable
             ("quick-kingdoms", Kingdom.Queens, "AH", 0, 2, "KH", new[] { (1, "QH"), (2, "KH 3H") }),
             ("quick-kingdoms", Kingdom.Diamonds, "AD", 0, 3, "KD", new[] { (1, "2D 3D"), (2, "4D"), (3, "KD 5D") }),
             // seat 1 takes the first trick, then leads its shortest suit but diamonds (its one spade)
-            ("quick-kingdoms", Kingdom.Diamonds, "2C", 1, 1, "KS", new[] { (1, "AC KC 5C KS AH KH QH JH 10H 9H 8H 6H AD") }) };
+            ("quick-kingdoms", Kingdom.Diamonds, "2C", 1, 1, "KS", new[] { (1, "AC KC 5C KS AH KH QH JH 10H 9H 8H 6H AD") }),
+            // seat 1 takes the first trick; every spade but the ace is then seen or its own, so it leads its lowest spade
+            ("quick-complex", Kingdom.Complex, "2S", 1, 1, "5S", new[] { (0, "AS"), (1, "5S 6S 7S 8S 9S 10S JS QS KS"), (2, "3S"), (3, "4S") }) };
         foreach (var c in cases)
         {
             played.Clear();
