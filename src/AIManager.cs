@@ -183,7 +183,7 @@ public static class AIManager
                 int cTop = c.face + 1;
                 if (verified.Exists(c2 => c2.suit == c.suit && c2.face > c.face))
                 {
-                    cTop = verified.FindLast(c2 => c2.suit == c.suit && c2.face > c.face).face;
+                    cTop = verified.Find(c2 => c2.suit == c.suit && c2.face > c.face).face;
                 }
                 else
                 {
@@ -192,26 +192,26 @@ public static class AIManager
                 int cBottom = c.face - 1;
                 if (verified.Exists(c2 => c2.suit == c.suit && c2.face < c.face))
                 {
-                    cBottom = verified.Find(c2 => c2.suit == c.suit && c2.face < c.face).face;
+                    cBottom = verified.FindLast(c2 => c2.suit == c.suit && c2.face < c.face).face;
                 }
                 else
                 {
                     cBottom = 2;
                 }
 
+                if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12) && verified.Exists(c2 => c2.suit == c.suit && c2.face == 10))
+                {
+                    tempDelta = 0;
+                }
                 // Jack with the queen beside it: score by the gap down to the next lower card.
                 // Example: cBottom 7 gives delta 4.
-                if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12))
+                else if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12))
                 {
                     tempDelta = 11 - cBottom;
                 }
                 else if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 10))
                 {
                     tempDelta = cTop - 11;
-                }
-                else if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12) && verified.Exists(c2 => c2.suit == c.suit && c2.face == 10))
-                {
-                    tempDelta = 0;
                 }
                 else if (c.face == 11)
                 {
