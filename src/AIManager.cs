@@ -183,7 +183,7 @@ public static class AIManager
                 int cTop = c.face + 1;
                 if (verified.Exists(c2 => c2.suit == c.suit && c2.face > c.face))
                 {
-                    cTop = verified.FindLast(c2 => c2.suit == c.suit && c2.face > c.face).face;
+                    cTop = verified.Find(c2 => c2.suit == c.suit && c2.face > c.face).face;
                 }
                 else
                 {
@@ -192,26 +192,26 @@ public static class AIManager
                 int cBottom = c.face - 1;
                 if (verified.Exists(c2 => c2.suit == c.suit && c2.face < c.face))
                 {
-                    cBottom = verified.Find(c2 => c2.suit == c.suit && c2.face < c.face).face;
+                    cBottom = verified.FindLast(c2 => c2.suit == c.suit && c2.face < c.face).face;
                 }
                 else
                 {
                     cBottom = 2;
                 }
 
+                if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12) && verified.Exists(c2 => c2.suit == c.suit && c2.face == 10))
+                {
+                    tempDelta = 0;
+                }
                 // Jack with the queen beside it: score by the gap down to the next lower card.
                 // Example: cBottom 7 gives delta 4.
-                if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12))
+                else if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12))
                 {
                     tempDelta = 11 - cBottom;
                 }
                 else if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 10))
                 {
                     tempDelta = cTop - 11;
-                }
-                else if (c.face == 11 && verified.Exists(c2 => c2.suit == c.suit && c2.face == 12) && verified.Exists(c2 => c2.suit == c.suit && c2.face == 10))
-                {
-                    tempDelta = 0;
                 }
                 else if (c.face == 11)
                 {
@@ -406,7 +406,7 @@ public static class AIManager
             suitCountsQueen[i] = suitCounts[i];
             // Exactly 12 cards of a suit accounted for, with no ace anywhere, means the ace is the
             // one card left out. Example: 5 held plus 7 seen.
-            if (verified.FindAll(c => (int)c.suit == i).Count + cardsPlayed.FindAll(c => (int)c.suit == i).Count == 12 && !verified.Exists(c => (int)c.suit == i && c.face > 12) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face > 12))
+            if (verified.FindAll(c => (int)c.suit == i).Count + cardsPlayed.FindAll(c => (int)c.suit == i).Count == 12 && !verified.Exists(c => (int)c.suit == i && c.face == 14) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face == 14))
             {
                 followingClubs = true;
                 if (!desperateCardFound)
@@ -911,7 +911,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
 
@@ -931,12 +931,12 @@ public static class AIManager
 
         bool canDuck = verified.Exists(c => c.suit == curSuit);
         bool isEnd = (played.Count == 3);
-        // This array has three entries, in the order Clubs, Hearts, Spades, but minindex values
-        // are compared with (int)c.suit.
+        // One entry per suit in suit order, so minindex values compare with (int)c.suit.
         int[] suitC = {
-            verified.FindAll(c => c.suit == Suit.Clubs).Count,
             verified.FindAll(c => c.suit == Suit.Hearts).Count,
-            verified.FindAll(c => c.suit == Suit.Spades).Count
+            verified.FindAll(c => c.suit == Suit.Spades).Count,
+            verified.FindAll(c => c.suit == Suit.Diamonds).Count,
+            verified.FindAll(c => c.suit == Suit.Clubs).Count
         };
 
         // A diamond of face 4 or lower is played first while the diamond count on the table and in
@@ -1038,7 +1038,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
 
@@ -1225,7 +1225,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
 
         CardInfo cardToPlay = verified[0];
@@ -1396,7 +1396,7 @@ public static class AIManager
         cardsPlayed.AddRange(played);
         verified.Sort(cMin);
         hand.Sort(cMax);
-        played.Sort(cMax);
+        played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
 

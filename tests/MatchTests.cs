@@ -278,7 +278,6 @@ public class MatchTests : IDisposable
             played.Clear(); closes.Clear();
             deals = 0;
             firstChooser = -1;
-            // (seed 10: a computer seat picks a card it may not play, which AIManager.PlayCard replaces)
             p = new Player(type, 10);
             Assert.True(p.Play(3000), type);
             Assert.Equal("Back on PreGame.", p.lines.Last());
@@ -425,6 +424,38 @@ public class MatchTests : IDisposable
         int[] expected = Expected(k);
         Assert.Equal(expected, k.table);
         Assert.Equal(expected, GStatus.players.Select(pl => pl.score.Value));
+        NoFault();
+        NoError();
+    }
+
+    // The computer seats duck under the trick's highest card of the led suit and choose their leads; each case sets up
+    // the first deal, picks its contract and leads the first trick from seat 0.
+    [Fact]
+    public void ComputerSeatsDuckUnderTheTrickWinnerAndChooseTheirLeads()
+    {
+        var cases = new (string type, Kingdom k, string lead, int trick, int seat, string card, (int, string)[] deal)[] {
+            ("quick-kingdoms", Kingdom.KingOfHearts, "AH", 0, 3, "QH", new[] { (1, "KH"), (2, "3H"), (3, "QH 2H") }),
+            ("quick-kingdoms", Kingdom.Queens, "AH", 0, 2, "KH", new[] { (1, "QH"), (2, "KH 3H") }),
+            ("quick-kingdoms", Kingdom.Diamonds, "AD", 0, 3, "KD", new[] { (1, "2D 3D"), (2, "4D"), (3, "KD 5D") }),
+            // seat 1 takes the first trick, then leads its shortest suit but diamonds (its one spade)
+            ("quick-kingdoms", Kingdom.Diamonds, "2C", 1, 1, "KS", new[] { (1, "AC KC 5C KS AH KH QH JH 10H 9H 8H 6H AD") }),
+            // seat 1 takes the first trick; every spade but the ace is then seen or its own, so it leads its lowest spade
+            ("quick-complex", Kingdom.Complex, "2S", 1, 1, "5S", new[] { (0, "AS"), (1, "5S 6S 7S 8S 9S 10S JS QS KS"), (2, "3S"), (3, "4S") }) };
+        foreach (var c in cases)
+        {
+            played.Clear();
+            Launch(c.type, 1, c.deal.Prepend((0, "7H " + c.lead)).ToArray());
+            Card lead = CardManager.GetCard(C(c.lead));
+            Assert.True(Drive(() => played.Count > 0 && played[0].tricks.Count > c.trick && played[0].tricks[c.trick].Any(t => t.seat == c.seat), 120, () =>
+            {
+                if (G.kingdoms.internalObjects.activeSelf) Player.Tap(G.kingdoms.kingdomButtons[(int)c.k]);
+                else if (lead.state == CardState.Playable) Player.Tap(lead.transform.gameObject);
+                else return false;
+                return true;
+            }));
+            Assert.Equal(c.k, played[0].kingdom);
+            Assert.Equal(c.card, Player.CardName(played[0].tricks[c.trick].First(t => t.seat == c.seat).card));
+        }
         NoFault();
         NoError();
     }
