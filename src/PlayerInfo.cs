@@ -42,15 +42,15 @@ public class PlayerInfo
     }
 
     /// <summary>
-    /// Compares by seat alone, and a null operand throws instead of giving false.
+    /// Compares by seat alone; a null operand equals only null.
     /// </summary>
     public static bool operator ==(PlayerInfo a, PlayerInfo b)
     {
-        return a.playerIndex == b.playerIndex;
+        return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && !ReferenceEquals(b, null) && a.playerIndex == b.playerIndex);
     }
     public static bool operator !=(PlayerInfo a, PlayerInfo b)
     {
-        return a.playerIndex != b.playerIndex;
+        return !(a == b);
     }
 
     public override bool Equals(object obj)
@@ -63,11 +63,11 @@ public class PlayerInfo
     }
 
     /// <summary>
-    /// The hash changes per instance, so two equal players can hash differently.
+    /// The seat, as Equals compares, so two equal players hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode()+playerIndex;
+        return playerIndex;
     }
 
 	public override string ToString()

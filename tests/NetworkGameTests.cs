@@ -87,7 +87,7 @@ public class NetworkGameTests : IDisposable
     static void Others(int[] _silent)
     {
         PlayerInfo p = GM.waitingState == PlayState.ChoosingKingdom ? GStatus.kingdomChooser.Value : GM.waitingState == PlayState.Playing ? GStatus.curPlayer.Value : null;
-        if (p is null || p.playerIndex == 0 || p.isAI || _silent.Contains(p.peerNum))
+        if (p == null || p.playerIndex == 0 || p.isAI || _silent.Contains(p.peerNum))
             return;
         if (GM.waitingState == PlayState.ChoosingKingdom)
             Deliver(MsgType.PickKingdom, p.peerNum, new RTData().SetInt(1, (int)GStatus.availableKingdoms[0]));
