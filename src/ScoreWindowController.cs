@@ -153,22 +153,12 @@ public class ScoreWindowController : MonoBehaviour
     /// </summary>
     private void ReOrder ()
     {
-        int min = Array.IndexOf(scoreList, scoreList.Min());
-
-        // Takes the second-lowest value by keeping the two smallest while folding over the list.
-        int second = Array.IndexOf(scoreList, scoreList.Skip(2).Aggregate
-            (scoreList.Take(2).OrderBy(x => x).AsEnumerable(), 
-            (a, x) => a.Concat(new[] { x }).OrderBy(y => y).Take(2)).Skip(1).First());
-
-        // Takes the second-highest value the same way with the two largest.
-        int third = Array.IndexOf(scoreList, scoreList.Skip(2).Aggregate
-            (scoreList.Take(2).OrderByDescending(x => x).AsEnumerable(), 
-                (a, x) => a.Concat(new[] { x }).OrderByDescending(y => y).Take(2)).Skip(1).First());
-
-
-        // Array.IndexOf returns the first match, so tied scores map to one seat and another row
-        // keeps a stale position.
-        int max = Array.IndexOf(scoreList, scoreList.Max());
+        // Seats by score, highest first; tied scores keep seat order, so each row gets a place.
+        int[] order = Enumerable.Range(0, 4).OrderByDescending(i => scoreList[i]).ToArray();
+        int min = order[3];
+        int second = order[2];
+        int third = order[1];
+        int max = order[0];
 
         players[min].SetSiblingIndex(3);
         players[second].SetSiblingIndex(2);

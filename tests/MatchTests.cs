@@ -481,6 +481,10 @@ public class MatchTests : IDisposable
             EngineHost.RunFor(0.6f);
             Assert.Equal(y, G.scoreWindow.transform.localScale.y);
         }
+        // its rows show the scores highest first, tied ones too
+        int[] tied = { -25, -25, 0, 0 };
+        for (int s = 0; s < 4; s++) GStatus.players[s].score.Value = tied[s];
+        Assert.Equal(new[] { 0, 0, -25, -25 }, G.scoreWindow.players.OrderBy(r => r.GetSiblingIndex()).Select(r => int.Parse(G.scoreWindow.scores[Array.IndexOf(G.scoreWindow.players, r)].text)));
         NoError();
     }
 
