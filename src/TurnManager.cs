@@ -198,15 +198,17 @@ public class TurnManager : MonoBehaviour
                     }
                 }
             } else {
-                // In team play the twos of seats 0 and 2 are counted together; that branch only
-                // highlights and never sets tRedeal.
+                // In team play the twos of seats 0 and 2 are counted together; a team holding all
+                // four twos (this one: 4, the other: 0) triggers a redeal.
                 int tNumTwosVTeams = GStatus.players [0].hand.FindAll (_c => _c.face == 2).Count + GStatus.players [2].hand.FindAll (_c => _c.face == 2).Count;
 
-                if (GStatus.players [0].hand.FindAll (_c => _c.face == 2).Count + GStatus.players [2].hand.FindAll (_c => _c.face == 2).Count < 4 && tNumTwosVTeams < 4) {
+                if (tNumTwosVTeams == 4 || tNumTwosVTeams == 0) {
                     for (int _i = 0; _i < 4; _i++) {
                         // The cast assumes suits 0 to 3 are the four real suits.
                         GM.HighlightCard ((Suit)_i, 2, true, false);
                     }
+                    tRedeal = true;
+                    tMSG = (tNumTwosVTeams == 4 ? "You and " + GStatus.players [2].name : GStatus.players [1].name + " and " + GStatus.players [3].name) + " have triggered a redeal with four twos";
                 }
             }
         }

@@ -350,14 +350,19 @@ public class MatchTests : IDisposable
     [Fact]
     public void LorvilioIsDealtAgainForFourTwosOrThreeTwosWithTheThreeOfTheFourthSuit()
     {
-        var cases = new (string msg, (int, string)[] deal)[] {
-            ("Henry has triggered a redeal with four twos", new[] { (0, "7H"), (2, "2H 2S 2D 2C") }),
-            ("You have triggered a redeal with three twos and a three of a different suit to the twos", new[] { (0, "7H 2H 2S 2D 3C") }),
-            (null, new[] { (0, "7H 2H 2S 2D 3H"), (1, "2C 3C") }) };
-        foreach (var (msg, deal) in cases)
+        // (in team play: for a team, seats 0 and 2 or 1 and 3, holding the four twos)
+        var cases = new (string msg, (int, string)[] deal, bool team)[] {
+            ("Henry has triggered a redeal with four twos", new[] { (0, "7H"), (2, "2H 2S 2D 2C") }, false),
+            ("You have triggered a redeal with three twos and a three of a different suit to the twos", new[] { (0, "7H 2H 2S 2D 3C") }, false),
+            (null, new[] { (0, "7H 2H 2S 2D 3H"), (1, "2C 3C") }, false),
+            ("You and Henry have triggered a redeal with four twos", new[] { (0, "7H 2H 2S"), (2, "2D 2C") }, true),
+            (null, new[] { (0, "7H 2H 2S 2D"), (1, "2C") }, true) };
+        undo.Add(() => GM.isTeam = false);
+        foreach (var (msg, deal, team) in cases)
         {
             played.Clear(); deals = 0;
             Launch("quick-complex", 6, deal);
+            GM.isTeam = team;
             bool highlighted = false;
             Assert.True(Drive(() => GStatus.cardsPlayed.Count > 0, 60, () =>
             {
@@ -373,6 +378,7 @@ public class MatchTests : IDisposable
             Assert.Equal(1, GStatus.remainingKingdoms.Value);
             Assert.Equal(new[] { Kingdom.Complex }, GStatus.availableKingdoms.ToArray());
             Assert.Equal(1, p.lines.Count(l => l.StartsWith("Pick a kingdom")));
+            Assert.DoesNotContain(CardManager.instance.cardList, c => c.isHighlighted.Value);
             NoError();
         }
     }
