@@ -93,8 +93,10 @@ public class KingdomController : MonoBehaviour
 		if (GM.isSynced && !GM.sessionClosed)
 		{
 			GM.isPickingKingdom = true;
+			// Counted before the pick: the curKingdom subscriber removes the kingdom it starts.
+			bool forced = GStatus.availableKingdoms.Count == 1;
 
-			if (GStatus.availableKingdoms.Count == 1)
+			if (forced)
 			{
 				GStatus.curKingdom.SetValueAndForceNotify(GStatus.availableKingdoms[0]);
 				GStatus.kingdomChooser.Value.removeKingdomSelectorIcon = true;
@@ -146,7 +148,7 @@ public class KingdomController : MonoBehaviour
 
 			// In multiplayer, the forced pick or the controller's AI pick is sent now. Otherwise,
 			// if nothing is chosen yet, a selection from the network is awaited.
-			bool ready = (GStatus.availableKingdoms.Count == 1) || ((GM.isController && GStatus.kingdomChooser.Value.isAI));
+			bool ready = forced || ((GM.isController && GStatus.kingdomChooser.Value.isAI));
 
 			if (!GM.isSinglePlayer)
 			{

@@ -62,6 +62,7 @@ public class LorvilioStackController : MonoBehaviour
                 c.transform.gameObject.SetActive(false);
             }
             cards.Clear();
+            minFace = maxFace = 0;
             stackFull.Value = false;
 
             foreach (CardInfo c in GStatus.cardsPlayed.FindAll(_c => _c.suit == stackSuit))

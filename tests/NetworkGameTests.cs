@@ -342,6 +342,25 @@ public class NetworkGameTests : IDisposable
         Assert.Equal("CardPosition3", two.transform.parent.name);
         TapCard(FirstPlayable());
         Assert.Equal(102, Code(Sent(MsgType.PlayCard).Single().data));
+
+        // two reconnects more: first Lorvilio is the one kingdom left, Ben's to pick: the forced pick goes out and
+        // Ben stacks his jack of spades; then Ann's state has no card played: again only the jack fits
+        foreach (Kingdom k in new[] { Kingdom.None, Kingdom.Lorvilio })
+        {
+            RTSessionManager.Disconnect();
+            g.manager.OnReconnectNow();
+            Assert.True(Run(() => Sent(MsgType.PlayerReconnect).Count == (k == Kingdom.None ? 2 : 3), 2));
+            state = new RTData().SetInt(1, (int)k).SetInt(2, 1).SetInt(3, 1).SetInt(4, k == Kingdom.None ? 1 : 0)
+                .SetInt(5, k == Kingdom.None ? 1 << (int)Kingdom.Lorvilio : 0).SetInt(6, 31).SetInt(7, (int)Suit.None);
+            for (int s = 0; s < 4; s++)
+                state.SetData((uint)(20 + s), new RTData().SetInt(1, 0).SetInt(2, 0).SetInt(3, 0).SetData(4, Hand(s)));
+            Deliver(MsgType.InitState, 1, InitState(GameType.QuickKingdoms, state));
+            Assert.True(Run(() => GM.isSynced && FirstPlayable() != null, 5));
+            Assert.Equal(new[] { 111 }, g.hands[0].cards.Where(c => c.state == CardState.Playable).Select(c => (int)c.suit * 100 + c.face));
+            if (k == Kingdom.None)
+                Assert.Equal((int)Kingdom.Lorvilio, Sent(MsgType.PickKingdom).Single().data.GetInt(1));
+            TapCard(FirstPlayable());
+        }
         NoError();
     }
 
