@@ -129,7 +129,7 @@ public class TableController : MonoBehaviour
                 card.transform.localPosition = Vector3.zero;
                 // Placed straight away instead of being animated, so the rebuilt table shows at
                 // once.
-                card.transform.rotation = default(Quaternion);
+                card.transform.localRotation = Quaternion.identity;
                 card.transform.localScale = Vector3.one;
 
                 card.transform.gameObject.SetActive(true);
