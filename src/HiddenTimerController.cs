@@ -83,14 +83,16 @@ public class HiddenTimerController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// OnComplete is not cleared here, so a later StopTimer still calls it with false.
+	/// OnComplete is cleared before it is called, so a later StopTimer does not call it again.
 	/// </summary>
 	private void OnTimerComplete()
 	{
 		isRunning = false;
 
-		if (OnComplete != null)
-			OnComplete(true);
+		Action<bool> complete = OnComplete;
+		OnComplete = null;
+		if (complete != null)
+			complete(true);
 
 	}
 

@@ -36,6 +36,7 @@ public class TimerController : MonoBehaviour
     private void CloseSession(bool _isEarly)
     {
         gameObject.SetActive(false);
+        StopTimer();
         StopAllCoroutines();
     }
 
