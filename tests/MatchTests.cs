@@ -349,14 +349,19 @@ public class MatchTests : IDisposable
     [Fact]
     public void LorvilioIsDealtAgainForFourTwosOrThreeTwosWithTheThreeOfTheFourthSuit()
     {
-        var cases = new (string msg, (int, string)[] deal)[] {
-            ("Henry has triggered a redeal with four twos", new[] { (0, "7H"), (2, "2H 2S 2D 2C") }),
-            ("You have triggered a redeal with three twos and a three of a different suit to the twos", new[] { (0, "7H 2H 2S 2D 3C") }),
-            (null, new[] { (0, "7H 2H 2S 2D 3H"), (1, "2C 3C") }) };
-        foreach (var (msg, deal) in cases)
+        // (in team play: for a team, seats 0 and 2 or 1 and 3, holding the four twos)
+        var cases = new (string msg, (int, string)[] deal, bool team)[] {
+            ("Henry has triggered a redeal with four twos", new[] { (0, "7H"), (2, "2H 2S 2D 2C") }, false),
+            ("You have triggered a redeal with three twos and a three of a different suit to the twos", new[] { (0, "7H 2H 2S 2D 3C") }, false),
+            (null, new[] { (0, "7H 2H 2S 2D 3H"), (1, "2C 3C") }, false),
+            ("You and Henry have triggered a redeal with four twos", new[] { (0, "7H 2H 2S"), (2, "2D 2C") }, true),
+            (null, new[] { (0, "7H 2H 2S 2D"), (1, "2C") }, true) };
+        undo.Add(() => GM.isTeam = false);
+        foreach (var (msg, deal, team) in cases)
         {
             played.Clear(); deals = 0;
             Launch("quick-complex", 6, deal);
+            GM.isTeam = team;
             bool highlighted = false;
             Assert.True(Drive(() => GStatus.cardsPlayed.Count > 0, 60, () =>
             {
@@ -372,6 +377,7 @@ public class MatchTests : IDisposable
             Assert.Equal(1, GStatus.remainingKingdoms.Value);
             Assert.Equal(new[] { Kingdom.Complex }, GStatus.availableKingdoms.ToArray());
             Assert.Equal(1, p.lines.Count(l => l.StartsWith("Pick a kingdom")));
+            Assert.DoesNotContain(CardManager.instance.cardList, c => c.isHighlighted.Value);
             NoError();
         }
     }
@@ -512,6 +518,10 @@ public class MatchTests : IDisposable
             EngineHost.RunFor(0.6f);
             Assert.Equal(y, G.scoreWindow.transform.localScale.y);
         }
+        // its rows show the scores highest first, tied ones too
+        int[] tied = { -25, -25, 0, 0 };
+        for (int s = 0; s < 4; s++) GStatus.players[s].score.Value = tied[s];
+        Assert.Equal(new[] { 0, 0, -25, -25 }, G.scoreWindow.players.OrderBy(r => r.GetSiblingIndex()).Select(r => int.Parse(G.scoreWindow.scores[Array.IndexOf(G.scoreWindow.players, r)].text)));
         NoError();
     }
 
