@@ -14,6 +14,8 @@ public class DialogController : MonoBehaviour {
 	Action okAction;
 	Action yesAction;
 	Action noAction;
+	// counts what has been shown, so a timer hides only its own message
+	int shown;
 
 	void OnEnable() {
 		NM.OnLogout += OnLogout;
@@ -31,6 +33,7 @@ public class DialogController : MonoBehaviour {
 
 	public void Show(string _msg, double _duration, Action _actionAfter) {
 		if (!content.activeSelf) {
+			int id = ++shown;
 			msg.text = _msg;
 			okButton.gameObject.SetActive (false);
 			yesButton.gameObject.SetActive (false);
@@ -38,17 +41,21 @@ public class DialogController : MonoBehaviour {
 
 			content.SetActive (true);
 			Observable.Timer (System.TimeSpan.FromSeconds (_duration)).Subscribe (_ => {
-				if (content != null && content.activeSelf) {
+				if (content != null && content.activeSelf && id == shown) {
 					content.SetActive (false);
 				}
 				if (_actionAfter != null) {
 					_actionAfter();
 				}
 			});
+		} else if (_actionAfter != null) {
+			// another dialog is showing: the message is dropped, but what comes after it still runs
+			Observable.Timer (System.TimeSpan.FromSeconds (_duration)).Subscribe (_ => _actionAfter());
 		}
 	}
 
 	public void Show(string _msg, Action _onOK) {
+		shown++;
 		okAction = _onOK;
 		msg.text = _msg;
 		okButton.gameObject.SetActive (true);
@@ -59,6 +66,7 @@ public class DialogController : MonoBehaviour {
 	}
 
 	public void Show(string _msg, Action _onYes, Action _onNo) {
+		shown++;
 
 		yesAction = _onYes;
 		noAction = _onNo;

@@ -64,6 +64,8 @@ public class SplashController : MonoBehaviour {
                 isListeningToNetwork = false;
                 BGM.SwitchScreen(ScreenDef.Play);
             }
+            else
+                goToPlayScene = true;
         }
     }
 

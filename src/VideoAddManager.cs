@@ -86,9 +86,9 @@ public class VideoAddManager : MonoBehaviour {
 			Invoke ("RestartJiggle", BGM.videoAddDelayTime);
 			var options = new ShowOptions { resultCallback = HandleShowResult };
 			Advertisement.Show ("rewardedVideo", options);
+		} else {
+			Advertisement.Show ();
 		}
-
-		Advertisement.Show ();
 	}
 
 
@@ -196,11 +196,15 @@ public class VideoAddManager : MonoBehaviour {
 				NM.AddGold (curReward);
 			}
 			break;
+		// a visitor, punishment or end-of-match ad's flow waits for its action, so it goes on without the reward
 		case ShowResult.Skipped:
-			BGM.ShowMSG ("The video was skipped early, watch entire video for your reward", 2f);
+			BGM.ShowMSG ("The video was skipped early, watch entire video for your reward", 2f, showDouble || curReward == 0 ? actionAfter : null);
 			break;
 		case ShowResult.Failed:
 			Debug.LogError ("The ad failed to be shown");
+			if ((showDouble || curReward == 0) && actionAfter != null) {
+				actionAfter.Invoke ();
+			}
 			break;
 		}
 
@@ -213,6 +217,9 @@ public class VideoAddManager : MonoBehaviour {
 		if (pre != null) {
 			if (System.DateTime.Now >= BGM.nextVideoViewTime) {
 				title.SetActive (true);
+				if (jiggleC != null) {
+					StopCoroutine (jiggleC);
+				}
 				jiggleC = StartCoroutine (Jiggle (videoButton.transform));
 			} else {
 				title.SetActive (false);

@@ -2,9 +2,10 @@
 // No ad network is reachable: no ad is ready, no banner loads, and Show with options answers ShowResult.Failed.
 //
 // Test hooks (AdsHost, not part of Unity Ads):
-// - AdsHost.SetReady(bool): ads (every placement) and banners are available or not; a shown ad answers Finished.
+// - AdsHost.SetReady(bool): ads (every placement) and banners are available or not; a shown ad answers Finished,
+//   or AdsHost.Answer when a test sets it (Skipped, Failed).
 // - AdsHost.Shown (List<string>): the placements shown so far ("" for Show()); AdsHost.BannerShowing.
-// - AdsHost.Reset(): nothing ready again, nothing shown.
+// - AdsHost.Reset(): nothing ready again, nothing shown, Finished the answer.
 using System;
 using System.Collections.Generic;
 
@@ -31,7 +32,7 @@ namespace UnityEngine.Advertisements
             if (AdsHost.Ready)
             {
                 AdsHost.Shown.Add(placementId);
-                result = ShowResult.Finished;
+                result = AdsHost.Answer;
             }
             if (options != null && options.resultCallback != null) options.resultCallback(result);
         }
@@ -54,6 +55,7 @@ namespace UnityEngine.Advertisements
         public static bool Ready { get; private set; }
         public static List<string> Shown = new List<string>();
         public static bool BannerShowing { get; internal set; }
+        public static ShowResult Answer = ShowResult.Finished;
 
         public static void SetReady(bool ready) { Ready = ready; }
 
@@ -62,6 +64,7 @@ namespace UnityEngine.Advertisements
             Ready = false;
             Shown = new List<string>();
             BannerShowing = false;
+            Answer = ShowResult.Finished;
         }
     }
 }

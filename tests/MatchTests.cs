@@ -488,7 +488,9 @@ public class MatchTests : IDisposable
     public void LeavingEarlyLeavesAtOnceUnlessAPunishmentAdIsReady()
     {
         // single player (never punished); a match with another person when no ad is ready; the same with an ad ready
-        foreach (var (human, ad) in new[] { (false, true), (true, false), (true, true) })
+        // that is watched, skipped or fails
+        foreach (var (human, ad, answer) in new[] { (false, true, ShowResult.Finished), (true, false, ShowResult.Finished),
+            (true, true, ShowResult.Finished), (true, true, ShowResult.Skipped), (true, true, ShowResult.Failed) })
         {
             Launch("quick-kingdoms", 1);
             Assert.True(Drive(() => GStatus.curKingdom.Value != Kingdom.None, 60));
@@ -502,9 +504,12 @@ public class MatchTests : IDisposable
                 GStatus.players[2].isAI = false;
             }
             AdsHost.SetReady(ad);
+            AdsHost.Answer = answer;
 
             Tap(G.settingsButton);
             Tap(G.leaveButton);
+            // a skipped ad leaves after its message
+            if (answer == ShowResult.Skipped) Assert.True(EngineHost.RunUntil(() => early != null, 2.5f));
             Assert.True(early);
             Assert.Equal(human && ad ? new[] { "rewardedVideo" } : new string[0], AdsHost.Shown);
             Assert.True(EngineHost.RunUntil(Player.OnPreGame, 5));

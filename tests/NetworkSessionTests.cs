@@ -482,6 +482,7 @@ public class NetworkSessionTests : IDisposable
         var s = Start(svc, "bob", "pw1");
         AdsHost.SetReady(true);
         Tap(s.main.watchVideoButton.GetComponent<Button>());
+        Assert.Equal(new[] { "rewardedVideo" }, AdsHost.Shown);
         Assert.Equal(("Thank you for watching this video, you've been rewarded 10 coins", 10, 50), (s.dialog.msg.text, svc.Last("AddGold").GetInt("GOLD"), BGM.gold.Value));
         NoError();
     }

@@ -88,8 +88,8 @@ public class PreGameTests : IDisposable
             Assert.True(s.splash.contents.activeSelf);
             Assert.False(s.main.contents.activeSelf);
 
-            // online the splash leaves once its wait is over; offline at the next network report after it
-            Assert.True(EngineHost.RunUntil(() => s.main.contents.activeSelf, online ? 0.2f : 5f));
+            // online or offline, the splash leaves once its wait is over
+            Assert.True(EngineHost.RunUntil(() => s.main.contents.activeSelf, 0.2f));
             Assert.False(s.splash.contents.activeSelf);
             Assert.False(s.splash.cardFlipping.activeSelf);
             Assert.Equal(online, NM.authenticated.Value);
@@ -153,6 +153,14 @@ public class PreGameTests : IDisposable
         EngineHost.RunFor(0.2f);
         Assert.False(s.dialog.content.activeSelf);
         Assert.Equal(1, after);
+
+        // an Ok dialog opened before the message's time is up stays until it is answered
+        BGM.ShowMSG("Welcome back", 1.5, () => after++);
+        s.dialog.Show("Saved", () => { });
+        EngineHost.RunFor(1.6f);
+        Assert.Equal((true, "Saved", 2), (s.dialog.content.activeSelf, s.dialog.msg.text, after));
+        Tap(s.dialog.okButton);
+        Assert.False(s.dialog.content.activeSelf);
         Assert.Null(EngineHost.LastException);
     }
 
