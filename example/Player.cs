@@ -171,6 +171,7 @@ public class Player
         ScriptMessage_MatchInviteResponseMSG.Listener = null;
         ScriptMessage_FriendDeletedMSG.Listener = null;
         ScriptMessage_LaunchFriendMatchMSG.Listener = null;
+        SessionTerminatedMessage.Listener = null;
         GS.RequestHandler = null;
         GS.Reset();
         RTHost.Reset();

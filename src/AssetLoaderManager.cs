@@ -221,6 +221,7 @@ public class AssetLoaderManager : MonoBehaviour {
     public static bool isGame = false;
     public RectTransform preGameCanvas;
     public RectTransform gameCanvas;
+    IDisposable musicSubscription;
 
     void Awake()
     {
@@ -246,8 +247,8 @@ public class AssetLoaderManager : MonoBehaviour {
     void OnEnable()
     {
         SoundManager.OnPlaySound += OnPlaySound;
-        // This subscription is never disposed, so each enable adds another handler.
-        BGM.musicOn.Subscribe(_ =>
+        // Disposed at OnDisable, so one handler follows the setting while enabled.
+        musicSubscription = BGM.musicOn.Subscribe(_ =>
         {
             AudioSource _t = FindObjectOfType<AudioSource>();
 
@@ -272,6 +273,7 @@ public class AssetLoaderManager : MonoBehaviour {
     void OnDisable()
     {
         SoundManager.OnPlaySound -= OnPlaySound;
+        musicSubscription.Dispose();
     }
 
     public void OnPlaySound(AudioDef _name)

@@ -82,7 +82,7 @@ public class GameInviteController : MonoBehaviour {
 
 	void OnFriendMatchInviteMessage(GameSparks.Api.Messages.ScriptMessage_MatchInviteResponseMSG _msg) {
 		if (_msg.Data.GetBoolean ("delete") != null) {
-			if (_msg.Data.GetBoolean ("delete").Value) {
+			if (_msg.Data.GetBoolean ("delete").Value && _msg.Data.GetString ("organizer") == data.controller) {
 				Destroy (gameObject);
 			}
 		}

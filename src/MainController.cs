@@ -359,6 +359,7 @@ public class MainController : MonoBehaviour
         }
 
         friends.Clear();
+        friendInviteObjects.Clear();
         matchInviteObjects.Clear();
         friendInvites.Clear();
         matchInvites.Clear();

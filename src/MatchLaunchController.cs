@@ -447,6 +447,8 @@ public class MatchLaunchController : MonoBehaviour
             var tempColor = userAnimationFill[x].color;
             tempColor.a = 0f;
             userAnimationFill[x].color = tempColor;
+            // the fill of a row whose wait ended earlier was turned off
+            userAnimationFill[x].gameObject.SetActive(true);
 
             // Each row's coroutine is kept so ResetFriendWindow and OnRemoveButtonClicked can stop
             // it.

@@ -56,7 +56,7 @@ public class NetworkManager : MonoBehaviour {
 
         if (NM.isLoggedIn.Value) GS.Reset();
         NM.isLoggedIn.Value = false;
-        SessionTerminatedMessage.Listener = (msg) =>
+        SessionTerminatedMessage.Listener += (msg) =>
         {
             Debug.LogError("Received a session terminated signal from scene ==> " + SceneManager.GetActiveScene().name);
             BGM.otherLogin = true;

@@ -93,7 +93,7 @@ public static class PersistanceManager
     }
 
     public static bool GetTutorial(){
-        if(PlayerPrefs.GetString(TUTORIAL, "") == null) {
+        if(PlayerPrefs.GetString(TUTORIAL, "") == "") {
             PlayerPrefs.SetString(TUTORIAL, "1");
             return true;
         }

@@ -42,12 +42,14 @@ public class RTSessionManager : MonoBehaviour
     void OnDestroy()
     {
         Application.logMessageReceivedThreaded -= HandleLog;
-        instance = null;
+        if (instance == this)
+            instance = null;
     }
 
     void OnEnable()
     {
-        NM.OnMatchAccepted += EstablishRTSession;
+        if (instance == this)
+            NM.OnMatchAccepted += EstablishRTSession;
     }
 
     void OnDisable()

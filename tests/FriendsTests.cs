@@ -293,6 +293,13 @@ public class FriendsTests : IDisposable
         Response("me", "cid", false);
         Assert.Equal(new[] { "zed" }, s.main.matchInvites.Select(m => m.controller));
         Assert.Equal(new[] { "zed" }, MainController.matchInviteObjects.Select(g => g.data.controller));
+
+        // another organizer deletes his invite: this one stays
+        GameInviteController zed = MainController.matchInviteObjects.Single();
+        Message("MatchInviteMSG", D("info", D("ORGANIZER", "kim", "DETAILS", "FFF", "ONE", "ann", "TWO", "", "THREE", "")));
+        Message("MatchInviteResponseMSG", D("organizer", "kim", "delete", true));
+        Assert.Equal(new[] { "zed" }, s.main.matchInvites.Select(m => m.controller));
+        Assert.True(zed != null);
         NoError();
     }
 
