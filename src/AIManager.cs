@@ -270,7 +270,7 @@ public static class AIManager
         return cardToPlay;
     }
     /// <summary>
-    /// Complex strategy: avoids taking queens and the king with face 13 at suit index 0. It uses
+    /// Complex strategy: avoids taking queens and the king of hearts. It uses
     /// history and table state to decide when leading or discarding is safe.
     /// </summary>
     public static CardInfo PickComplexCard(List<CardInfo> verified, List<CardInfo> hand, List<CardInfo> played, List<CardInfo> cardsPlayed)
@@ -292,8 +292,8 @@ public static class AIManager
         bool leading = (played.Count == 0);
         bool canDuck = verified.Exists(c => c.suit == curSuit);
         bool followingDiam = false;
-        bool hasKingHearts = verified.Exists(c => (int)c.suit == 0 && c.face == 13);
-        bool playedAce = (played.Exists(c => (int)c.suit == 0 && c.face == 14) || played.Exists(c => c.face == 12));
+        bool hasKingHearts = verified.Exists(c => c.suit == Suit.Hearts && c.face == 13);
+        bool playedAce = (played.Exists(c => c.suit == Suit.Hearts && c.face == 14) || played.Exists(c => c.face == 12));
 
         if (!leading)
         {
@@ -372,7 +372,7 @@ public static class AIManager
                 if (playerList.Count < rivalCount)
                 {
                     playerMightBeOpen = playerList.Exists(c => c.suit == curSuit && c.face == 12 && c.isDoubled);
-                    if (playerList.Exists(c => (int)c.suit == 0 && c.face == 13))
+                    if (playerList.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                     {
                         playerMightBeOpenR = true;
                     }
@@ -386,13 +386,13 @@ public static class AIManager
             }
         }
 
-        // When hearts index 0 is led with both king and queen doubled, only the king-holder flag
+        // When hearts is led with both king and queen doubled, only the king-holder flag
         // counts.
-        if ((int)curSuit == 0 && kingHeart.isDoubled && suitQueenCards[0].isDoubled && playerMightBeOpen)
+        if (curSuit == Suit.Hearts && kingHeart.isDoubled && suitQueenCards[0].isDoubled && playerMightBeOpen)
         {
             playerMightBeOpen = playerMightBeOpenR;
         }
-        else if ((int)curSuit == 0 && kingHeart.isDoubled && !suitQueenCards[0].isDoubled && playerMightBeOpenR)
+        else if (curSuit == Suit.Hearts && kingHeart.isDoubled && !suitQueenCards[0].isDoubled && playerMightBeOpenR)
         {
             playerMightBeOpen = true;
         }
@@ -433,15 +433,15 @@ public static class AIManager
             }
             else
             {
-                // With only one heart index-0 card unseen and the ace absent from both lists,
+                // With only one heart unseen and the ace absent from both lists,
                 // leading the king is treated as safe.
                 if (hasKingHearts && 13 - suitCountsLen[0] == 1)
                 {
-                    if (!cardsPlayed.Exists(c => (int)c.suit == 0 && c.face == 14))
+                    if (!cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 14))
                     {
-                        if (!verified.Exists(c => (int)c.suit == 0 && c.face == 14))
+                        if (!verified.Exists(c => c.suit == Suit.Hearts && c.face == 14))
                         {
-                            cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face == 13);
+                            cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face == 13);
                             goto theEnd;
                         }
                     }
@@ -450,11 +450,11 @@ public static class AIManager
                 // seen, a lower heart is led to draw it.
                 if (verified.FindAll(c => c.suit == Suit.Hearts).Count + cardsPlayed.FindAll(c => c.suit == Suit.Hearts).Count == 11)
                 {
-                    if (!cardsPlayed.Exists(c => (int)c.suit == 0 && c.face == 13))
+                    if (!cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                     {
-                        if (verified.Exists(c => (int)c.suit == 0 && c.face < 13))
+                        if (verified.Exists(c => c.suit == Suit.Hearts && c.face < 13))
                         {
-                            cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face < 13);
+                            cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face < 13);
                             goto theEnd;
                         }
                     }
@@ -475,12 +475,12 @@ public static class AIManager
                 {
                     // This lead requires no card of queen rank or higher in any suit, not just
                     // hearts.
-                    if (!cardsPlayed.Exists(c => (int)c.suit == 0 && c.face == 13) && verified.Exists(c => (int)c.suit == 0 && c.face < 12) && !verified.Exists(c => c.face >= 12))
+                    if (!cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 13) && verified.Exists(c => c.suit == Suit.Hearts && c.face < 12) && !verified.Exists(c => c.face >= 12))
                     {
-                        cardToPlay = verified.FindLast(c => (int)c.suit == 0 && c.face < 12);
+                        cardToPlay = verified.FindLast(c => c.suit == Suit.Hearts && c.face < 12);
                         goto theEnd;
                     }
-                    if (!cardsPlayed.Exists(c => (int)c.suit == 0 && c.face == 13) && verified.Exists(c => (int)c.suit == 0 && c.face < 13) && !verified.Exists(c => c.face > 13) && ((cardsPlayed.FindAll(c => c.suit == Suit.Hearts).Count + verified.FindAll(c => c.suit == Suit.Hearts).Count) > 8))
+                    if (!cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 13) && verified.Exists(c => c.suit == Suit.Hearts && c.face < 13) && !verified.Exists(c => c.face > 13) && ((cardsPlayed.FindAll(c => c.suit == Suit.Hearts).Count + verified.FindAll(c => c.suit == Suit.Hearts).Count) > 8))
                     {
                         cardToPlay = verified.Find((c) => { return c.suit == Suit.Hearts; });
                         goto theEnd;
@@ -602,13 +602,13 @@ public static class AIManager
         }
         else
         {
-            // A void, or an ace leading hearts index 0, makes shedding the king cost-free for this
+            // A void, or an ace leading hearts, makes shedding the king cost-free for this
             // player.
-            if (!canDuck || (bigNum > 13 && (int)curSuit == 0))
+            if (!canDuck || (bigNum > 13 && curSuit == Suit.Hearts))
             {
-                if (verified.Exists(c => (int)c.suit == 0 && c.face == 13))
+                if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                 {
-                    cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face == 13);
+                    cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face == 13);
                     goto theEnd;
                 }
             }
@@ -638,11 +638,11 @@ public static class AIManager
                     }
                     cardToPlay = verified.Find(c => (int)c.suit == minindex(suitCounts) && c.face == 12);
                 }
-                else if (verified.Exists(c => (int)c.suit == 0 && c.face == 14) && !cardsPlayed.Exists(c => (int)c.suit == 0 && c.face == 13))
+                else if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 14) && !cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                 {
                     // The hearts ace is dropped only while the king is unseen, so it cannot
                     // capture the king later.
-                    cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face == 14);
+                    cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face == 14);
                 }
                 else if (verified.Exists(c => c.suit == Suit.Diamonds && c.face > 12) && !cardsPlayed.Exists(c => c.suit == Suit.Diamonds && c.face == 12))
                 {
@@ -699,7 +699,7 @@ public static class AIManager
                         {
                             cardToPlay = verified.FindLast(c => c.face < bigNum);
                         }
-                        else if ((int)curSuit == 0)
+                        else if (curSuit == Suit.Hearts)
                         {
                             if (verified.Exists(c => c.face == 14))
                             {
@@ -801,15 +801,15 @@ public static class AIManager
                     {
                         if (playerMightBeOpen)
                         {
-                            if (verified.Exists(c => c.face != 12 && !((int)c.suit == 0 && c.face == 13)))
+                            if (verified.Exists(c => c.face != 12 && !(c.suit == Suit.Hearts && c.face == 13)))
                             {
-                                cardToPlay = verified.FindLast(c => c.face != 12 && !((int)c.suit == 0 && c.face == 13));
+                                cardToPlay = verified.FindLast(c => c.face != 12 && !(c.suit == Suit.Hearts && c.face == 13));
                                 goto theEnd;
                             }
                         }
                         if (hand.Count > 10 && !playedAce)
                         {
-                            if ((int)curSuit == 0 && (cardsPlayed.Exists(c => (int)c.suit == (0) && c.face == 12) && cardsPlayed.Exists(c => (int)c.suit == (0) && c.face == 13))
+                            if (curSuit == Suit.Hearts && (cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 12) && cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                             || cardsPlayed.Exists(c => c.suit == curSuit && c.face == 12))
                             {
                                 cardToPlay = verified[verified.Count - 1];
@@ -818,13 +818,13 @@ public static class AIManager
                             {
                                 cardToPlay = verified.FindLast(c => c.face < 12);
                             }
-                            else if (verified.Exists(c => c.face != 12 && !((int)c.suit == (0) && c.face == 13)))
+                            else if (verified.Exists(c => c.face != 12 && !(c.suit == Suit.Hearts && c.face == 13)))
                             {
-                                cardToPlay = verified.Find(c => c.face != 12 && !((int)c.suit == (0) && c.face == 13));
+                                cardToPlay = verified.Find(c => c.face != 12 && !(c.suit == Suit.Hearts && c.face == 13));
                             }
-                            else if (verified.Exists(c => !((int)c.suit == (0) && c.face == 13)))
+                            else if (verified.Exists(c => !(c.suit == Suit.Hearts && c.face == 13)))
                             {
-                                cardToPlay = verified.Find(c => !((int)c.suit == (0) && c.face == 13));
+                                cardToPlay = verified.Find(c => !(c.suit == Suit.Hearts && c.face == 13));
                             }
                             else if (verified.Exists(c => !(c.face == 12)))
                             {
@@ -841,7 +841,7 @@ public static class AIManager
                             {
                                 if (!verified.Exists(c => c.face >= 12))
                                 {
-                                    if (((int)curSuit == 0 && !cardsPlayed.Exists(c => (int)c.suit == (0) && c.face == 13) && !cardsPlayed.Exists(c => (int)c.suit == (0) && c.face == 12)) || ((int)curSuit != 0 && !cardsPlayed.Exists(c => c.suit == curSuit && c.face == 12)))
+                                    if ((curSuit == Suit.Hearts && !cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 13) && !cardsPlayed.Exists(c => c.suit == Suit.Hearts && c.face == 12)) || (curSuit != Suit.Hearts && !cardsPlayed.Exists(c => c.suit == curSuit && c.face == 12)))
                                     {
                                         {
                                             cardToPlay = verified[verified.Count - 1];
@@ -858,13 +858,13 @@ public static class AIManager
                             {
                                 cardToPlay = verified.FindLast(c => c.face < 12);
                             }
-                            else if (verified.Exists(c => c.face != 12 && !((int)c.suit == (0) && c.face == 13)))
+                            else if (verified.Exists(c => c.face != 12 && !(c.suit == Suit.Hearts && c.face == 13)))
                             {
-                                cardToPlay = verified.Find(c => c.face != 12 && !((int)c.suit == (0) && c.face == 13));
+                                cardToPlay = verified.Find(c => c.face != 12 && !(c.suit == Suit.Hearts && c.face == 13));
                             }
-                            else if (verified.Exists(c => !((int)c.suit == (0) && c.face == 13)))
+                            else if (verified.Exists(c => !(c.suit == Suit.Hearts && c.face == 13)))
                             {
-                                cardToPlay = verified.Find(c => !((int)c.suit == (0) && c.face == 13));
+                                cardToPlay = verified.Find(c => !(c.suit == Suit.Hearts && c.face == 13));
                             }
                             else if (verified.Exists(c => !(c.face == 12)))
                             {
@@ -894,8 +894,8 @@ public static class AIManager
             {
                 if (followingDiam)
                     cardToPlay = verified.FindLast(c => c.face < bigNum);
-                else if (verified.Exists(c => c.face != 12 && !((int)c.suit == 0 && (c.face == 13))))
-                    cardToPlay = verified.FindLast(c => (c.face != 12 && !((int)c.suit == 0 && (c.face == 13))));
+                else if (verified.Exists(c => c.face != 12 && !(c.suit == Suit.Hearts && (c.face == 13))))
+                    cardToPlay = verified.FindLast(c => (c.face != 12 && !(c.suit == Suit.Hearts && (c.face == 13))));
                 else
                     cardToPlay = verified[0];
             }
@@ -1217,7 +1217,7 @@ public static class AIManager
     }
 
     /// <summary>
-    /// King-of-hearts strategy: avoids taking the king at suit index 0, and sheds it when another
+    /// King-of-hearts strategy: avoids taking the king of hearts, and sheds it when another
     /// player must win.
     /// </summary>
     public static CardInfo PickKingHeartsCard(List<CardInfo> verified, List<CardInfo> hand, List<CardInfo> played, List<CardInfo> cardsPlayed)
@@ -1262,10 +1262,10 @@ public static class AIManager
         {
             if (verified.Exists(c => c.suit == Suit.Hearts))
             {
-                // The lowest heart is led only when no ace or king of index 0 is held.
+                // The lowest heart is led only when no ace or king of hearts is held.
                 if (verified.FindLast(c => c.suit == Suit.Hearts).face < 13)
                 {
-                    if (!verified.Exists(c => (int)c.suit == 0 && !(c.face < 13)))
+                    if (!verified.Exists(c => c.suit == Suit.Hearts && !(c.face < 13)))
                     {
                         cardToPlay = verified.FindLast((c) => { return c.suit == Suit.Hearts; });
                         goto theEnd;
@@ -1275,7 +1275,7 @@ public static class AIManager
 
             if (hand.Count >= 10)
             {
-                if (verified.Exists(c => (int)c.suit != 0))
+                if (verified.Exists(c => c.suit != Suit.Hearts))
                 {
                     // Zeroing index 0 leaves it out of minindex, so the shortest other suit is led
                     // with its highest card.
@@ -1285,22 +1285,22 @@ public static class AIManager
                 }
             }
 
-            if (verified.Exists(c => (int)c.suit != 0))
+            if (verified.Exists(c => c.suit != Suit.Hearts))
             {
-                cardToPlay = verified.Find(c => (int)c.suit != 0);
+                cardToPlay = verified.Find(c => c.suit != Suit.Hearts);
             }
         }
         else if (!canDuck)
         {
-            if (verified.Exists(c => (int)c.suit == 0 && c.face == 13))
+            if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 13))
             {
-                cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face == 13);
+                cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face == 13);
             }
-            else if (verified.Exists(c => (int)c.suit == 0 && c.face == 14))
+            else if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 14))
             {
-                cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face == 14);
+                cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face == 14);
             }
-            else if (verified.Exists(c => (int)c.suit != 0))
+            else if (verified.Exists(c => c.suit != Suit.Hearts))
             {
                 suitC[0] = 0;
                 cardToPlay = verified.FindLast(c => (int)c.suit == minindex(suitC));
@@ -1312,23 +1312,23 @@ public static class AIManager
         }
         else if (isEnd)
         {
-            if (played.Exists(c => (int)c.suit == 0 && c.face == 13) && followingDiam)
+            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 13) && followingDiam)
             {
                 cardToPlay = verified.FindLast(c => c.face < winningCard.face);
             }
             else
             {
-                // An ace of index 0 on the table takes the trick, so the king is dropped onto it.
-                if (played.Exists(c => (int)c.suit == 0 && c.face == 14))
+                // An ace of hearts on the table takes the trick, so the king is dropped onto it.
+                if (played.Exists(c => c.suit == Suit.Hearts && c.face == 14))
                 {
-                    if (verified.Exists(c => (int)c.suit == 0 && c.face == 13))
+                    if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                     {
-                        cardToPlay = verified.Find(c => (int)c.suit == 0 && c.face == 13);
+                        cardToPlay = verified.Find(c => c.suit == Suit.Hearts && c.face == 13);
                         goto theEnd;
                     }
                 }
 
-                if ((int)curSuit == 0)
+                if (curSuit == Suit.Hearts)
                 {
                     if (verified.Exists(c => !(c.face == 13)))
                     {
@@ -1342,11 +1342,11 @@ public static class AIManager
         }
         else
         {
-            if (played.Exists(c => (int)c.suit == 0 && c.face == 14))
+            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 14))
             {
-                if (verified.Exists(c => (int)c.suit == 0 && c.face == 13))
+                if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                 {
-                    // Matches any king, but the check above guarantees the index-0 king is held.
+                    // Matches any king, but the check above guarantees the king of hearts is held.
                     // Find returns the first king by face order, which may be of another suit.
                     cardToPlay = verified.Find(c => c.face == 13);
                     goto theEnd;
@@ -1371,13 +1371,13 @@ public static class AIManager
                 }
             }
 
-            if (played.Exists(c => (int)c.suit == 0 && c.face == 13) && followingDiam)
+            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 13) && followingDiam)
             {
                 cardToPlay = verified.FindLast(c => c.face < winningCard.face);
             }
-            else if (verified.Exists(c => (int)c.suit == 0 && !(c.face == 13)))
+            else if (verified.Exists(c => c.suit == Suit.Hearts && !(c.face == 13)))
             {
-                cardToPlay = verified.Find(c => (int)c.suit == 0 && !(c.face == 13));
+                cardToPlay = verified.Find(c => c.suit == Suit.Hearts && !(c.face == 13));
             }
         }
 
