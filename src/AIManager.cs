@@ -35,13 +35,13 @@ public static class AIManager
     /// </summary>
     static int maxindex(int[] curArray)
     {
-        int mmax = 0;
+        int maxValue = 0;
         int retIndex = 0;
         for (int i = 0; i < curArray.Length; i++)
         {
-            if (curArray[i] > mmax)
+            if (curArray[i] > maxValue)
             {
-                mmax = curArray[i];
+                maxValue = curArray[i];
                 retIndex = i;
             }
         }
@@ -134,13 +134,13 @@ public static class AIManager
     /// </summary>
     static int minindex(int[] curArray)
     {
-        int mmax = 1000;
+        int minValue = 1000;
         int retIndex = 0;
         for (int i = 0; i < curArray.Length; i++)
         {
-            if (curArray[i] < mmax && curArray[i] != 0)
+            if (curArray[i] < minValue && curArray[i] != 0)
             {
-                mmax = curArray[i];
+                minValue = curArray[i];
                 retIndex = i;
             }
         }
@@ -283,15 +283,15 @@ public static class AIManager
         played.Sort(cMin);
         cardsPlayed.Sort(cMax);
         CardInfo cardToPlay = verified[0];
-        int bigNum = 0;
+        int winningFace = 0;
         CardInfo winningCard;
         Suit curSuit = GStatus.curSuit;
         // Three cards already on the table means this player closes the trick; no cards means this
         // player leads.
         bool isEnd = (played.Count == 3);
         bool leading = (played.Count == 0);
-        bool canDuck = verified.Exists(c => c.suit == curSuit);
-        bool followingDiam = false;
+        bool canFollowSuit = verified.Exists(c => c.suit == curSuit);
+        bool canDuckUnderWinner = false;
         bool hasKingHearts = verified.Exists(c => c.suit == Suit.Hearts && c.face == 13);
         bool playedAce = (played.Exists(c => c.suit == Suit.Hearts && c.face == 14) || played.Exists(c => c.face == 12));
 
@@ -300,10 +300,10 @@ public static class AIManager
             // Sorted ascending, so FindLast gives the highest card of the led suit, which is the
             // current winner.
             winningCard = played.FindLast(c => c.suit == curSuit);
-            bigNum = winningCard.face;
-            // followingDiam means the player can follow suit with a card under the current winner,
+            winningFace = winningCard.face;
+            // canDuckUnderWinner means the player can follow suit with a card under the current winner,
             // so it will not take the trick.
-            followingDiam = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
+            canDuckUnderWinner = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
         }
         int[] suitCounts = {
             verified.FindAll(c => c.suit == Suit.Hearts).Count,
@@ -319,10 +319,10 @@ public static class AIManager
             verified.FindAll(c => c.suit == Suit.Clubs).Count
         };
 
-        bool ace = false;
+        bool anySuitLeadSafe = false;
         CardInfo[] suitQueenCards = new CardInfo[4];
         CardInfo kingHeart = GM.card(Suit.Hearts, 13);
-        bool[] hasSuitQueenCard = new bool[4];
+        bool[] onlyLowUnderUnseenQueen = new bool[4];
         int[] safeLeadVals = new int[4];
         bool[] suitQueenSafe = new bool[4];
         bool hasDesperateCard = false;
@@ -331,13 +331,13 @@ public static class AIManager
         {
             // True for a suit where this player holds no queen or higher and the suit's queen is
             // not yet seen. The player then has only low cards of that suit.
-            hasSuitQueenCard[i] = (!verified.Exists(c => (int)c.suit == i && c.face == 12) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face == 12) && !verified.Exists(c => (int)c.suit == i && c.face >= 12) && verified.Exists(c => (int)c.suit == i && c.face < 12));
+            onlyLowUnderUnseenQueen[i] = (!verified.Exists(c => (int)c.suit == i && c.face == 12) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face == 12) && !verified.Exists(c => (int)c.suit == i && c.face >= 12) && verified.Exists(c => (int)c.suit == i && c.face < 12));
             safeLeadVals[i] = FindSafeLead((Suit)i, cardsPlayed, hand);
             // A lead is treated as safe once face 3 is free, which is the only value above 2 that
             // FindSafeLead returns.
             suitQueenSafe[i] = (safeLeadVals[i] > 2);
             suitQueenCards[i] = GM.card((Suit)i, 12);
-            if (suitQueenSafe[i]) { ace = true; }
+            if (suitQueenSafe[i]) { anySuitLeadSafe = true; }
         }
 
         int[] suitCountsLen = new int[4];
@@ -366,10 +366,9 @@ public static class AIManager
             if (player.playerIndex != GStatus.curPlayer.Value.playerIndex)
             {
                 List<CardInfo> playerList = player.hand;
-                int rivalCount = hand.Count;
                 // Only opponents holding fewer cards than this hand are inspected. This reads
                 // other players' hands directly.
-                if (playerList.Count < rivalCount)
+                if (playerList.Count < hand.Count)
                 {
                     playerMightBeOpen = playerList.Exists(c => c.suit == curSuit && c.face == 12 && c.isDoubled);
                     if (playerList.Exists(c => c.suit == Suit.Hearts && c.face == 13))
@@ -398,17 +397,17 @@ public static class AIManager
         }
 
 
-        bool followingClubs = false;
+        bool aceLastUnseen = false;
         bool desperateCardFound = false;
-        int[] suitCountsQueen = new int[4];
+        int[] aceLastUnseenCounts = new int[4];
         for (int i = 0; i < 4; i++)
         {
-            suitCountsQueen[i] = suitCounts[i];
+            aceLastUnseenCounts[i] = suitCounts[i];
             // Exactly 12 cards of a suit accounted for, with no ace anywhere, means the ace is the
             // one card left out. Example: 5 held plus 7 seen.
             if (verified.FindAll(c => (int)c.suit == i).Count + cardsPlayed.FindAll(c => (int)c.suit == i).Count == 12 && !verified.Exists(c => (int)c.suit == i && c.face == 14) && !cardsPlayed.Exists(c => (int)c.suit == i && c.face == 14))
             {
-                followingClubs = true;
+                aceLastUnseen = true;
                 if (!desperateCardFound)
                 {
                     desperateCardFound = suitQueenCards[i].isDoubled;
@@ -416,7 +415,7 @@ public static class AIManager
             }
             else
             {
-                suitCountsQueen[i] = 0;
+                aceLastUnseenCounts[i] = 0;
             }
         }
         bool[] suitLowCardOnly = new bool[4];
@@ -461,15 +460,15 @@ public static class AIManager
                 }
                 if (desperateCardFound)
                 {
-                    cardToPlay = verified.Find(c => suitCountsQueen[(int)c.suit] > 0 && c.isDoubled);
+                    cardToPlay = verified.Find(c => aceLastUnseenCounts[(int)c.suit] > 0 && c.isDoubled);
                 }
-                else if (suitCountsQueen[2] > 0)
+                else if (aceLastUnseenCounts[2] > 0)
                 {
-                    cardToPlay = verified.Find(c => suitCountsQueen[(int)c.suit] > 0);
+                    cardToPlay = verified.Find(c => aceLastUnseenCounts[(int)c.suit] > 0);
                 }
-                else if (followingClubs)
+                else if (aceLastUnseen)
                 {
-                    cardToPlay = verified.Find(c => suitCountsQueen[(int)c.suit] > 0);
+                    cardToPlay = verified.Find(c => aceLastUnseenCounts[(int)c.suit] > 0);
                 }
                 else
                 {
@@ -498,11 +497,11 @@ public static class AIManager
                         // queen is unseen and not held.
                         cardToPlay = verified.FindLast(c => (int)c.suit == minindex(suitCounts) && c.face < 12);
                     }
-                    else if (hasSuitQueenCard[0] || hasSuitQueenCard[1] || hasSuitQueenCard[2] || hasSuitQueenCard[3])
+                    else if (onlyLowUnderUnseenQueen[0] || onlyLowUnderUnseenQueen[1] || onlyLowUnderUnseenQueen[2] || onlyLowUnderUnseenQueen[3])
                     {
                         for (int i = 0; i < 4; i++)
                         {
-                            if (!hasSuitQueenCard[i])
+                            if (!onlyLowUnderUnseenQueen[i])
                             {
                                 suitCounts[i] = 0;
                             }
@@ -530,7 +529,7 @@ public static class AIManager
                         {
                             cardToPlay = verified.FindLast(c => c.suit == Suit.Diamonds && !(c.face > safeLeadVals[2]));
                         }
-                        else if (ace && verified.Exists(c => (int)c.suit == minindex(suitCounts) && !(c.face > safeLeadVals[minindex(suitCounts)])))
+                        else if (anySuitLeadSafe && verified.Exists(c => (int)c.suit == minindex(suitCounts) && !(c.face > safeLeadVals[minindex(suitCounts)])))
                         {
                             for (int i = 0; i < 4; i++)
                             {
@@ -604,7 +603,7 @@ public static class AIManager
         {
             // A void, or an ace leading hearts, makes shedding the king cost-free for this
             // player.
-            if (!canDuck || (bigNum > 13 && curSuit == Suit.Hearts))
+            if (!canFollowSuit || (winningFace > 13 && curSuit == Suit.Hearts))
             {
                 if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 13))
                 {
@@ -612,7 +611,7 @@ public static class AIManager
                     goto theEnd;
                 }
             }
-            if (!canDuck)
+            if (!canFollowSuit)
             {
                 // When void, doubled queens are discarded first, then plain queens, from the
                 // shortest suit holding one.
@@ -680,7 +679,7 @@ public static class AIManager
             {
                 // A king or ace already on the table will take the trick, so a queen can be
                 // dropped here.
-                if (bigNum > 12)
+                if (winningFace > 12)
                 {
                     if (verified.Exists(c => c.face == 12))
                     {
@@ -695,9 +694,9 @@ public static class AIManager
                     {
                         // If every remaining card of the led suit is accounted for, the player
                         // plays its highest card under the winner.
-                        if (followingDiam && (verified.Count + cardsPlayed.FindAll(c => c.suit == curSuit).Count) >= 13)
+                        if (canDuckUnderWinner && (verified.Count + cardsPlayed.FindAll(c => c.suit == curSuit).Count) >= 13)
                         {
-                            cardToPlay = verified.FindLast(c => c.face < bigNum);
+                            cardToPlay = verified.FindLast(c => c.face < winningFace);
                         }
                         else if (curSuit == Suit.Hearts)
                         {
@@ -714,9 +713,9 @@ public static class AIManager
                                     }
                                 }
                             }
-                            if (followingDiam && playedAce)
+                            if (canDuckUnderWinner && playedAce)
                             {
-                                cardToPlay = verified.FindLast(c => c.face < bigNum);
+                                cardToPlay = verified.FindLast(c => c.face < winningFace);
                             }
                             else if (verified.Exists(c => c.face != 12 && c.face != 13))
                             {
@@ -730,9 +729,9 @@ public static class AIManager
                             {
                                 cardToPlay = verified.FindLast(c => c.face != 12);
                             }
-                            else if (followingDiam)
+                            else if (canDuckUnderWinner)
                             {
-                                cardToPlay = verified.FindLast(c => c.face < bigNum);
+                                cardToPlay = verified.FindLast(c => c.face < winningFace);
                             }
                             else
                             {
@@ -745,9 +744,9 @@ public static class AIManager
                             {
                                 cardToPlay = verified[verified.Count - 1];
                             }
-                            else if (followingDiam)
+                            else if (canDuckUnderWinner)
                             {
-                                cardToPlay = verified.FindLast(c => c.face < bigNum);
+                                cardToPlay = verified.FindLast(c => c.face < winningFace);
                             }
                             else if (verified.Exists(c => c.face != 12))
                             {
@@ -768,9 +767,9 @@ public static class AIManager
                                     goto theEnd;
                                 }
                             }
-                            if (followingDiam)
+                            if (canDuckUnderWinner)
                             {
-                                cardToPlay = verified.FindLast(c => c.face < bigNum);
+                                cardToPlay = verified.FindLast(c => c.face < winningFace);
                             }
                             else if (verified.Exists(c => c.face != 12))
                             {
@@ -793,9 +792,9 @@ public static class AIManager
                     {
                         cardToPlay = verified[0];
                     }
-                    else if (followingDiam && (verified.Count + cardsPlayed.FindAll(c => c.suit == curSuit).Count) >= 13)
+                    else if (canDuckUnderWinner && (verified.Count + cardsPlayed.FindAll(c => c.suit == curSuit).Count) >= 13)
                     {
-                        cardToPlay = verified.FindLast(c => c.face < bigNum);
+                        cardToPlay = verified.FindLast(c => c.face < winningFace);
                     }
                     else
                     {
@@ -850,9 +849,9 @@ public static class AIManager
                                     }
                                 }
                             }
-                            if (followingDiam)
+                            if (canDuckUnderWinner)
                             {
-                                cardToPlay = verified.FindLast(c => c.face < bigNum);
+                                cardToPlay = verified.FindLast(c => c.face < winningFace);
                             }
                             else if (verified.Exists(c => c.face < 12))
                             {
@@ -888,12 +887,12 @@ public static class AIManager
         if (!verified.Exists(c => (c.suit == cardToPlay.suit) && (c.face == cardToPlay.face)))
         {
 
-            if (!canDuck)
+            if (!canFollowSuit)
                 cardToPlay = verified[verified.Count - 1];
             else
             {
-                if (followingDiam)
-                    cardToPlay = verified.FindLast(c => c.face < bigNum);
+                if (canDuckUnderWinner)
+                    cardToPlay = verified.FindLast(c => c.face < winningFace);
                 else if (verified.Exists(c => c.face != 12 && !(c.suit == Suit.Hearts && (c.face == 13))))
                     cardToPlay = verified.FindLast(c => (c.face != 12 && !(c.suit == Suit.Hearts && (c.face == 13))));
                 else
@@ -916,7 +915,7 @@ public static class AIManager
         CardInfo cardToPlay = verified[0];
 
         bool leading = (played.Count == 0);
-        bool followingDiam = false;
+        bool canDuckUnderWinner = false;
         // The winner starts at face 0, so comparisons against it fail while leading.
         CardInfo winningCard = default(CardInfo);
 
@@ -926,10 +925,10 @@ public static class AIManager
         if (!leading)
         {
             winningCard = played.FindLast(c => c.suit == curSuit);
-            followingDiam = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
+            canDuckUnderWinner = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
         }
 
-        bool canDuck = verified.Exists(c => c.suit == curSuit);
+        bool canFollowSuit = verified.Exists(c => c.suit == curSuit);
         bool isEnd = (played.Count == 3);
         // One entry per suit in suit order, so minindex values compare with (int)c.suit.
         int[] suitC = {
@@ -983,7 +982,7 @@ public static class AIManager
 
         // With 10 or more cards, the player follows with its highest card of the led suit, unless
         // that suit is diamonds.
-        if (!leading && canDuck && hand.Count >= 10)
+        if (!leading && canFollowSuit && hand.Count >= 10)
         {
             if (verified.Exists(c => c.suit != Suit.Diamonds) && verified.Exists(c => c.suit == curSuit && c.suit != Suit.Diamonds))
             {
@@ -993,7 +992,7 @@ public static class AIManager
         }
 
         // When void, any diamond is discarded, the highest first.
-        if (!leading && !canDuck)
+        if (!leading && !canFollowSuit)
         {
             if (verified.Exists(c => c.suit == Suit.Diamonds))
             {
@@ -1005,24 +1004,24 @@ public static class AIManager
             }
         }
 
-        if (!leading && !canDuck && hand.Count >= 10 && verified.Exists(c => (int)c.suit == minindex(suitC)))
+        if (!leading && !canFollowSuit && hand.Count >= 10 && verified.Exists(c => (int)c.suit == minindex(suitC)))
         {
             cardToPlay = verified.FindLast(c => (int)c.suit == minindex(suitC));
 
         }
-        else if (!leading && !canDuck)
+        else if (!leading && !canFollowSuit)
         {
             cardToPlay = verified[verified.Count - 1];
         }
-        else if (isEnd && canDuck && played.Exists(c => c.suit == Suit.Diamonds) && followingDiam && verified.Exists(c => c.face < winningCard.face))
+        else if (isEnd && canFollowSuit && played.Exists(c => c.suit == Suit.Diamonds) && canDuckUnderWinner && verified.Exists(c => c.face < winningCard.face))
         {
             cardToPlay = verified.FindLast(c => c.face < winningCard.face);
         }
-        else if (isEnd && canDuck && (curSuit == Suit.Diamonds) && followingDiam && verified.Exists(c => c.face < winningCard.face))
+        else if (isEnd && canFollowSuit && (curSuit == Suit.Diamonds) && canDuckUnderWinner && verified.Exists(c => c.face < winningCard.face))
         {
             cardToPlay = verified.FindLast(c => c.face < winningCard.face);
         }
-        else if (isEnd && canDuck && curSuit != Suit.Diamonds && verified.Exists(c => c.suit == curSuit))
+        else if (isEnd && canFollowSuit && curSuit != Suit.Diamonds && verified.Exists(c => c.suit == curSuit))
         {
             cardToPlay = verified.FindLast(c => c.suit == curSuit);
         }
@@ -1043,7 +1042,7 @@ public static class AIManager
         CardInfo cardToPlay = verified[0];
 
         bool leading = (played.Count == 0);
-        bool followingDiam = false;
+        bool canDuckUnderWinner = false;
         CardInfo winningCard = default(CardInfo);
 
         winningCard.face = 0;
@@ -1052,19 +1051,19 @@ public static class AIManager
         if (!leading)
         {
             winningCard = played.FindLast(c => c.suit == curSuit);
-            followingDiam = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
+            canDuckUnderWinner = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
         }
 
-        bool canDuck = verified.Exists(c => c.suit == curSuit);
+        bool canFollowSuit = verified.Exists(c => c.suit == curSuit);
         bool isEnd = (played.Count == 3);
-        int[] longestSuit = new int[4];
+        int[] suitCounts = new int[4];
         bool[] suitIsSafe = new bool[4];
         bool[] haveCur = new bool[4];
         bool[] queenPlayed = new bool[4];
         bool[] lowOnlyPlayable = new bool[4];
         for (int i = 0; i < 4; i++)
         {
-            longestSuit[i] = verified.FindAll(c => (int)c.suit == i).Count;
+            suitCounts[i] = verified.FindAll(c => (int)c.suit == i).Count;
             queenPlayed[i] = cardsPlayed.Exists(c => (int)c.suit == i && c.face == 12);
             // A suit is safe to lead when only cards below queen are held and that queen is still
             // out, so someone else must take it.
@@ -1082,10 +1081,10 @@ public static class AIManager
                 {
                     if (suitIsSafe[i] == false)
                     {
-                        longestSuit[i] = 0;
+                        suitCounts[i] = 0;
                     }
                 }
-                cardToPlay = verified.FindLast(c => (int)c.suit == minindex(longestSuit));
+                cardToPlay = verified.FindLast(c => (int)c.suit == minindex(suitCounts));
             }
             else if (lowOnlyPlayable[0] || lowOnlyPlayable[1] || lowOnlyPlayable[2] || lowOnlyPlayable[3])
             {
@@ -1093,10 +1092,10 @@ public static class AIManager
                 {
                     if (lowOnlyPlayable[i] == false)
                     {
-                        longestSuit[i] = 0;
+                        suitCounts[i] = 0;
                     }
                 }
-                cardToPlay = verified.Find(c => ((int)c.suit == minindex(longestSuit) && !(c.face > 7)));
+                cardToPlay = verified.Find(c => ((int)c.suit == minindex(suitCounts) && !(c.face > 7)));
             }
             else if (haveCur[0] || haveCur[1] || haveCur[2] || haveCur[3])
             {
@@ -1104,24 +1103,24 @@ public static class AIManager
                 {
                     if (haveCur[i] == false)
                     {
-                        longestSuit[i] = 0;
+                        suitCounts[i] = 0;
                     }
                 }
 
                 // Falls back to the longest suit still holding its queen outside, leading its
                 // lowest card.
-                cardToPlay = verified.Find(c => ((int)c.suit == maxindex(longestSuit)));
+                cardToPlay = verified.Find(c => ((int)c.suit == maxindex(suitCounts)));
             }
-            else if (verified.Exists(c => (int)c.suit == maxindex(longestSuit) && !(c.face == 12)))
+            else if (verified.Exists(c => (int)c.suit == maxindex(suitCounts) && !(c.face == 12)))
             {
-                cardToPlay = verified.Find(c => ((int)c.suit == maxindex(longestSuit) && !(c.face == 12)));
+                cardToPlay = verified.Find(c => ((int)c.suit == maxindex(suitCounts) && !(c.face == 12)));
             }
             else if (verified.Exists(c => !(c.face == 12)))
             {
                 cardToPlay = verified.Find(c => !(c.face == 12));
             }
         }
-        else if (!canDuck)
+        else if (!canFollowSuit)
         {
             if (verified.Exists(c => c.face == 12))
             {
@@ -1129,14 +1128,14 @@ public static class AIManager
                 {
                     if (!verified.Exists(c => (int)c.suit == i && c.face == 12))
                     {
-                        longestSuit[i] = 0;
+                        suitCounts[i] = 0;
                     }
                 }
-                cardToPlay = verified.Find(c => ((int)c.suit == minindex(longestSuit) && c.face == 12));
+                cardToPlay = verified.Find(c => ((int)c.suit == minindex(suitCounts) && c.face == 12));
             }
             else
             {
-                cardToPlay = verified.FindLast(c => ((int)c.suit == minindex(longestSuit)));
+                cardToPlay = verified.FindLast(c => ((int)c.suit == minindex(suitCounts)));
             }
         }
         else
@@ -1174,7 +1173,7 @@ public static class AIManager
                     }
                 }
 
-                if (followingDiam)
+                if (canDuckUnderWinner)
                 {
                     cardToPlay = verified.FindLast(c => c.face < winningCard.face);
                 }
@@ -1191,7 +1190,7 @@ public static class AIManager
                 }
                 else if (played.Exists(c => c.face == 12))
                 {
-                    if (followingDiam)
+                    if (canDuckUnderWinner)
                     {
                         cardToPlay = verified.FindLast(c => c.face < winningCard.face);
                     }
@@ -1231,7 +1230,7 @@ public static class AIManager
         CardInfo cardToPlay = verified[0];
 
         bool leading = (played.Count == 0);
-        bool followingDiam = false;
+        bool canDuckUnderWinner = false;
         CardInfo winningCard = default(CardInfo);
 
         winningCard.face = 0;
@@ -1240,10 +1239,10 @@ public static class AIManager
         if (!leading)
         {
             winningCard = played.FindLast(c => c.suit == curSuit);
-            followingDiam = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
+            canDuckUnderWinner = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
         }
 
-        bool canDuck = verified.Exists(c => c.suit == curSuit);
+        bool canFollowSuit = verified.Exists(c => c.suit == curSuit);
         bool isEnd = (played.Count == 3);
         int[] suitC = new int[4];
 
@@ -1253,7 +1252,7 @@ public static class AIManager
         }
 
         // A default duck under the winner; the branches below may override it.
-        if (followingDiam && canDuck)
+        if (canDuckUnderWinner && canFollowSuit)
         {
             cardToPlay = verified.FindLast(c => c.face < winningCard.face);
         }
@@ -1290,7 +1289,7 @@ public static class AIManager
                 cardToPlay = verified.Find(c => c.suit != Suit.Hearts);
             }
         }
-        else if (!canDuck)
+        else if (!canFollowSuit)
         {
             if (verified.Exists(c => c.suit == Suit.Hearts && c.face == 13))
             {
@@ -1312,7 +1311,7 @@ public static class AIManager
         }
         else if (isEnd)
         {
-            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 13) && followingDiam)
+            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 13) && canDuckUnderWinner)
             {
                 cardToPlay = verified.FindLast(c => c.face < winningCard.face);
             }
@@ -1371,7 +1370,7 @@ public static class AIManager
                 }
             }
 
-            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 13) && followingDiam)
+            if (played.Exists(c => c.suit == Suit.Hearts && c.face == 13) && canDuckUnderWinner)
             {
                 cardToPlay = verified.FindLast(c => c.face < winningCard.face);
             }
@@ -1401,7 +1400,7 @@ public static class AIManager
         CardInfo cardToPlay = verified[0];
 
         bool leading = (played.Count == 0);
-        bool followingDiam = false;
+        bool canDuckUnderWinner = false;
         CardInfo winningCard = default(CardInfo);
 
         winningCard.face = 0;
@@ -1410,23 +1409,23 @@ public static class AIManager
         if (!leading)
         {
             winningCard = played.FindLast(c => c.suit == curSuit);
-            followingDiam = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
+            canDuckUnderWinner = verified.Exists(c => c.suit == curSuit && c.face < winningCard.face);
         }
 
-        bool canDuck = verified.Exists(c => c.suit == curSuit);
+        bool canFollowSuit = verified.Exists(c => c.suit == curSuit);
         bool isEnd = (played.Count == 3);
 
         // Unlike the other pickers, this has no legality fallback. A Find that matches nothing
         // returns a default card.
-        if (!canDuck && !leading)
+        if (!canFollowSuit && !leading)
         {
             cardToPlay = verified.FindLast(c => (c.suit != curSuit));
         }
-        else if (isEnd && !followingDiam)
+        else if (isEnd && !canDuckUnderWinner)
         {
             cardToPlay = verified.FindLast(c => c.suit == curSuit);
         }
-        else if (followingDiam)
+        else if (canDuckUnderWinner)
         {
             cardToPlay = verified.FindLast(c => c.suit == curSuit && c.face < winningCard.face);
         }
