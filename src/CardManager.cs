@@ -58,7 +58,7 @@ public class CardManager : MonoBehaviour
     private List<bool> rotateInBoolList;
 
     /// <summary>
-    /// Never read in the shown code; four per-seat lists are created in Awake.
+    /// Never read; four per-seat lists are created in Awake.
     /// </summary>
     private List<CardInfo>[] _player;
     private List<CardInfo> _presetCards;
@@ -186,7 +186,7 @@ public class CardManager : MonoBehaviour
 
         // The winner is whoever holds the highest card, taken from the live card's playerIndex
         // rather than from trick order.
-        int pID = cardList.Find((Card ca) => ca.suit == highC.suit && ca.face == highC.face).playerIndex;
+        int winnerIndex = cardList.Find((Card ca) => ca.suit == highC.suit && ca.face == highC.face).playerIndex;
         for(int i =0; i< GStatus.tableCards.Count; i++)
         {
             Card x = cardList.Find((Card ca) => ca.suit == GStatus.tableCards[i].suit && ca.face == GStatus.tableCards[i].face);
@@ -201,7 +201,7 @@ public class CardManager : MonoBehaviour
             x.transform.SetParent(this.transform);
             // Every card of the trick, including the winner's own, is sent to the winner's clear
             // position.
-            x.transform.GetComponent<CardController>().ClearToPlayer(TableController.playerClearPositions[pID]);
+            x.transform.GetComponent<CardController>().ClearToPlayer(TableController.playerClearPositions[winnerIndex]);
         }
     }
 

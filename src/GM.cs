@@ -289,7 +289,7 @@ public static class GM
     public static void ClearTurnVals()
     {
         GStatus.curSuit = Suit.None;
-        GStatus.leadingPlayerID = 0;
+        GStatus.leadingPlayerIndex = 0;
         GStatus.pointTotal = 0;
         GStatus.tableCards.Clear();
         GStatus.cardsPlayed.Clear();

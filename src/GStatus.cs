@@ -33,12 +33,12 @@ public class GStatus
     /// </summary>
     public static List<CardInfo> tableCards = new List<CardInfo>();
     /// <summary>
-    /// Never read in the shown code; it is only cleared in ResetVars.
+    /// The last finished trick, as LastHandController shows it.
     /// </summary>
     public static List<CardInfo> prevHand = new List<CardInfo>();
     public static Suit curSuit = Suit.None;
-    public static int leadingPlayerID = 0;
-    //pID of the leading player
+    public static int leadingPlayerIndex = 0;
+    //seat index of the leading player
     public static int pointTotal = 0;
     #endregion
 
@@ -69,7 +69,7 @@ public class GStatus
         tableCards.Clear();
         prevHand.Clear();
         curSuit = Suit.None;
-        leadingPlayerID = 0;
+        leadingPlayerIndex = 0;
         pointTotal = 0;
     }
 

@@ -413,7 +413,7 @@ public class GameManager : MonoBehaviour
     public void CloseSessionButton(bool _showPunishment)
     {
         Debug.LogError("Closing session in preparation to exit");
-        int nonAIs = 0;
+        int aiCount = 0;
 
         // Counts seats 1 to 3 that are AI; seat 0 is the local player. When all three are AI,
         // leaving goes straight out with no punishment ad.
@@ -421,12 +421,12 @@ public class GameManager : MonoBehaviour
         {
             if(GStatus.players[p].isAI)
             {
-                nonAIs++;
+                aiCount++;
             }
         }
 
         //Leave the match
-        if (GM.isSinglePlayer || nonAIs == 3 || !_showPunishment)
+        if (GM.isSinglePlayer || aiCount == 3 || !_showPunishment)
         {
             GM.LeaveMatch();
         }

@@ -568,7 +568,7 @@ public static partial class NM {
             .SetInt(5, KingdomBits(GStatus.availableKingdoms))
             .SetInt(6, KingdomBits(GM.kingdomList))
             .SetInt(7, (int)GStatus.curSuit)
-            .SetInt(8, GStatus.leadingPlayerID)
+            .SetInt(8, GStatus.leadingPlayerIndex)
             .SetInt(9, GStatus.pointTotal)
             .SetInt(10, flags)
             .SetInt(11, GM.originalKingdomChooserIndex)
@@ -618,7 +618,7 @@ public static partial class NM {
         }
         GStatus.remainingKingdoms.Value = _state.GetInt(4) ?? -1;
         GStatus.curSuit = (Suit)(_state.GetInt(7) ?? (int)Suit.None);
-        GStatus.leadingPlayerID = seatOf(_state.GetInt(8) ?? 0);
+        GStatus.leadingPlayerIndex = seatOf(_state.GetInt(8) ?? 0);
         GStatus.pointTotal = _state.GetInt(9) ?? 0;
 
         int flags = _state.GetInt(10) ?? 0;

@@ -262,7 +262,7 @@ public class TurnManager : MonoBehaviour
             // Outside Lorvilio the first card of a trick fixes the led suit and the leader; Suit.None
             // marks an empty trick.
             if (GStatus.curSuit == Suit.None) {
-                GStatus.leadingPlayerID = _playerIndex;
+                GStatus.leadingPlayerIndex = _playerIndex;
                 GStatus.curSuit = _card.suit;
             }
         }
@@ -366,7 +366,7 @@ public class TurnManager : MonoBehaviour
                             // With a doubled winning card the winner loses the doubled amount and
                             // the trick leader gains it. For example, a doubled king gives -75 to
                             // the winner and +75 to the leader.
-                            GM.AddPoints(GStatus.leadingPlayerID, -_doubledPts);
+                            GM.AddPoints(GStatus.leadingPlayerIndex, -_doubledPts);
                         }
                         
                         GM.AddPoints (leadPlayerIndex, GStatus.pointTotal);
@@ -412,7 +412,7 @@ public class TurnManager : MonoBehaviour
     {
         GStatus.curSuit = Suit.None;
         // After gathering, the trick winner, already set as current player, leads the next trick.
-        GStatus.leadingPlayerID = GStatus.curPlayer.Value.playerIndex;
+        GStatus.leadingPlayerIndex = GStatus.curPlayer.Value.playerIndex;
 
         IncrementPlayer(EndTurnWaitType.Immediate, GStatus.curPlayer.Value.playerIndex);
     }
