@@ -27,30 +27,30 @@ public class HandController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GM.OnCardDealed += new GM.dealCardDelegate(OnCardDealed);
-		GM.OnStartDeal += new GM.StartDealDelegate(ClearForNewDeal);
-		GM.OnRefreshHand += new GM.refreshHandDelegate(ArrangeCardsPlayer);
-		GM.OnCardPlayed += new GM.cardPlayedDelegate(CardPlayed);
-		GM.OnClearCards += new GM.clearCardsDelegate(CardsCleared);
-		GM.OnEndKingdom += new GM.endKingdomDelegate(EndKingdom);
-		GM.OnStartKingdom += new GM.startKingdomDelegate(OnStartKingdom);
-		GM.OnCloseSession += new GM.closeSessionDelegate(CloseSession);
-		// Every handler added here must be removed in OnDisable with the same delegate type, or a
+		GM.OnCardDealed += OnCardDealed;
+		GM.OnStartDeal += ClearForNewDeal;
+		GM.OnRefreshHand += ArrangeCardsPlayer;
+		GM.OnCardPlayed += CardPlayed;
+		GM.OnClearCards += CardsCleared;
+		GM.OnEndKingdom += EndKingdom;
+		GM.OnStartKingdom += OnStartKingdom;
+		GM.OnCloseSession += CloseSession;
+		// Every handler added here must be removed in OnDisable, or a
 		// disabled hand keeps reacting to game events.
-		GM.OnRescanState += new GM.rescanStateDelegate(ReSync);   
+		GM.OnRescanState += ReSync;   
   	}
 
 	private void OnDisable()
 	{
-		GM.OnCardDealed -= new GM.dealCardDelegate(OnCardDealed);
-		GM.OnStartDeal -= new GM.StartDealDelegate(ClearForNewDeal);
-		GM.OnRefreshHand -= new GM.refreshHandDelegate(ArrangeCardsPlayer);
-		GM.OnCardPlayed -= new GM.cardPlayedDelegate(CardPlayed);
-		GM.OnClearCards -= new GM.clearCardsDelegate(CardsCleared);
-		GM.OnEndKingdom -= new GM.endKingdomDelegate(EndKingdom);
-		GM.OnStartKingdom -= new GM.startKingdomDelegate(OnStartKingdom);
-		GM.OnCloseSession -= new GM.closeSessionDelegate(CloseSession);
-		GM.OnRescanState -= new GM.rescanStateDelegate(ReSync);
+		GM.OnCardDealed -= OnCardDealed;
+		GM.OnStartDeal -= ClearForNewDeal;
+		GM.OnRefreshHand -= ArrangeCardsPlayer;
+		GM.OnCardPlayed -= CardPlayed;
+		GM.OnClearCards -= CardsCleared;
+		GM.OnEndKingdom -= EndKingdom;
+		GM.OnStartKingdom -= OnStartKingdom;
+		GM.OnCloseSession -= CloseSession;
+		GM.OnRescanState -= ReSync;
   	}
 
 	/// <summary>
@@ -174,7 +174,6 @@ public class HandController : MonoBehaviour
 			if (playerIndex == 2)
 				_card.transform.rotation = new Quaternion();
 
-			var go = _card.transform.gameObject;
 			cards.Add(_card);
 
 			ArrangeCards();
@@ -275,30 +274,30 @@ public class HandController : MonoBehaviour
 				suits[i].Add(ca.transform);
 		}
 
-		bool spade = suits[0].Count > 0;
-		bool diamond = suits[1].Count > 0;
-		bool heart = suits[2].Count > 0;
+		bool heart = suits[0].Count > 0;
+		bool spade = suits[1].Count > 0;
+		bool diamond = suits[2].Count > 0;
 		bool club = suits[3].Count > 0;
 
-		if (spade && !diamond && club && heart)
+		if (heart && !spade && club && diamond)
 		{
 			sorted.AddRange(suits[0]);
 			sorted.AddRange(suits[3]);
 			sorted.AddRange(suits[2]);
 		}
-		else if (spade && diamond && !club && heart)
+		else if (heart && spade && !club && diamond)
 		{
 			sorted.AddRange(suits[0]);
 			sorted.AddRange(suits[1]);
 			sorted.AddRange(suits[2]);
 		}
-		else if (!spade && diamond && club && heart)
+		else if (!heart && spade && club && diamond)
 		{
 			sorted.AddRange(suits[1]);
 			sorted.AddRange(suits[2]);
 			sorted.AddRange(suits[3]);
 		}
-		else if (spade && diamond && club && !heart)
+		else if (heart && spade && club && !diamond)
 		{
 			sorted.AddRange(suits[1]);
 			sorted.AddRange(suits[0]);
@@ -389,7 +388,7 @@ public class HandController : MonoBehaviour
 
 		int numCards = final.Count;
 		bool even = (numCards % 2) == 0;
-		float firstEven = 0f;
+		float firstY = 0f;
 
 		for (int i = 0; i < final.Count; i++)
 		{ 
@@ -422,13 +421,13 @@ public class HandController : MonoBehaviour
 			// the middle rises.
 			if (i == 0)
 			{
-				firstEven = newY;
+				firstY = newY;
 			}
 
 			// Each card is tilted along the radius through its point, so the hand fans.
 			Quaternion rot = Quaternion.FromToRotation(new Vector2(0.0f, radius), new Vector2(newX, newY));
 
-			Vector2 _pos = new Vector2(newX, newY - firstEven);
+			Vector2 _pos = new Vector2(newX, newY - firstY);
 
 			Vector3 _scale = Vector3.one;
 

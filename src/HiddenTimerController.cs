@@ -23,14 +23,14 @@ public class HiddenTimerController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GM.OnCloseSession += new GM.closeSessionDelegate(CloseSession);
-		NM.OnUnSync += new NM.unSyncDelegate(UnSync);
+		GM.OnCloseSession += CloseSession;
+		NM.OnUnSync += UnSync;
 	}
 
 	private void OnDisable()
 	{
-		GM.OnCloseSession -= new GM.closeSessionDelegate(CloseSession);
-		NM.OnUnSync -= new NM.unSyncDelegate(UnSync);
+		GM.OnCloseSession -= CloseSession;
+		NM.OnUnSync -= UnSync;
 	}
 
 	private void UnSync()

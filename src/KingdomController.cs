@@ -39,9 +39,9 @@ public class KingdomController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GM.OnReadyToPickKingdom += new GM.readyToPickKingdomDelegate(PickKingdom);
-		GM.OnCloseSession += new GM.closeSessionDelegate(CloseSession);
-		NM.OnUnSync += new NM.unSyncDelegate(UnSync);
+		GM.OnReadyToPickKingdom += PickKingdom;
+		GM.OnCloseSession += CloseSession;
+		NM.OnUnSync += UnSync;
 
 		// Choosing a kingdom removes it from the available list, shows its title, counts down
 		// remaining kingdoms (not on a Lorvilio redeal, and only when synced) and starts it.
@@ -64,9 +64,9 @@ public class KingdomController : MonoBehaviour
 
 	private void OnDisable()
 	{
-		GM.OnReadyToPickKingdom -= new GM.readyToPickKingdomDelegate(PickKingdom);
-		GM.OnCloseSession -= new GM.closeSessionDelegate(CloseSession);
-		NM.OnUnSync -= new NM.unSyncDelegate(UnSync);
+		GM.OnReadyToPickKingdom -= PickKingdom;
+		GM.OnCloseSession -= CloseSession;
+		NM.OnUnSync -= UnSync;
 
 		foreach (IDisposable s in subscriberList)
 			s.Dispose();
@@ -110,9 +110,9 @@ public class KingdomController : MonoBehaviour
 
 				int idx = GStatus.availableKingdoms.Count - 1;
 				layoutGroup.padding.left = adjustAmounts[idx];
-				Vector2 pos = box.sizeDelta;
-				pos.x = widthAdjustments[idx];
-				box.sizeDelta = pos;
+				Vector2 size = box.sizeDelta;
+				size.x = widthAdjustments[idx];
+				box.sizeDelta = size;
 
 				internalObjects.SetActive(true);
 
@@ -200,12 +200,6 @@ public class KingdomController : MonoBehaviour
 		if (!GM.sessionClosed)
 		{
 			List<CardInfo> hand = GStatus.kingdomChooser.Value.hand;
-
-			string _s = "";
-			foreach (Kingdom k in choices)
-			{
-				_s += (k + " ");
-			}
 
 			if (choices.Contains(Kingdom.Lorvilio))
 			{

@@ -17,12 +17,12 @@ public class KnockController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GM.OnCloseSession += new GM.closeSessionDelegate(CloseSession);
+		GM.OnCloseSession += CloseSession;
 	}
 
 	private void OnDisable()
 	{
-		GM.OnCloseSession -= new GM.closeSessionDelegate(CloseSession);
+		GM.OnCloseSession -= CloseSession;
 	}
 
 	private void UnSync()

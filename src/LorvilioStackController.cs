@@ -228,7 +228,6 @@ public class LorvilioStackController : MonoBehaviour
                 // Walks the low cards from highest to lowest, stepping each one further down.
                 for (int i = cards.FindAll(c => c.face < 11).Count - 1; i >= 0; i--)
                 {
-                    var cardTransform = cards.FindAll(c => c.face < 11)[i].transform;
                     var controller = cards.FindAll(c => c.face < 11)[i].controller;
 
                     var pos = new Vector3(0.0f, yPos, 0.0f);
@@ -251,8 +250,7 @@ public class LorvilioStackController : MonoBehaviour
             {
                 foreach (var c in cards)
                 {
-                    var controller = c.controller;
-                    controller.MoveCard(Vector3.zero, default(Quaternion), Vector3.one, CardDonePlaying);
+                    c.controller.MoveCard(Vector3.zero, default(Quaternion), Vector3.one, CardDonePlaying);
                 }
             }
             else
@@ -262,9 +260,7 @@ public class LorvilioStackController : MonoBehaviour
                     //for the first set with a single card, move the card immediately above the stack
                     var v = new Vector3(0.0f, expandedSeparation, 0.0f);
 
-                    var find = cards.Find(c => c.face > 11);
-                    var controller = find.controller;
-                    controller.MoveCard(v, default(Quaternion), Vector3.one, CardDonePlaying);
+                    cards.Find(c => c.face > 11).controller.MoveCard(v, default(Quaternion), Vector3.one, CardDonePlaying);
                 }
                 else
                 {
@@ -273,7 +269,6 @@ public class LorvilioStackController : MonoBehaviour
                     yPos = shrunkSeparation;
                     for (int i = 0; i < cards.FindAll(c => c.face > 11).Count - 1; i++)
                     {
-                        var cardTransform = cards.FindAll(c => c.face > 11)[i].transform;
                         var controller = cards.FindAll(c => c.face > 11)[i].controller;
 
                         // The king gets an extra 5-unit offset inside the upper fan.

@@ -140,9 +140,9 @@ public class PlayerController : MonoBehaviour
 
         // The list is never cleared, so it keeps growing with disposed entries across enable
         // cycles.
-        foreach (IDisposable _ in subscriberList)
+        foreach (IDisposable subscriber in subscriberList)
         {
-	      	_.Dispose();
+	      	subscriber.Dispose();
         }
     }
 

@@ -118,9 +118,7 @@ public class TableController : MonoBehaviour
 
                 // Play order drives draw order: the seat of the nth card gets sibling index n, so
                 // later cards draw on top.
-                var sib = numCardsPlayed++;
-
-                cardPositions[card.playerIndex].SetSiblingIndex(sib);
+                cardPositions[card.playerIndex].SetSiblingIndex(numCardsPlayed++);
                 card.transform.SetParent(cardPositions[card.playerIndex]);
 
                 card.isFlipped.SetValueAndForceNotify(false);
@@ -306,7 +304,7 @@ public class TableController : MonoBehaviour
             {
                 // The player may play any card when no suit has been led yet or they hold none of
                 // the led suit.
-                noSuit = GStatus.curSuit != Suit.None ? noSuit = !GStatus.curPlayer.Value.hand.Exists(c => c.suit == GStatus.curSuit) : true;
+                noSuit = GStatus.curSuit != Suit.None ? !GStatus.curPlayer.Value.hand.Exists(c => c.suit == GStatus.curSuit) : true;
             }
 
             foreach (CardInfo ci in GStatus.curPlayer.Value.hand)
