@@ -122,9 +122,9 @@ public static partial class NM {
     static void GetAccountDetails() {
         new AccountDetailsRequest().Send(_response => Answer(_response, "read the account details", () => {
             if (_response.DisplayName != null) BGM.displayName.Value = _response.DisplayName;
-            if (_response.Currencies != null) BGM.gold.Value = (int)(_response.Currencies.GetInt("GOLD") ?? 0);
+            if (_response.Currencies != null) BGM.gold.Value = _response.Currencies.GetInt("GOLD") ?? 0;
             if (_response.ScriptData != null) {
-                BGM.expPoints.Value = (int)(_response.ScriptData.GetInt("exp") ?? 0);
+                BGM.expPoints.Value = _response.ScriptData.GetInt("exp") ?? 0;
                 BGM.email.Value = _response.ScriptData.GetString("email") ?? "";
             }
         }, null));

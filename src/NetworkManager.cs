@@ -62,8 +62,8 @@ public class NetworkManager : MonoBehaviour {
             BGM.otherLogin = true;
             foreach (GameObject obj in MainController.friendInviteObjects)
                 if (obj != null) Destroy(obj);
-            foreach (GameInviteController obj in MainController.matchInviteObjects)
-                if (obj != null && obj.gameObject != null) Destroy(obj.gameObject);
+            foreach (GameInviteController invite in MainController.matchInviteObjects)
+                if (invite != null && invite.gameObject != null) Destroy(invite.gameObject);
             foreach (FriendEntryController friend in MainController.friends)
                 if (friend != null && friend.gameObject != null) Destroy(friend.gameObject);
             MainController.friends.Clear();
@@ -160,15 +160,15 @@ public class NetworkManager : MonoBehaviour {
     void OnCardPlayed(CardInfo _c, int playerIndex)
     {
 
-        int[] intArray = { (int)_c.suit, _c.face };
+        int[] suitAndFace = { (int)_c.suit, _c.face };
         if(playerIndex == 0 || (GM.isController && GStatus.players[playerIndex].isAI))
-            NM.SendIntPacket(MsgType.PlayCard, intArray);
+            NM.SendIntPacket(MsgType.PlayCard, suitAndFace);
     }
 
     void OnCardDoubled(CardInfo _c, int playerIndex)
     {
-        int[] intArray = { (int)_c.suit, _c.face };
-        NM.SendIntPacket(MsgType.DoubleDownCard, intArray);
+        int[] suitAndFace = { (int)_c.suit, _c.face };
+        NM.SendIntPacket(MsgType.DoubleDownCard, suitAndFace);
     }
 
     void OnGamesparksAvailable(bool isAvailable){

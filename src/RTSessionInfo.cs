@@ -10,7 +10,7 @@ public class RTSessionInfo
 
     List<RTPlayer> playerList = new List<RTPlayer>();
     string hostURL;
-    string acccessToken;
+    string accessToken;
     int portID;
     string matchID;
 
@@ -20,7 +20,7 @@ public class RTSessionInfo
     }
     public string GetAccessToken()
     {
-        return acccessToken;
+        return accessToken;
     }
     public int GetPortID()
     {
@@ -37,9 +37,9 @@ public class RTSessionInfo
         return playerList;
     }
 
-    public RTPlayer GetPlayer(int pID)
+    public RTPlayer GetPlayer(int peerId)
     {
-        return playerList.Find(rp => rp.peerId == pID);
+        return playerList.Find(rp => rp.peerId == peerId);
     }
 
     // Class Constructor
@@ -48,14 +48,14 @@ public class RTSessionInfo
     {
         portID = (int)_message.Port;
         hostURL = _message.Host;
-        acccessToken = _message.AccessToken;
+        accessToken = _message.AccessToken;
         matchID = _message.MatchId;
 
-        foreach (MatchFoundMessage._Participant obj in _message.Participants)
+        foreach (MatchFoundMessage._Participant participant in _message.Participants)
         {
-            if (obj.Id == BGM.userID.Value)
-                BGM.peerID.Value = (int)obj.PeerId;
-            playerList.Add(new RTPlayer(obj.DisplayName, obj.Id, (int)obj.PeerId, obj.ParticipantData.GetString("uname")));
+            if (participant.Id == BGM.userID.Value)
+                BGM.peerID.Value = (int)participant.PeerId;
+            playerList.Add(new RTPlayer(participant.DisplayName, participant.Id, (int)participant.PeerId, participant.ParticipantData.GetString("uname")));
         }
     }
 }
