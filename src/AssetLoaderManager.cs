@@ -250,21 +250,21 @@ public class AssetLoaderManager : MonoBehaviour {
         // Disposed at OnDisable, so one handler follows the setting while enabled.
         musicSubscription = BGM.musicOn.Subscribe(_ =>
         {
-            AudioSource _t = FindObjectOfType<AudioSource>();
+            AudioSource musicSource = FindObjectOfType<AudioSource>();
 
             // Music is toggled only while the pre-game scene controller is present, and it uses
             // whichever AudioSource is found first.
-            if(FindObjectOfType<PreGameSceneController>() != null && _t != null)
+            if(FindObjectOfType<PreGameSceneController>() != null && musicSource != null)
             {
                 if(BGM.musicOn.Value)
                 {
-                    _t.volume = 1.0f;
-                    _t.Play();
+                    musicSource.volume = 1.0f;
+                    musicSource.Play();
                 }
                 else
                 {
-                    if(_t.isPlaying)
-                        _t.Stop();
+                    if(musicSource.isPlaying)
+                        musicSource.Stop();
                 }
             }
         });

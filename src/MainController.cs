@@ -297,16 +297,16 @@ public class MainController : MonoBehaviour
         numOnlineFriendsText2.text = "" + friends.FindAll(fr => fr.state == "online").Count;
 
         List<string> onlineFriends = new List<string>();
+        List<string> otherStateFriends = new List<string>();
         List<string> offlineFriends = new List<string>();
-        List<string> inMatchFriends = new List<string>();
 
         foreach (FriendEntryController fr in friends) {
             if (fr.state == "online")
                 onlineFriends.Add(fr.friendName);
             else if (fr.state == "offline")
-                inMatchFriends.Add(fr.friendName);
-            else
                 offlineFriends.Add(fr.friendName);
+            else
+                otherStateFriends.Add(fr.friendName);
 
             if (fr.state != "online") {
                 if (matchInvites.Exists(org => org.controller == fr.friendName))
@@ -314,8 +314,8 @@ public class MainController : MonoBehaviour
             }
         }
         onlineFriends.Sort();
-        inMatchFriends.Sort();
         offlineFriends.Sort();
+        otherStateFriends.Sort();
 
         // Sibling indices start at 1, so position 0 under the list is left to whatever child
         // already sits there.
@@ -325,12 +325,12 @@ public class MainController : MonoBehaviour
                 friends.Find(curF => curF.friendName == fr).gameObject.transform.SetSiblingIndex(pos++);
         }
 
-        foreach (string fr in offlineFriends) {
+        foreach (string fr in otherStateFriends) {
             if (friends.Exists(curF => curF.friendName == fr))
                 friends.Find(curF => curF.friendName == fr).gameObject.transform.SetSiblingIndex(pos++);
         }
 
-        foreach (string fr in inMatchFriends) {
+        foreach (string fr in offlineFriends) {
             if (friends.Exists(curF => curF.friendName == fr))
                 friends.Find(curF => curF.friendName == fr).gameObject.transform.SetSiblingIndex(pos++);
         }
@@ -487,8 +487,7 @@ public class MainController : MonoBehaviour
                 });
             };
 
-            FriendInviteEntry _fe = new FriendInviteEntry(fi.transform, _input);
-            friendInvites.Add(_fe);
+            friendInvites.Add(new FriendInviteEntry(fi.transform, _input));
             friendInviteObjects.Add(fi.gameObject);
         }
     }
@@ -600,9 +599,9 @@ public class MainController : MonoBehaviour
     /// The invite is removed before the wait window opens, so it cannot be accepted twice from the
     /// feed.
     /// </summary>
-    public void MatchInviteAccept(MatchInviteEntry _gic) {
-         RemoveMatchInviteFromList(_gic.controller);
-        launcher.LaunchFriendMatchWaitWindow(_gic);
+    public void MatchInviteAccept(MatchInviteEntry _invite) {
+         RemoveMatchInviteFromList(_invite.controller);
+        launcher.LaunchFriendMatchWaitWindow(_invite);
     }
 
     public void MatchInviteDecline(string _controller) {

@@ -293,8 +293,8 @@ public class MatchLaunchController : MonoBehaviour
                             {
 
                                 string _p1Name = "";
-                                string _p2Name = _p1Name;
-                                string _p3Name = _p2Name;
+                                string _p2Name = "";
+                                string _p3Name = "";
 
 
                                 if (userChecked[0].enabled)

@@ -249,7 +249,7 @@ public class MatchTests : IDisposable
         void Update() => check();
     }
 
-    // ------------------------------------------------------------------ issues 3 and 4: the start and the jobs
+    // ------------------------------------------------------------------ whole matches
 
     [Fact]
     public void MatchesOfEveryTypePlayFromTheDealToTheEndOfTheMatch()
