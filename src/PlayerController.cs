@@ -46,7 +46,6 @@ public class PlayerController : MonoBehaviour
 		Hashtable args = new Hashtable();
 		Vector3 rot = crown.transform.localRotation.eulerAngles;
 
-		args = new Hashtable();
 		args.Add("islocal", true);
 
         if (val)

@@ -1,7 +1,4 @@
 using UnityEngine.UI;
-using NM = NetworkManager;
-using GM = GameManager;
-using GS = GameSparks;
 using UniRx;
 using UnityEngine;
 
